@@ -1,0 +1,98 @@
+namespace MonoProtoFramework.Debug
+{
+    /// <summary>
+    /// A toggle: every step, min and max operation flips the value instead of setting it.
+    /// </summary>
+    public class BoolVariable : VariableBase
+    {
+        private bool countervalue;
+        private bool initialValue;
+        public bool Value
+        {
+            set
+            {
+                countervalue = value;
+            }
+            get { return countervalue; }
+        }
+
+        public BoolVariable(bool defaultvalue, string text)
+        {
+            this.initialValue = defaultvalue;
+            this.countervalue = defaultvalue;
+            this.text = text;
+        }
+
+        internal override void ResetToDefault()
+        {
+            countervalue = initialValue;
+        }
+
+        internal override void SetNewDefault()
+        {
+            initialValue = countervalue;
+        }
+
+        public override void DecSmall(int valueindex = 0)
+        {
+            countervalue = !countervalue;
+        }
+
+        public override void DecNormal(int valueindex = 0)
+        {
+            countervalue = !countervalue;
+        }
+
+        public override void DecLarge(int valueindex = 0)
+        {
+            countervalue = !countervalue;
+        }
+
+        public override void IncSmall(int valueindex = 0)
+        {
+            countervalue = !countervalue;
+        }
+
+        public override void IncNormal(int valueindex = 0)
+        {
+            countervalue = !countervalue;
+        }
+
+        public override void IncLarge(int valueindex = 0)
+        {
+            countervalue = !countervalue;
+        }
+
+        /// <summary>
+        /// This toggles, so calling it twice returns to the starting value rather than staying at
+        /// true.
+        /// </summary>
+        public override void SetToMax(int valueindex = 0)
+        {
+            countervalue = !countervalue;
+        }
+
+        public override void SetToMin(int valueindex = 0)
+        {
+            countervalue = !countervalue;
+        }
+
+        public override string GetStringToDraw()
+        {
+            return string.Format(this.text, this.countervalue);
+        }
+
+        public override double GetPercent()
+        {
+            // Returns 0 to 100, while the numeric variables return a 0 to 1 fraction.
+            return countervalue ? 100 : 0;
+        }
+
+        /// <summary>
+        /// Intentionally left without effect; a percentage cannot set a boolean here.
+        /// </summary>
+        public override void SetPercent(double newpercent)
+        {
+        }
+    }
+}

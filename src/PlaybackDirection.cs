@@ -1,0 +1,11 @@
+namespace MonoProtoFramework
+{
+    /// <summary>
+    /// Direction of playback.
+    /// </summary>
+    public enum PlaybackDirection
+    {
+        FORWARD,
+        REVERSE
+    }
+}

@@ -1,0 +1,10 @@
+namespace MonoProtoFramework
+{
+    /// <summary>
+    /// Progress state of a task.
+    /// </summary>
+    public enum ProgressStatus
+    {
+        TODO, INPROGRESS, DONE
+    }
+}
