@@ -1,4 +1,3 @@
-using ColorGrading_Sample.Content;
 using ColorGrading_Sample.Filters.ColorGrading;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;

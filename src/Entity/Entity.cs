@@ -1,4 +1,3 @@
-using MonoProtoFramework.Particle;
 using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Xna.Framework;

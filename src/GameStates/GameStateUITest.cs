@@ -3,7 +3,6 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using System.Collections.Generic;
 using MonoProtoFramework.GUI;
-using MonoProtoFramework.Editor;
 using MonoProtoFramework.Debug;
 
 namespace MonoProtoFramework.GameStates

@@ -1,7 +1,6 @@
 using System.Diagnostics;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using MonoProtoFramework.Common;
 using Vector2 = Microsoft.Xna.Framework.Vector2;
 
 namespace MonoProtoFramework.NewSprites
