@@ -29,7 +29,7 @@ namespace MonoProtoFramework
             {
                 // Frames divided by 60 give whole seconds, so 150 frames shows as 00:00:02.
                 temp = new TimeSpan(0, 0, (int)(kvp.Value / 60));
-                game.DrawStyledString(kvp.Key + ": " + temp.ToString(), new Vector2(xpos, 50 + i * 30));
+                game.DrawStyledString(kvp.Key + ": " + temp.ToString(), new Vector2(xpos, 50 + i * 30), TextStyleEnum.OUTLINED);
                 i++;
             }
             temp = new TimeSpan(0, 0, (int)(FrameCounter - ActivityStartFrame) / 60);

@@ -2725,7 +2725,7 @@ namespace MonoProtoFramework
 
         public void DrawOldSprite(Sprite sprite, Rectangle destrect, Color color, bool horizontalFlip)
         {
-            SpriteSheets.DrawFrame(sprite.UID, SpriteTypes.OLDANIM, destrect, color, 0, null, SpriteSheets.BoolToFlipHorizontally(horizontalFlip));
+            SpriteSheets.DrawFrame(sprite.UID, SpriteTypes.Old, destrect, color, 0, null, SpriteSheets.BoolToFlipHorizontally(horizontalFlip));
         }
 
         public void DrawSprite(Sprite sprite, Vector2 destrect, Color color)
@@ -2740,7 +2740,7 @@ namespace MonoProtoFramework
 
         public void DrawOldSprite(Sprite sprite, Rectangle destrect, Color color, byte flip)
         {
-            SpriteSheets.DrawFrame(sprite.UID, SpriteTypes.OLDANIM, destrect, color, 0, null, SpriteSheets.ByteToSpriteEffect(flip));
+            SpriteSheets.DrawFrame(sprite.UID, SpriteTypes.Old, destrect, color, 0, null, SpriteSheets.ByteToSpriteEffect(flip));
 
         }
 

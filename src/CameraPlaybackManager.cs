@@ -35,8 +35,8 @@ namespace MonoProtoFramework
 
         int SelectedCameraPlayback = -1;
 
-        GUIControlCheckbox checkboxLooping = new GUIControlCheckbox(rect: new Rectangle(150, 40, 200, 25), label: "Loop Camera", defaultValue: true, dynamicallyPositionLabel: false, backgroundColor: Color.DarkGray, GUI: null);
-        GUIControlCheckbox checkboxReverse = new GUIControlCheckbox(rect: new Rectangle(450, 40, 200, 25), label: "Reverse Camera", defaultValue: false, dynamicallyPositionLabel: false, backgroundColor: Color.DarkGray, GUI: null);
+        GUIControlCheckbox checkboxLooping = new GUIControlCheckbox(new Rectangle(150, 40, 200, 25), "Loop Camera", true, false, Color.DarkGray, null);
+        GUIControlCheckbox checkboxReverse = new GUIControlCheckbox(new Rectangle(450, 40, 200, 25), "Reverse Camera", false, false, Color.DarkGray, null);
 
         GameStateEnterName enterName = new GameStateEnterName(null) { MaxLength = 100 };
 

@@ -378,7 +378,7 @@ namespace MonoProtoFramework
         /// </summary>
         public override bool Update(CutsceneScript script)
         {
-            BaseGame.AddTempText(new MovingText(textToDisplay, Position.ToVector2(), GetMoveBasedOnFont(), Duration, FadeSetting.NO_FADE, Font == "Large" ? TextStyleEnum.GrowingShrinking : TextStyleEnum.Fixed, Font == "Large" ? GlobalFonts.HeadingsFont : Font == "Intro" ? GlobalFonts.IntroFont1 : null, Font == "Large", centered));
+            BaseGame.AddTempText(new MovingText(textToDisplay, Position.ToVector2(), GetMoveBasedOnFont(), Duration, FadeSetting.NO_FADE, Font == "Large" ? TextStyleEnum.HEADING : TextStyleEnum.BODY, Font == "Large" ? GlobalFonts.HeadingsFont : Font == "Intro" ? GlobalFonts.IntroFont1 : null, Font == "Large", centered));
             return false;
         }
 

@@ -76,7 +76,7 @@ namespace MonoProtoFramework
 			if (EnteringEmitterNameForSave || EnteringEmitterNameForLoad)
 			{
 				bool enterpressed = false;
-				emitternametosave = BaseGame.CheckForTextInput(emitternametosave, out enterpressed);
+				emitternametosave = BaseGame.CheckForTextInput(emitternametosave, out enterpressed, false);
 
 				// The name is not cleared after Enter, so the next prompt starts with the last
 				// name typed.

@@ -330,7 +330,7 @@ namespace MonoProtoFramework {
         public void SetMouseCursorState(MouseCursorState state) {
             if (idealCursor != state) {
                 if (state == MouseCursorState.DefaultOS) {
-                    Mouse.PlatformSetCursor(MouseCursor.Arrow);
+                    Mouse.SetCursor(MouseCursor.Arrow);
                     idealCursor = state;
                     actualCursor = state;
                 } else {

@@ -73,7 +73,7 @@ namespace MonoProtoFramework
             start = (int)startpos.X;
 
             color = partcolor;
-            sprite = new SpriteStruct(spriteidx, SpriteTypes.ExpandedSprite);
+            sprite = new SpriteStruct(spriteidx, SpriteTypes.Auto);
         }
 
         public Particle(Vector2 startpos, Vector2 velocity, Vector2 sp0, Vector2 sp1, Vector2 sp2, Vector2 sp3, bool alphaout = false)
@@ -828,7 +828,7 @@ namespace MonoProtoFramework
         {
             sprites = spriteList;
             // Expanded sprites keep their source size and are not doubled.
-            particleSize = SpriteSheets.GetSpriteFrame(sprites[0], SpriteTypes.ExpandedSprite).SourceSize;
+            particleSize = SpriteSheets.GetSpriteFrame(sprites[0], SpriteTypes.Auto).SourceSize;
         }
 
         protected override Particle CreateParticleForEmitter(Vector2 newloc)
@@ -836,7 +836,7 @@ namespace MonoProtoFramework
             var newParticle = new Particle(newloc,
                 VectorMath.GetVectorForAngleInDegreesAndLength(speed, angle + BaseGame.randgenerator.Next(-angle_variation, angle_variation)),
                 emitterColor, decayrate, particle_lifespan, AlphaOut);
-            newParticle.SetSprite(GetRandomSprite(), SpriteTypes.ExpandedSprite);
+            newParticle.SetSprite(GetRandomSprite(), SpriteTypes.Auto);
 
             return newParticle;
         }

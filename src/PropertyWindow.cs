@@ -33,7 +33,7 @@ namespace MonoProtoFramework
 		{
 			//NOTE: for now only support sliders cause i'm lazy and i'll probably never need 
 			// to make a on/off button for one of these in the property window
-			controls.Add(new GUIControlSlider(new Rectangle(bounds.X + 10, bounds.Y + 10 + spacepercontrol * controls.Count, 250, spacepercontrol), 32, variable.Text, variable));
+			controls.Add(new GUIControlSlider(new Rectangle(bounds.X + 10, bounds.Y + 10 + spacepercontrol * controls.Count, 250, spacepercontrol), 32, variable.Text, variable, false));
 		}
 
 		public void Update(GameTime gameTime)

@@ -521,9 +521,9 @@ namespace MonoProtoFramework
 
                 // A blur mode requested by the UI takes priority. Otherwise the world blurs when
                 // the setting is on, or when transitions are enabled with a non-zero slider.
-                if (UIManagerBase.Instance.ShouldBlurGameWorld != Blurer.Modes.None)
+                if (UIManagerBase.Instance.ShouldBlurGameWorld != Blurer.Modes.Off)
                     Blurer.Update(UIManagerBase.Instance.ShouldBlurGameWorld);
-                else Blurer.Update(BaseGame.EnableBlur || (BaseGame.EnableTransition && BaseGame.TransitionSlider != 0) ? Blurer.Modes.BlurringWorld : Blurer.Modes.ExactlyOff);
+                else Blurer.Update(BaseGame.EnableBlur || (BaseGame.EnableTransition && BaseGame.TransitionSlider != 0) ? Blurer.Modes.Normal : Blurer.Modes.Off);
             }
         }
     
@@ -565,7 +565,7 @@ namespace MonoProtoFramework
                 State = States.World;
                 if (!BypassDrawingMainTarget)
                     DrawLighting(gameTime, state, forFullMapRender);
-                UILabel.RenderQueuedText(game, UILabel.TextLayer.AfterUI, false);
+                UILabel.RenderQueuedText(game, UILabel.TextLayer.AfterUI, false, Color.White);
                 ScreenShotter.TakeScreenshotIfQueued(finalTarget);
                 State = States.Final;
                 FinalDraw(finalTarget, state, forFullMapRender);
@@ -1681,7 +1681,7 @@ namespace MonoProtoFramework
         public static void AddLightingMaskSprite(SpriteFrame frame, Rectangle location, SpriteEffects spriteEffect, Color color)
         {
             if (frame != null)
-                Instance.LightingMaskSprites.Add(new SpriteFrame.DrawData(frame, location, color, 0, frame.Origin, spriteEffect, null, false));
+                Instance.LightingMaskSprites.Add(new SpriteFrame.DrawData(frame, location, color, 0, frame.Origin, spriteEffect, null, false, null, false, null));
         }
 
         private void ScreenshotThing()

@@ -7,6 +7,7 @@ using Microsoft.Xna.Framework.Input;
 using System.IO;
 using Microsoft.Xna.Framework.Content;
 using ImageMagick;
+using TextAlignment = MonoProtoFramework.GUI.TextAlignment;
 using System.Threading;
 using System.Text;
 using MonoProtoFramework.NewSprites;
@@ -945,7 +946,7 @@ namespace MonoProtoFramework
                         ToggleHandGenerated();
                     }
 
-                    BaseGame.CheckControllerCameraMove();
+                    BaseGame.CheckControllerCameraMove(Rectangle.Empty);
 
                     if (editMode == SpriteListEditMode.EDIT)
                     {
@@ -1551,8 +1552,8 @@ namespace MonoProtoFramework
         /// </summary>
         private void SelectModeUpdate()
         {
-            BaseGame.CheckKeyCameraMove();
-            BaseGame.CheckRightMouseCameraMove();
+            BaseGame.CheckKeyCameraMove(Rectangle.Empty);
+            BaseGame.CheckRightMouseCameraMove(Rectangle.Empty);
 
             int currentimage = listForInfo[spriteInfoIdx].OverallImageIndex;
 
@@ -1754,8 +1755,8 @@ namespace MonoProtoFramework
 
         private void EditModeUpdate(BaseGame game)
         {
-            BaseGame.CheckKeyCameraMove();
-            BaseGame.CheckRightMouseCameraMove();
+            BaseGame.CheckKeyCameraMove(Rectangle.Empty);
+            BaseGame.CheckRightMouseCameraMove(Rectangle.Empty);
 
             EditModeKeysUpdate(game);
             EditModeMouseUpdate();
@@ -1985,8 +1986,8 @@ namespace MonoProtoFramework
 
         private void TileRectModeUpdate()
         {
-            BaseGame.CheckKeyCameraMove();
-            BaseGame.CheckRightMouseCameraMove();
+            BaseGame.CheckKeyCameraMove(Rectangle.Empty);
+            BaseGame.CheckRightMouseCameraMove(Rectangle.Empty);
 
             if (BaseGame.WasKeyPressed(Keys.F5))
             {
@@ -2054,7 +2055,7 @@ namespace MonoProtoFramework
         /// </summary>
         private void GenerateModeKeysUpdate()
         {
-            BaseGame.CheckRightMouseCameraMove();
+            BaseGame.CheckRightMouseCameraMove(Rectangle.Empty);
 
             int speed = BaseGame.IsShiftDown() ? 8 : 1;
 
@@ -3496,11 +3497,10 @@ namespace MonoProtoFramework
             }
 
             //Now we need to copy to the file we are creating...
-            using (MagickImage image = new MagickImage(new MagickColor(0, 0, 0, 0), exportRenderTarget.Width, exportRenderTarget.Height))
+            using (MagickImage image = new MagickImage(new MagickColor(0, 0, 0, 0), (uint)exportRenderTarget.Width, (uint)exportRenderTarget.Height))
             {
-                // The pixel collection is 16 bits per channel, so each 8-bit channel is scaled
-                // into 0..65535.
-                IPixelCollection<ushort> pixels = image.GetPixels();
+                // The pixel collection is 8 bits per channel, like the colours.
+                IPixelCollection<byte> pixels = image.GetPixels();
                 for (int x = 0; x < exportRenderTarget.Width; x++)
                 {
                     for (int y = 0; y < exportRenderTarget.Height; y++)
@@ -3508,12 +3508,12 @@ namespace MonoProtoFramework
                         // colors is row-major with a stride of the target width, while this loop
                         // runs column by column.
                         Color color = colors[x + (y * exportRenderTarget.Width)];
-                        pixels.SetPixel(x, y, new ushort[]
+                        pixels.SetPixel(x, y, new byte[]
                         {
-                            (ushort)(((float)color.R / 255f) * 65535f), 
-                            (ushort)(((float)color.G / 255f) * 65535f), 
-                            (ushort)(((float)color.B / 255f) * 65535f), 
-                            (ushort)(((float)color.A / 255f) * 65535f) 
+                            color.R, 
+                            color.G, 
+                            color.B, 
+                            color.A 
                         });
                     }
                 }

@@ -99,7 +99,7 @@ namespace MonoProtoFramework
             category.ChoiceChanged += CategoryChanged;
 
             supercategory = new GUIControlMultiChoice(new Rectangle(startPoint.X, startPoint.Y, pickerStart.Width, 30), "Category",
-                GetSuperCategories().ToArray());
+                GetSuperCategories().ToArray(), 0);
             supercategory.ChoiceChanged += SuperCategoryChanged;
             ChangedResolution(startPoint.X, startPoint.Y, pickerStart.Width, pickerStart.Height);
             RefreshFilteredSpriteList();

@@ -145,7 +145,7 @@ public class UI_Helpers
 
     public static void DrawBrassAmount(BaseGame game, int brassAmount, Vector2 centerPosition ,bool onpaper=false)
     {
-        game.DrawStyledString(brassAmount.ToString(), centerPosition, onpaper? TextStyleEnum.ON_PAPER:TextStyleEnum.BODY_HEADING_CONTRAST);
+        game.DrawStyledString(brassAmount.ToString(), centerPosition, onpaper? TextStyleEnum.ON_PAPER:TextStyleEnum.BODY_CONTRAST);
         DrawExpandedSpriteAndGetDrawnSize(game, 25087, new Point((int)centerPosition.X + BaseGame.GetStringWidth(brassAmount.ToString(), GlobalFonts.GUIFont)-14 ,(int)centerPosition.Y-26));
     }
 
@@ -803,13 +803,13 @@ public class UI_Helpers
         // (0,0,leftrightchunks,-1) takes a left strip that covers the sprite's whole height.
         Rectangle temp = new Rectangle(partialOffset.X, partialOffset.Y, partialOffset.Width == -1 ? BaseGame.allSprites.sprites[sprite].sourcerect.Width : partialOffset.Width, partialOffset.Height == -1 ? BaseGame.allSprites.sprites[sprite].sourcerect.Height : partialOffset.Height);
 
-        // If the sheet has an entry for this sprite under the Normal type, its frame size replaces
+        // If the sheet has an entry for this sprite under the Old type, its frame size replaces
         // the sourcerect size for any -1 dimension. An explicit width or height is kept either
         // way.
-        if (SpriteSheets.SpritesById.ContainsKey(SpriteTypes.Normal) && SpriteSheets.SpritesById[SpriteTypes.Normal][sprite] != null)
+        if (SpriteSheets.SpritesById.ContainsKey(SpriteTypes.Old) && SpriteSheets.SpritesById[SpriteTypes.Old][sprite] != null)
         {
-            temp.Width = partialOffset.Width == -1 ? SpriteSheets.SpritesById[SpriteTypes.Normal][sprite].Frame.Width : partialOffset.Width;
-            temp.Height = partialOffset.Height == -1 ? SpriteSheets.SpritesById[SpriteTypes.Normal][sprite].Frame.Height : partialOffset.Height;
+            temp.Width = partialOffset.Width == -1 ? SpriteSheets.SpritesById[SpriteTypes.Old][sprite].Frame.Width : partialOffset.Width;
+            temp.Height = partialOffset.Height == -1 ? SpriteSheets.SpritesById[SpriteTypes.Old][sprite].Frame.Height : partialOffset.Height;
         }
 
         // size is in source pixels and is doubled here, like temp.Size. Callers pass half the
@@ -840,7 +840,7 @@ public class UI_Helpers
         SpriteSheets.DrawFrame
         (
             sprite, 
-            SpriteTypes.Expanded,
+            SpriteTypes.Auto,
             new Rectangle(location, temp.Size * new Point(2)),
             Color.White,
             0,

@@ -21,7 +21,7 @@ namespace MonoProtoFramework
             }
             else
             {
-                NewSprites.SpriteSheets.DrawFrame(Sprite, NewSprites.SpriteTypes.Tile, this.Location);
+                NewSprites.SpriteSheets.DrawFrame(Sprite, NewSprites.SpriteTypes.Tile, this.Location, Color.White);
             }
         }
 

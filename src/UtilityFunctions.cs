@@ -197,12 +197,12 @@ namespace MonoProtoFramework
             }
         }
 
-        public static int ParseInt(string input)
+        public static int ParseInt(this string input)
         {
             return Int32.Parse(input, BaseGame.parsingCulture);
         }
 
-        public static float ParseFloat(string input)
+        public static float ParseFloat(this string input)
         {
             return Single.Parse(input, BaseGame.parsingCulture);
         }

@@ -389,9 +389,9 @@ namespace MonoProtoFramework.Debug
 
             game.DrawColoredRectangle(new Rectangle(BaseGame.mouseInput.MousePosition.X, BaseGame.mouseInput.MousePosition.Y, 2, 2), Color.Pink);
 
-            game.DrawStyledString(s, pos, TextStyleEnum.OUTLINED, pos.X > BaseGame.GameWindowWidth - 200 ? TextAlignment.Right : TextAlignment.Left);
+            game.DrawStyledString(s, pos, TextStyleEnum.OUTLINED, pos.X > BaseGame.GameWindowWidth - 200 ? TextAlignment.BottomRightJ : TextAlignment.BottomLeftJ);
             
-            game.DrawStyledString(s, new Vector2(10,10), TextStyleEnum.OUTLINED, pos.X > BaseGame.GameWindowWidth - 200 ? TextAlignment.Right : TextAlignment.Left);
+            game.DrawStyledString(s, new Vector2(10,10), TextStyleEnum.OUTLINED, pos.X > BaseGame.GameWindowWidth - 200 ? TextAlignment.BottomRightJ : TextAlignment.BottomLeftJ);
 
             if (firstPoint != Point.Zero)
             {

@@ -7,10 +7,10 @@ namespace MonoProtoFramework.Entity
     {
         public bool CollidesWith(Vector3 linestart, Vector3 lineend)
         {
-           Vector3 hitpoint;
+           Vector3 hitpoint = Vector3.Zero;
            // Tests against an axis-aligned box from the min corner to min corner + Size. Facing is
            // ignored and the hit point is discarded.
-           bool hits = CollisionDetection.CheckLineBox(this.parent.leftcorner , this.parent.leftcorner + this.parent.Size , linestart, lineend,out hitpoint);
+           bool hits = VectorMath.CheckLineBox(this.parent.leftcorner , this.parent.leftcorner + this.parent.Size , linestart, lineend,ref hitpoint);
             return hits;
         }
         public override void Draw(BaseGame game)

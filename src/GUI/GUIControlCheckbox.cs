@@ -155,7 +155,7 @@ namespace MonoProtoFramework.GUI
                 }
                 else
                 {
-                    game.DrawStyledString(name, namelocation, textStyle, UseBorder ? TextAlignment.MiddleLeftJ : TextAlignment.MiddleRight, font, 0, 1.0f);
+                    game.DrawStyledString(name, namelocation, textStyle, UseBorder ? TextAlignment.MiddleLeftJ : TextAlignment.MiddleRightJ, font, 0, 1.0f);
                 }
             }
             DrawTooltip(game);

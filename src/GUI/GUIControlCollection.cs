@@ -258,7 +258,7 @@ namespace MonoProtoFramework.GUI
                     // Dragging maps the mouse's height in the visible area to the content; e.g.
                     // halfway down a 200 pixel area over 1000 pixels of content gives 500, clamped
                     // to 800.
-                    SetOffset(MathHelper.Clamp((int)(((float)(BaseGame.mouseInput.MousePosition.Y - onscreenArea.Y) / (float)onscreenArea.Height) * controlRect.Height, 0, controlRect.Height - onscreenArea.Height)));
+                    SetOffset(MathHelper.Clamp((int)(((float)(BaseGame.mouseInput.MousePosition.Y - onscreenArea.Y) / (float)onscreenArea.Height) * controlRect.Height), 0, controlRect.Height - onscreenArea.Height));
                 }
                 else if (BaseGame.mouseInput.MouseLeftButtonJustPressed && BaseGame.mouseInput.MousePosition.X >= controlRect.Right - 5 && BaseGame.mouseInput.MousePosition.X < controlRect.Right + 5)
                 {

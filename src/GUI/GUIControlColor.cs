@@ -44,10 +44,10 @@ namespace MonoProtoFramework.GUI
             greenVariable = new IntVariable(255, 0, 255, 1, "G {0}");
             alphaVariable = new IntVariable(255, 0, 255, 1, "A {0}");
 
-            RedSlider = new GUIControlSlider(new Rectangle(area.X, area.Y + SLIDER_GAP, area.Width, 6), 15, "Red", redVariable) { FilledColor = Color.Red };
-            GreenSlider = new GUIControlSlider(new Rectangle(area.X, area.Y + SLIDER_GAP * 2, area.Width, 6), 15, "Green", greenVariable) { FilledColor = Color.Green };
-            BlueSlider = new GUIControlSlider(new Rectangle(area.X, area.Y + SLIDER_GAP * 3, area.Width, 6), 15, "Blue", blueVariable) { FilledColor = Color.Blue };
-            AlphaSlider = new GUIControlSlider(new Rectangle(area.X, area.Y + SLIDER_GAP * 4, area.Width, 6), 15, "Alpha", alphaVariable) { FilledColor = Color.White };
+            RedSlider = new GUIControlSlider(new Rectangle(area.X, area.Y + SLIDER_GAP, area.Width, 6), 15, "Red", redVariable, false) { FilledColor = Color.Red };
+            GreenSlider = new GUIControlSlider(new Rectangle(area.X, area.Y + SLIDER_GAP * 2, area.Width, 6), 15, "Green", greenVariable, false) { FilledColor = Color.Green };
+            BlueSlider = new GUIControlSlider(new Rectangle(area.X, area.Y + SLIDER_GAP * 3, area.Width, 6), 15, "Blue", blueVariable, false) { FilledColor = Color.Blue };
+            AlphaSlider = new GUIControlSlider(new Rectangle(area.X, area.Y + SLIDER_GAP * 4, area.Width, 6), 15, "Alpha", alphaVariable, false) { FilledColor = Color.White };
             // The button starts at the right edge of the area; UpdateLocation keeps it at that X.
             reset = new GUIControlButton(GUIControlBase.LOOP, new Rectangle(area.Right - 20, area.Y, 20, 20), "Reset");
             reset.Clicked += Reset_Clicked;

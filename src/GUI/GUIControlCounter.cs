@@ -112,7 +112,7 @@ namespace MonoProtoFramework.GUI
             upbutton.Draw(game);
             downbutton.Draw(game);
             game.DrawSmallString(name, namelocation, Color.Black);
-            game.DrawStyledString(countervalue.ToString(), counterlocation, textStyle: TextStyleEnum.EDITOR_BODY);
+            game.DrawStyledString(countervalue.ToString(), counterlocation, TextStyleEnum.EDITOR_BODY);
         }
 
         private void HandleUpOptionEvent(object sender)

@@ -104,7 +104,7 @@ namespace MonoProtoFramework.GUI
 
         public override void Draw(BaseGame game, TextStyleEnum textStyle = TextStyleEnum.BODY, SpriteFont font = null)
         {
-            game.DrawGUITexture(choicerect, this.controlRect);
+            game.DrawGUITexture(choicerect, this.controlRect, Color.White);
             leftbutton.Draw(game, TextStyleEnum.BODY, null);
             rightbutton.Draw(game, TextStyleEnum.BODY, null);
             dropdown.Draw(game, TextStyleEnum.BODY, null);

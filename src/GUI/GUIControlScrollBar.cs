@@ -258,8 +258,8 @@ namespace MonoProtoFramework.GUI
 
         internal void DrawDebug(BaseGame game)
         {
-            game.DrawString(scrollAreaRect.Height + " height", new Vector2(scrollAreaRect.Right + 5, scrollAreaRect.Y));
-            game.DrawString(scrollPositionRect.Y + " scrollpos", new Vector2(scrollAreaRect.Right + 5, scrollAreaRect.Y + 30));
+            game.DrawString(scrollAreaRect.Height + " height", new Vector2(scrollAreaRect.Right + 5, scrollAreaRect.Y), Color.White);
+            game.DrawString(scrollPositionRect.Y + " scrollpos", new Vector2(scrollAreaRect.Right + 5, scrollAreaRect.Y + 30), Color.White);
         }
     }
 }

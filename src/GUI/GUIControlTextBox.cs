@@ -32,7 +32,7 @@ namespace MonoProtoFramework.GUI
         public GUIControlTextBox(Rectangle loc, string text, bool returnEachChange, bool wholeNumbersOnly = false, bool includeClear = true)
         {
             enterName = new GameStateEnterName(GlobalFonts.GUIFont);
-            enterName.textboxInput = wholeNumbersOnly ? TextboxInput.Number : TextboxInput.Default;
+            enterName.textboxInput = wholeNumbersOnly ? TextboxInput.WholeNumbersOnly : TextboxInput.Any;
             this.controlRect = loc;
             this.name = text;
             this.ReturnEachChange = returnEachChange;

@@ -154,7 +154,7 @@ namespace MonoProtoFramework.GUI
 
         internal virtual void DrawLabel(BaseGame game)
         {
-            game.DrawStyledString(Name, OnScreenPosition.ToVector2(), IsMouseInPosition() ? TextStyleEnum.HEADING : TextStyleEnum.HEADING_OUTLINED );
+            game.DrawStyledString(Name, OnScreenPosition.ToVector2(), IsMouseInPosition() ? TextStyleEnum.HEADING : TextStyleEnum.OUTLINED );
         }
 
         internal bool IsMouseInPosition()

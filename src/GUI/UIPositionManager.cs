@@ -126,7 +126,7 @@ namespace MonoProtoFramework.GUI
 							}
 							else
 							{
-								uielementSetting.element = ElementUsage.Any;
+								uielementSetting.element = ElementUsage.Non_Specific;
 							}
 							// List order follows GetFields order, which .NET does not guarantee.
 							// This order drives the dropdown and the save file; loading matches by
@@ -319,9 +319,9 @@ namespace MonoProtoFramework.GUI
 							if ((uielementSpriteSetting2 = (UIPositionManager.UIPositions[UIPositionManager.CurrentPositionToEdit] as UIElementSpriteSetting)) != null)
 							{
 								BaseGame.ToggleSpriteListEditorMode();
-								// An expanded sprite opens the picker in single mode; otherwise it
-								// opens in sprite-list mode. The current index is preselected.
-								BaseGame.spriteListEditor.Setup((!uielementSpriteSetting2.isExpanded) ? SpriteSelectionMode.Sprites : SpriteSelectionMode.Single, true, uielementSpriteSetting2.spriteIdx, "Choose sprite for " + uielementSpriteSetting2.Name);
+								// An expanded sprite opens the picker on the generated sprites;
+								// otherwise on the hand-made ones. The current index is preselected.
+								BaseGame.spriteListEditor.Setup((!uielementSpriteSetting2.isExpanded) ? SpriteSelectionMode.HAND_CREATED : SpriteSelectionMode.GENERATED, true, uielementSpriteSetting2.spriteIdx, "Choose sprite for " + uielementSpriteSetting2.Name);
 							}
 						}
 					}
@@ -431,16 +431,16 @@ namespace MonoProtoFramework.GUI
 			if (UIPositionManager.UIPositions[UIPositionManager.CurrentPositionToEdit].OnScreenPosition.Y < 80)
 			{
 				UIPositionManager.ElementDropdown.UpdateLocation(300, BaseGame.GameWindowHeight - 200);
-				game.DrawStyledString("Edit UI Position Mode of " + UIPositionManager.UIPositions[UIPositionManager.CurrentPositionToEdit].Name, new Vector2(50f, 100f), TextStyleEnum.OUTLINED_CONTRAST, TextAlignment.Default, GlobalFonts.EditorFont, 0f, 1f);
-				game.DrawStyledString(UIPositionManager.UIPositions[UIPositionManager.CurrentPositionToEdit].DimensionInfo, new Vector2(50f, 120f), TextStyleEnum.OUTLINED_CONTRAST, TextAlignment.Default, GlobalFonts.EditorFont, 0f, 1f);
-				game.DrawStyledString((UIPositionManager.ForcedMode == 0) ? "Game Controller specific, f4 to toggle" : "Kb & M specific, f4 to toggle", new Vector2(50f, 140f), TextStyleEnum.OUTLINED_CONTRAST, TextAlignment.Default, GlobalFonts.EditorFont, 0f, 1f);
+				game.DrawStyledString("Edit UI Position Mode of " + UIPositionManager.UIPositions[UIPositionManager.CurrentPositionToEdit].Name, new Vector2(50f, 100f), TextStyleEnum.OUTLINED_CONTRAST, TextAlignment.Default, GlobalFonts.EditorFont, 0, 1f);
+				game.DrawStyledString(UIPositionManager.UIPositions[UIPositionManager.CurrentPositionToEdit].DimensionInfo, new Vector2(50f, 120f), TextStyleEnum.OUTLINED_CONTRAST, TextAlignment.Default, GlobalFonts.EditorFont, 0, 1f);
+				game.DrawStyledString((UIPositionManager.ForcedMode == 0) ? "Game Controller specific, f4 to toggle" : "Kb & M specific, f4 to toggle", new Vector2(50f, 140f), TextStyleEnum.OUTLINED_CONTRAST, TextAlignment.Default, GlobalFonts.EditorFont, 0, 1f);
 			}
 			else
 			{
 				UIPositionManager.ElementDropdown.UpdateLocation(300, 10);
-				game.DrawStyledString("Edit UI Position Mode of " + UIPositionManager.UIPositions[UIPositionManager.CurrentPositionToEdit].Name, new Vector2(50f, 50f), TextStyleEnum.OUTLINED_CONTRAST, TextAlignment.Default, GlobalFonts.EditorFont, 0f, 1f);
-				game.DrawStyledString(UIPositionManager.UIPositions[UIPositionManager.CurrentPositionToEdit].DimensionInfo, new Vector2(50f, 70f), TextStyleEnum.OUTLINED_CONTRAST, TextAlignment.Default, GlobalFonts.EditorFont, 0f, 1f);
-				game.DrawStyledString((UIPositionManager.ForcedMode == 0) ? "Game Controller specific, f4 to toggle" : "Kb & M specific, f4 to toggle", new Vector2(50f, 90f), TextStyleEnum.OUTLINED_CONTRAST, TextAlignment.Default, GlobalFonts.EditorFont, 0f, 1f);
+				game.DrawStyledString("Edit UI Position Mode of " + UIPositionManager.UIPositions[UIPositionManager.CurrentPositionToEdit].Name, new Vector2(50f, 50f), TextStyleEnum.OUTLINED_CONTRAST, TextAlignment.Default, GlobalFonts.EditorFont, 0, 1f);
+				game.DrawStyledString(UIPositionManager.UIPositions[UIPositionManager.CurrentPositionToEdit].DimensionInfo, new Vector2(50f, 70f), TextStyleEnum.OUTLINED_CONTRAST, TextAlignment.Default, GlobalFonts.EditorFont, 0, 1f);
+				game.DrawStyledString((UIPositionManager.ForcedMode == 0) ? "Game Controller specific, f4 to toggle" : "Kb & M specific, f4 to toggle", new Vector2(50f, 90f), TextStyleEnum.OUTLINED_CONTRAST, TextAlignment.Default, GlobalFonts.EditorFont, 0, 1f);
 			}
 			UIPositionManager.UIPositions[UIPositionManager.CurrentPositionToEdit].DrawEditPosition(game);
 			// Holding Shift temporarily hides all labels without changing the F5 setting. Only
@@ -463,8 +463,8 @@ namespace MonoProtoFramework.GUI
 				game.DrawRectOutline(Color.White, UIPositionManager.measureRect, 1f);
 				// A thick white line with a thinner purple line offset by (-2, +2) marks the
 				// centre of the measured area.
-				game.DrawFocusLine((float)UIPositionManager.measureRect.Center.X, (float)UIPositionManager.measureRect.Center.Y, Color.White, 6);
-				game.DrawFocusLine((float)(UIPositionManager.measureRect.Center.X - 2), (float)(UIPositionManager.measureRect.Center.Y + 2), Color.Purple, 2);
+				game.DrawFocusLine(UIPositionManager.measureRect.Center.X, UIPositionManager.measureRect.Center.Y, Color.White, 6);
+				game.DrawFocusLine(UIPositionManager.measureRect.Center.X - 2, UIPositionManager.measureRect.Center.Y + 2, Color.Purple, 2);
 			}
 		}
 

@@ -14,8 +14,8 @@ namespace MonoProtoFramework.GameStates
     /// </summary>
     public class GameStateUITest:GameStateBase
     {
-        GUIControlCheckbox gameCB = new GUIControlCheckbox(new Rectangle(100, 50, BaseGame.GameWindowWidth - 200, 100), "Game CB", false, true, Color.DarkGray);
-        GUIControlCheckbox editorCB = new GUIControlCheckbox(new Rectangle(30, 85, 180, 25), "Editor CB", false, false, Color.Purple);
+        GUIControlCheckbox gameCB = new GUIControlCheckbox(new Rectangle(100, 50, BaseGame.GameWindowWidth - 200, 100), "Game CB", false, true, Color.DarkGray, null);
+        GUIControlCheckbox editorCB = new GUIControlCheckbox(new Rectangle(30, 85, 180, 25), "Editor CB", false, false, Color.Purple, null);
         GUIControlDropdown uIControlDropdown;
         GUIControlScrollBar scrollbar;
         GUIControlDropdown dropdown;
@@ -25,7 +25,7 @@ namespace MonoProtoFramework.GameStates
         GUIControlCollection collection;
         Rectangle scrollbarArea = new Rectangle(380, 10, 40, 400);
         GUIControlTextBox textBox = new GUIControlTextBox(new Rectangle(1000,180,250,30), "Test text edit", true, false, true);
-        GUIControlPositionEdit positionedit = new GUIControlPositionEdit(new Rectangle(100,100,200,30), "Position");
+        GUIControlPositionEdit positionedit = new GUIControlPositionEdit(new Rectangle(100,100,200,30), "Position", null, null);
         public IntVariable testSliderVar;
         public GUIControlSlider testSlider;
         GUIControlSlider volumeSlider;
@@ -38,7 +38,7 @@ namespace MonoProtoFramework.GameStates
         /// The onChanged handler does nothing, so this slider changes only its own variable and
         /// nothing else. It is not listed in the control choice dropdown.
         /// </summary>
-        GUIControlSlider notherslider = new GUIControlSlider(new Rectangle(180, 20, 160, 30), 20, "FrameRate", new IntVariable(100, 60, 2000, 10, "{0}"),placement:TextAlignment.BottomRightJ,onChanged:SetFrameRate);
+        GUIControlSlider notherslider = new GUIControlSlider(new Rectangle(180, 20, 160, 30), 20, "FrameRate", new IntVariable(100, 60, 2000, 10, "{0}"), false, TextAlignment.BottomRightJ, SetFrameRate);
         public GameStateUITest()
         {
             
@@ -78,7 +78,7 @@ namespace MonoProtoFramework.GameStates
             gameButton= new GUIControlButton(552, false, new Rectangle(500, 400, 250, 100), "Options");
             testSliderVar = new IntVariable(5, 1, 500, 1, "{0}");
             testSlider = new GUIControlSlider(new Rectangle(30, 400, 130, 25), 20, "Distance Radius", testSliderVar, false);
-            volumeSlider = new GUIControlSlider(new Rectangle(500, 600, 250, 100), 50, "Volume", volumeVariable,useSprites:true);
+            volumeSlider = new GUIControlSlider(new Rectangle(500, 600, 250, 100), 50, "Volume", volumeVariable, false);
             volumeSlider.SetSprite(552, false);
             // The sprite list is static and shared, so it is loaded only the first time any
             // instance finds it empty. Later instances reuse it.
@@ -163,7 +163,7 @@ namespace MonoProtoFramework.GameStates
                     for (int i = 10; i < 1000; i += 50)
                     {
                         game.DrawColoredRectangle(new Rectangle(380, scrollbar.OffsetPixels + i, 10, 10), Color.Purple);
-                        game.DrawStyledString(i+"", new Vector2(365, scrollbar.OffsetPixels + i),style:TextStyleEnum.EDITOR_BODY);
+                        game.DrawStyledString(i+"", new Vector2(365, scrollbar.OffsetPixels + i), TextStyleEnum.EDITOR_BODY);
                     }
 
                     break;

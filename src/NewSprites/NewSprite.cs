@@ -386,12 +386,12 @@ namespace MonoProtoFramework.NewSprites
             // effect batch is active per draw.
             if (this.SpriteFrame.DoNotTransform & state_in_world)
             {
-                Renderer.RestartSpriteBatch(false, doNotSetSize: true);
+                Renderer.RestartSpriteBatch(false);
                 pop = true;
             }
             else if (SolidColor)
             {
-                Renderer.RestartSpriteBatch_SolidColor(state_in_world, doNotSetSize:true);
+                Renderer.RestartSpriteBatch_SolidColor(state_in_world);
             }
             else if (PaletteSwap != null)
             {
@@ -421,28 +421,28 @@ namespace MonoProtoFramework.NewSprites
                 var o = SnapTo2xGrid ? SnapTo2x(overrideDrawRect.Value) : overrideDrawRect.Value;
                 // The override rectangle, location and position paths pass no border exclusion,
                 // while the vector path passes sliceExcludeOnePixelBorder.
-                this.SpriteFrame.Draw(o, Color, Rotation, Origin, SpriteEffect, doNotSetSize: true, src, doNotSlice: false, overrideSourceRectFaillure: default, overrideScale: null, sliceExcludeOnePixelBorder: false, banFurtherEmission);
+                this.SpriteFrame.Draw(o, Color, Rotation, Origin, SpriteEffect, true, src, false, default, null, false, banFurtherEmission);
             }
             else if (overrideDrawLocation != null)
             {
                 var o = SnapTo2xGrid ? SnapTo2x(overrideDrawLocation.Value) : overrideDrawLocation.Value;
-                this.SpriteFrame.Draw(new Rectangle(o, drawRect.Size), Color, Rotation, Origin, SpriteEffect, doNotSetSize: true, src, false, default, overrideScale, false, banFurtherEmission);
+                this.SpriteFrame.Draw(new Rectangle(o, drawRect.Size), Color, Rotation, Origin, SpriteEffect, true, src, false, default, overrideScale, false, banFurtherEmission);
             }
             else if (overridePosition != null)
             {
                 var o = SnapTo2xGrid ? SnapTo2x(overridePosition.Value) : overridePosition.Value;
-                this.SpriteFrame.Draw(o, Color, Rotation, Origin, SpriteEffect, doNotSetSize: true, src, doNotSlice: false, overrideSourceRectFaillure: default, overrideScale: null, sliceExcludeOnePixelBorder: false, banFurtherEmission);
+                this.SpriteFrame.Draw(o, Color, Rotation, Origin, SpriteEffect, true, src, false, default, null, false, banFurtherEmission);
             }
             else if (drawMode == DrawModes.Rectangle)
             {
-                this.SpriteFrame.Draw(SnapTo2xGrid ? SnapTo2x(drawRect) : drawRect, Color, Rotation, Origin, SpriteEffect, doNotSetSize: true, src, false, default, null, false, banFurtherEmission);
+                this.SpriteFrame.Draw(SnapTo2xGrid ? SnapTo2x(drawRect) : drawRect, Color, Rotation, Origin, SpriteEffect, true, src, false, default, null, false, banFurtherEmission);
             }
             else if (drawMode == DrawModes.Vector)
             {
                 // Only the vector path passes the scale. A sliced sprite divides it by the slice
                 // count per axis, e.g. scale (2,2) with 4x2 slices gives (0.5,1). A null scale
                 // stays null.
-                this.SpriteFrame.Draw(SnapTo2xGrid ? SnapTo2x(drawPosition) : drawPosition, Color, Rotation, Origin, SpriteEffect, doNotSetSize: true, src, false, default, Sliced ? scale / Slices.ToVector2() : scale, sliceExcludeOnePixelBorder, banFurtherEmission);
+                this.SpriteFrame.Draw(SnapTo2xGrid ? SnapTo2x(drawPosition) : drawPosition, Color, Rotation, Origin, SpriteEffect, true, src, false, default, Sliced ? scale / Slices.ToVector2() : scale, sliceExcludeOnePixelBorder, banFurtherEmission);
             }
 
             // Every shader batch started above is ended here by restarting the default batch; the

@@ -21,6 +21,21 @@ namespace MonoProtoFramework.NewSprites
 		Unknown,
 		
 		///Used for debug sprites
-		ForceOld
+		ForceOld,
+
+		///Sprites of the legacy sprite list, by their index in it
+		Old,
+
+		///Item icons, by item id
+		Item,
+
+		///Particle sprites, by id
+		Particle,
+
+		///The plain quad drawn for untextured shapes
+		QUAD,
+
+		///Tiles cut from a tile box source
+		Tile
 	}
 }

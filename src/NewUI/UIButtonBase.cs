@@ -82,9 +82,9 @@ namespace MonoProtoFramework.NewUI
 		{
 			if (overrideButton != null)
 			{
-				Pressable = AddFeature(new UIFeature_Pressable(this, overrideAction ?? UIManagerBase.Actions.Select, overrideButton.Value, UIFeature_Pressable.MouseClicks.Left, activeMode, pressAndHold)) as UIFeature_Pressable;
+				Pressable = AddFeature(new UIFeature_Pressable(this, overrideAction ?? UIManagerBase.Actions.Accept, overrideButton.Value, UIFeature_Pressable.MouseClicks.Left, activeMode, pressAndHold)) as UIFeature_Pressable;
 			}
-			else Pressable = AddFeature(new UIFeature_Pressable(this, overrideAction ?? UIManagerBase.Actions.Back, null, UIFeature_Pressable.MouseClicks.Left, activeMode, pressAndHold)) as UIFeature_Pressable;
+			else Pressable = AddFeature(new UIFeature_Pressable(this, overrideAction ?? UIManagerBase.Actions.Cancel, null, UIFeature_Pressable.MouseClicks.Left, activeMode, pressAndHold)) as UIFeature_Pressable;
 
 			Pressable.Clicked += Activate;
 			Pressable.Clicked += PlayUpClickSound;
@@ -131,7 +131,7 @@ namespace MonoProtoFramework.NewUI
 			{
 				if (gamepadLabel == null)
 					gamepadLabel = new UILabel(this, gamepadText, gamepadTextOffset.HasValue ? gamepadTextOffset.Value : Point.Zero,
-						UILabel.TextHAlignments.Centre, UILabel.TextVAlignments.Top, int.MaxValue, UILabel.WriteStyles.None, TextStyleEnum.ON_PAPER_DARK, override_align: true).Align(Aligns.MM) as UILabel;
+						UILabel.TextHAlignments.Centre, UILabel.TextVAlignments.Top, int.MaxValue, UILabel.WriteStyles.None, TextStyleEnum.ON_PAPER_DARK).Align(Aligns.MM) as UILabel;
 				else gamepadLabel.SetText(gamepadText);
 			}
 

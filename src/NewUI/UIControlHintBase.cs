@@ -417,7 +417,7 @@ namespace MonoProtoFramework.NewUI
                         // Starts at the top, because of the minus PiOver2, with a radius of 10.
                         // The factor of 2 maps to the static batch's scale.
                         var crd = (center + VectorMath.Move((float)n / 120f * MathHelper.TwoPi - MathHelper.PiOver2, 10f)) * 2f;
-                        pixel.Draw(crd, Renderer.StaticSpriteBatch, i == 0 ? Color.Black : Color.White, 0f, new Vector2(0.5f), new Vector2(i == 0 ? 6 : 2));
+                        pixel.Draw(crd, Renderer.StaticSpriteBatch, i == 0 ? Color.Black : Color.White, 0f, new Vector2(0.5f), new Vector2(i == 0 ? 6 : 2), SpriteEffects.None);
                     }
                 }
             }

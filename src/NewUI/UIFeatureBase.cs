@@ -23,7 +23,7 @@ namespace MonoProtoFramework.NewUI
             // EnabledUpdate runs only when the element has a root, that root (or the element
             // itself, if it is a root) is the current root or overlay, and the element is not
             // disabled, is visible and the feature is Enabled.
-            if (Element.Root != null && ((Element is UIRoot && ((UIRoot)Element).IsCurrentRootOrOverlay) || Element.Root.IsCurrentRootOrOverlay) && Element.Disabled == UIElementBase.DisabledsReferences.None && Enabled && Element.Visible)
+            if (Element.Root != null && ((Element is UIRoot && ((UIRoot)Element).IsCurrentRootOrOverlay) || Element.Root.IsCurrentRootOrOverlay) && Element.Disabled == UIElementBase.DisabledValues.NotDisabled && Enabled && Element.Visible)
                 EnabledUpdate(awaitClose);
             else
                 DisabledUpdate(awaitClose);

@@ -115,7 +115,7 @@ namespace MonoProtoFramework.NewUI
                     return;
                 // In mouse mode the frame is hidden when the selected element opts out;
                 // AlwaysVisible skips this and CanBeVisible.
-                if (UserSettings.UIMode != UIModes.GamepadOnly && Element.Root?.SelectedElement?.ShowCursorForMouse == false && Element.Manager.UsingMouse)
+                if (UserSettings.UIMode != (int)UserSettings.UIModes.Gamepad && Element.Root?.SelectedElement?.ShowCursorForMouse == false && Element.Manager.UsingMouse)
                     return;
             }
             if (Element.Root?.SelectedElement == null)

@@ -1093,7 +1093,7 @@ namespace MonoProtoFramework.NewUI
             effect.Parameters["antiAliasValue"].SetValue(TextAntiAliasingPercent / 100f);
             switch (textStyle.OutlineOption)
             {
-                case TextOutlineOption.None:
+                case TextOutlineOption.NONE:
                     {
                         effect.Parameters["outline"].SetValue(Vector4.Zero);
                         break;
@@ -1432,9 +1432,9 @@ namespace MonoProtoFramework.NewUI
                                     {
                                         KeyValuePair<int, KeyValuePair<string, string>> icon = iconReplacements[countItemIcons];
                                         if (icon.Key >= 0)
-                                            SpriteSheets.GetSpriteFrame(icon.Key, SpriteTypes.Item).Draw(draw + new Vector2(2, 1), sb, color);
+                                            SpriteSheets.GetSpriteFrame(icon.Key, SpriteTypes.Item).Draw(draw + new Vector2(2, 1), sb, color, 0f, Vector2.Zero, Vector2.One, SpriteEffects.None);
                                         else if (icon.Value.Key != null && icon.Value.Value != null)
-                                            SpriteSheets.GetSpriteFrame(icon.Value.Key, icon.Value.Value).Draw(draw + new Vector2(2, 1), sb, color);
+                                            SpriteSheets.GetSpriteFrame(icon.Value.Key, icon.Value.Value).Draw(draw + new Vector2(2, 1), sb, color, 0f, Vector2.Zero, Vector2.One, SpriteEffects.None);
                                     }
                                     sb.End();
                                     spriteBatch.Begin(SpriteSortMode.Deferred, null, null, null, BaseGame.scissorTestState, effect);
@@ -1626,7 +1626,7 @@ namespace MonoProtoFramework.NewUI
             public LinkBox(UILabel parent) : base(parent, new Rectangle(0, 0, 0, 0))
             {
                 label = parent;
-                pressable = AddFeature(new UIFeature_Pressable(this), true) as UIFeature_Pressable;
+                pressable = AddFeature(new UIFeature_Pressable(this, UIManagerBase.Actions.Accept), true) as UIFeature_Pressable;
                 pressable.Clicked += Click;
             }
 

@@ -641,7 +641,7 @@ namespace MonoProtoFramework.NewUI
             int rootsCount = roots.Count;
             for (int i = 0; i < rootsCount; i++)
             {
-                roots[i].UpdatePosition();
+                roots[i].UpdatePosition(true);
                 // An auto-closing root that is current requests a close instead of updating this
                 // frame.
                 if (roots[i].AutoClose && roots[i].IsCurrentRootOrOverlay)
@@ -677,7 +677,7 @@ namespace MonoProtoFramework.NewUI
                 {
                     if (!overlayRoot.DoNotUpdateDuringTransitions || !Renderer.Instance.Transitioning)
                     {
-                        overlayRoot.UpdatePosition();
+                        overlayRoot.UpdatePosition(true);
                         overlayRoot.Update(game);
                         overlayRoot.PostUpdate();
                     }
@@ -707,7 +707,7 @@ namespace MonoProtoFramework.NewUI
                                 // Runs the close animation first. A later frame finds the root
                                 // ready again, and the removal then happens through the else
                                 // branch once no animation is left.
-                                if (CurrentRoot.Visible && CurrentRoot.CloseAnimation != UIRoot.CloseAnimations.None)
+                                if (CurrentRoot.Visible && CurrentRoot.CloseAnimation != UIRoot.AnimationTypes.None)
                                 {
                                     CurrentRoot.RunCloseAnimation();
                                 }
@@ -804,7 +804,7 @@ namespace MonoProtoFramework.NewUI
                 {
                     root?.DrawRoot(UIElementBase.DrawModes.Normal);
                     root?.DrawRoot(UIElementBase.DrawModes.Late);
-                    UILabel.RenderQueuedText(game, UILabel.TextLayer.AfterUI);
+                    UILabel.RenderQueuedText(game, UILabel.TextLayer.AfterUI, true, Color.White);
                     drawnAnything = true;
                 }
             }
@@ -814,7 +814,7 @@ namespace MonoProtoFramework.NewUI
                     {
                         root?.DrawRoot(UIElementBase.DrawModes.Normal);
                         root?.DrawRoot(UIElementBase.DrawModes.Late);
-                        UILabel.RenderQueuedText(game, UILabel.TextLayer.AfterUI);
+                        UILabel.RenderQueuedText(game, UILabel.TextLayer.AfterUI, true, Color.White);
                         drawnAnything = true;
                     }
 
@@ -832,7 +832,7 @@ namespace MonoProtoFramework.NewUI
                 {
                     root?.DrawRoot(UIElementBase.DrawModes.Normal);
                     root?.DrawRoot(UIElementBase.DrawModes.Late);
-                    UILabel.RenderQueuedText(game, UILabel.TextLayer.AfterUI);
+                    UILabel.RenderQueuedText(game, UILabel.TextLayer.AfterUI, true, Color.White);
                 }
             }
         }

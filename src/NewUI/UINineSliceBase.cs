@@ -325,7 +325,7 @@ namespace MonoProtoFramework.NewUI
 				}
 			}
 
-			pointerSprite?.Draw(game, this, color);
+			pointerSprite?.Draw(game, this, color, DrawModes.Normal, true);
 		}
 
 		Repeats ShouldRepeat(Parts part)

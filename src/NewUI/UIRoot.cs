@@ -184,7 +184,7 @@ namespace MonoProtoFramework.NewUI {
             // doubled to 16, which suggests it is counted in different units than the sound delay.
             if (Manager.CurrentRoot != null && delayAnimateDropIfSecondRoot) delay = 4 * 2;
             AnimateIn(AnimationTypes.BounceDrop, 2f, 1f, delay * 2, false);
-            SoundManager.Play(soundSet == SoundSets.Stone ? "UI_Root_Open_Stone" : "UI_Root_Open", delay: delay);
+            SoundManager.Play(soundSet == SoundSets.Stone ? "UI_Root_Open_Stone" : "UI_Root_Open", delayStart: delay);
         }
         /// <summary>
         /// As the root is first activated, maps all elements and selects the first element.
@@ -570,7 +570,7 @@ namespace MonoProtoFramework.NewUI {
             foreach (var element in AllElements) {
                 if (!element.Selectable) continue;
                 if (element.ReadyToDestroy) continue;
-                if (mustBeEnabled && element.Disabled != DisabledValues.Enabled) continue;
+                if (mustBeEnabled && element.Disabled != DisabledValues.NotDisabled) continue;
                 var distance = Vector2.Distance(element.Position.Center.ToVector2(), location.ToVector2());
                 // The first eligible element is always taken. If none qualify, the selection
                 // becomes null.

@@ -171,7 +171,7 @@ namespace MonoProtoFramework.NewUI
         {
             UpdateFlash();
             UpdateAutoSize();
-            Sprite.Update(new Rectangle(Position.Location * new Point(2), Position.Size * new Point(2)), null, null, Rotation: Rotation);
+            Sprite.Update(new Rectangle(Position.Location * new Point(2), Position.Size * new Point(2)), null, null, rotation: Rotation);
         }
         protected override void DisabledUpdate()
         {
@@ -248,10 +248,10 @@ namespace MonoProtoFramework.NewUI
             // An overridden position is taken as already on screen, so the batch is restarted for
             // that one draw and then restored.
             if (OverrideDrawPosition)
-                Renderer.RestartSpriteBatch(true, updateOnly: true);
+                Renderer.RestartSpriteBatch(true);
             Sprite.Draw(null, rect);
             if (OverrideDrawPosition)
-                Renderer.RestartSpriteBatch(updateOnly: true);
+                Renderer.RestartSpriteBatch(false);
         }
         public static string GetButtonSpriteName(UIManagerBase.Actions action)
         {

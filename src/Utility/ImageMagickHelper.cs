@@ -27,9 +27,9 @@ namespace MonoProtoFramework.Utility
             SetColorsArray(texture);
 
             using (MagickImage img = new MagickImage(
-                                         new MagickColor((ushort)0, (ushort)0, (ushort)0, (ushort)0),
-                                         texture.Width,
-                                         texture.Height))
+                                         new MagickColor((byte)0, (byte)0, (byte)0, (byte)0),
+                                         (uint)texture.Width,
+                                         (uint)texture.Height))
             {
                 var pixels = img.GetPixels();
 
@@ -40,12 +40,11 @@ namespace MonoProtoFramework.Utility
                     {
                         // Texture data is row-major, hence the index x + y * width.
                         var c = colors[x + y * texture.Width];
-                        // Scales 8-bit channels to 16-bit: 255 maps to 65535.
                         pixels.SetPixel(x, y, new[] {
-                            (ushort)((c.R / 255f) * 65535f),
-                            (ushort)((c.G / 255f) * 65535f),
-                            (ushort)((c.B / 255f) * 65535f),
-                            (ushort)((c.A / 255f) * 65535f)
+                            c.R,
+                            c.G,
+                            c.B,
+                            c.A
                         });
                     }
                 }
