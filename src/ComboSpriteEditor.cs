@@ -160,9 +160,9 @@ namespace MonoProtoFramework
             }
         }
 
-        GUIControlCheckbox SnappingComponents = new GUIControlCheckbox(new Rectangle(1120, 10, 100, 30), "Snap", false);
+        GUIControlCheckbox SnappingComponents = new GUIControlCheckbox(new Rectangle(1120, 10, 100, 30), "Snap", false, false, Color.DarkGray, null);
 
-        GUIControlCheckbox FilterTreeOnly = new GUIControlCheckbox(new Rectangle(1000, 10, 100, 30), "Tree Only", true);
+        GUIControlCheckbox FilterTreeOnly = new GUIControlCheckbox(new Rectangle(1000, 10, 100, 30), "Tree Only", true, false, Color.DarkGray, null);
 
         bool MovingComponent = false;
 
