@@ -17,7 +17,7 @@ namespace MonoProtoFramework
         /// <summary>
         /// Name only, without the folder part of FilePath.
         /// </summary>
-        public string FileName { get { return Path.GetFileName(FilePath); } }
+        public string FileName { get { return Path.GetFileName(UtilityFunctions.PlatformPath(FilePath)); } }
 
         protected AutoReloadedAsset(string file)
         {

@@ -49,7 +49,7 @@ namespace MonoProtoFramework
             assets.Add(asset);
             if (loaded)
             {
-                asset.FileWriteDate = File.GetLastWriteTime(asset.FilePath);
+                asset.FileWriteDate = File.GetLastWriteTime(UtilityFunctions.PlatformPath(asset.FilePath));
                 asset.Load(GraphicsDevice);
             }
             RefreshLoadedCount();
@@ -90,7 +90,7 @@ namespace MonoProtoFramework
                 {
                     if (asset.CanLoad)
                     {
-                        asset.FileWriteDate = File.GetLastWriteTime(asset.FilePath);
+                        asset.FileWriteDate = File.GetLastWriteTime(UtilityFunctions.PlatformPath(asset.FilePath));
                         asset.Load(GraphicsDevice);
                     }
                 }
@@ -100,13 +100,13 @@ namespace MonoProtoFramework
                     // LoadContent with the file name attached.
                     try
                     {
-                        asset.FileWriteDate = File.GetLastWriteTime(asset.FilePath);
+                        asset.FileWriteDate = File.GetLastWriteTime(UtilityFunctions.PlatformPath(asset.FilePath));
                         asset.Load(GraphicsDevice);
                     }catch(Exception ex2)
                     {
                         try
                         {
-                            asset.FileWriteDate = File.GetLastWriteTime(asset.FilePath);
+                            asset.FileWriteDate = File.GetLastWriteTime(UtilityFunctions.PlatformPath(asset.FilePath));
                             asset.Load(GraphicsDevice);
                         }
                         catch (Exception ex3)
@@ -164,7 +164,7 @@ namespace MonoProtoFramework
                 return;
             foreach (AutoReloadedAsset asset in Assets)
             {
-                DateTime lastWrite = File.GetLastWriteTime(asset.FilePath);
+                DateTime lastWrite = File.GetLastWriteTime(UtilityFunctions.PlatformPath(asset.FilePath));
                 // Reloads only when the file on disk is strictly newer than the copy last loaded.
                 if (lastWrite.CompareTo(asset.FileWriteDate) > 0)
                 {
@@ -196,7 +196,7 @@ namespace MonoProtoFramework
                     {
                         RefreshLoadedCount();
 
-                        asset.FileWriteDate = File.GetLastWriteTime(asset.FilePath);
+                        asset.FileWriteDate = File.GetLastWriteTime(UtilityFunctions.PlatformPath(asset.FilePath));
                         Console.WriteLine("Memory used for loading images " + UsedMemoryInMB + "MB");
 
                     }                    
@@ -275,7 +275,7 @@ namespace MonoProtoFramework
         private Texture2D LoadAlphaTextureFromFile(GraphicsDevice graphicsDevice, string filePath)
         {
             Texture2D texture = null;
-            using (System.IO.Stream titleStream = System.IO.File.OpenRead(filePath))
+            using (System.IO.Stream titleStream = System.IO.File.OpenRead(UtilityFunctions.PlatformPath(filePath)))
             {
                 texture = Texture2D.FromStream(graphicsDevice, titleStream);
             }
@@ -291,7 +291,7 @@ namespace MonoProtoFramework
         private Texture2D TextureFromFile(GraphicsDevice graphicsDevice, string path)
         {
             
-            Stream titleStream = System.IO.File.OpenRead(path);
+            Stream titleStream = System.IO.File.OpenRead(UtilityFunctions.PlatformPath(path));
             Texture2D rt = Texture2D.FromStream(graphicsDevice, titleStream );
             titleStream.Close();
             return rt;
@@ -334,7 +334,7 @@ namespace MonoProtoFramework
         private SoundEffect SoundEffectFromFile(string path)
         {
 
-            Stream titleStream = System.IO.File.OpenRead(path);
+            Stream titleStream = System.IO.File.OpenRead(UtilityFunctions.PlatformPath(path));
             SoundEffect rt = SoundEffect.FromStream(titleStream);
             titleStream.Close();
             return rt;

@@ -1554,7 +1554,7 @@ namespace MonoProtoFramework
         {
             if (IsDebugEnabled)
             {
-                string filepath = Path.Combine("..\\TimeRecord.txt");
+                string filepath = UtilityFunctions.PlatformPath("..\\TimeRecord.txt");
                 if (File.Exists(filepath))
                 {
                     using (StreamWriter sw = File.AppendText(filepath))

@@ -50,7 +50,7 @@ namespace MonoProtoFramework
         /// </summary>
         public CameraPlaybackManager()
         {
-            if (!File.Exists(Filename))
+            if (!File.Exists(UtilityFunctions.PlatformPath(Filename)))
             {
                 CamerasToPlayback.Add(
                     new CameraPlaybackRecord()
@@ -152,7 +152,7 @@ namespace MonoProtoFramework
         {
             XmlReaderSettings settings;
             settings = new XmlReaderSettings();
-            using (XmlReader reader = XmlReader.Create(Filename, settings))
+            using (XmlReader reader = XmlReader.Create(UtilityFunctions.PlatformPath(Filename), settings))
             {
                 // Replaces the whole list, so cameras added before loading are dropped.
                 CamerasToPlayback = (List<CameraPlaybackBase>)deserializer.Deserialize(reader);
@@ -162,7 +162,7 @@ namespace MonoProtoFramework
         {
             XmlWriterSettings settings;
             settings = new XmlWriterSettings() { Indent = true };
-            using (XmlWriter writer = XmlWriter.Create(Filename, settings))
+            using (XmlWriter writer = XmlWriter.Create(UtilityFunctions.PlatformPath(Filename), settings))
             {
                 // XmlWriter.Create overwrites the file with the full current list each time.
                 deserializer.Serialize(writer, CamerasToPlayback);

@@ -322,6 +322,7 @@ namespace MonoProtoFramework
         /// <param name="message">Message to print.</param>
         public static void Print(string message)
         {
+            s_output.Add(message);
         }
 
         /// <summary>

@@ -68,7 +68,7 @@ namespace MonoProtoFramework
         {
             XmlWriterSettings settings = new XmlWriterSettings();
             settings.Indent = true;
-            using (XmlWriter writer = XmlWriter.Create(filename + ".xml", settings))
+            using (XmlWriter writer = XmlWriter.Create(UtilityFunctions.PlatformPath(filename + ".xml"), settings))
             {
                 deserializer.Serialize(writer, this);
             }
@@ -86,7 +86,7 @@ namespace MonoProtoFramework
 
             XmlWriterSettings settings = new XmlWriterSettings();
             settings.Indent = true;
-            using (XmlWriter writer = XmlWriter.Create(filename + ".xml", settings))
+            using (XmlWriter writer = XmlWriter.Create(UtilityFunctions.PlatformPath(filename + ".xml"), settings))
             {
                 deserializer.Serialize(writer, this);
             }
@@ -240,7 +240,7 @@ namespace MonoProtoFramework
         {
             SpriteList theList;
 
-            if (!File.Exists(filename + ".xml"))
+            if (!File.Exists(UtilityFunctions.PlatformPath(filename + ".xml")))
             {
                 BaseGame.AddTempText(new MovingText("Sprite List file " + filename + " not found", new Vector2(500, 100), TextDirection.DOWN, 2, FadeSetting.FADE_OUT, TextStyleEnum.ERROR));
 
@@ -250,7 +250,7 @@ namespace MonoProtoFramework
             else
             {
                 XmlReaderSettings settings = new XmlReaderSettings();
-                using (XmlReader reader = XmlReader.Create(filename + ".xml", settings))
+                using (XmlReader reader = XmlReader.Create(UtilityFunctions.PlatformPath(filename + ".xml"), settings))
                 {
                     BaseGame.profilingAssistance.REPORT_TIMING(ReportSection.AllSprites, ReportSection.CreateReader);
                     theList = (SpriteList)deserializer.Deserialize(reader);
@@ -380,7 +380,7 @@ namespace MonoProtoFramework
         private void SaveTileStamps(string filename)
         {
             Command.Print("Saving tilestamps");
-            using (StreamWriter stream = new StreamWriter(filename + TILE_STAMP_EXTENSION))
+            using (StreamWriter stream = new StreamWriter(UtilityFunctions.PlatformPath(filename + TILE_STAMP_EXTENSION)))
             {
                 foreach (TileStamp ts in TileStamps)
                 {
@@ -396,7 +396,7 @@ namespace MonoProtoFramework
         /// </summary>
         private void LoadTileStamps()
         {
-            string s = filename + TILE_STAMP_EXTENSION;
+            string s = UtilityFunctions.PlatformPath(filename + TILE_STAMP_EXTENSION);
             if (File.Exists(s))
             {
                 using (StreamReader stream = new StreamReader(s))

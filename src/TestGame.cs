@@ -8,6 +8,15 @@ namespace MonoProtoFramework
         SpriteList testSL;
 
         /// <summary>
+        /// The test game is the framework's test bed, so its debug tools are on.
+        /// </summary>
+        public TestGame()
+        {
+            isDebugEnabled = true;
+            uiManager = new TestUIManager();
+        }
+
+        /// <summary>
         /// Texture paths are relative to GraphicsPath, joined with a backslash.
         /// </summary>
         protected override void AddPrototypeSpecificBackgroundTextures()
@@ -18,6 +27,14 @@ namespace MonoProtoFramework
             testSL = SpriteList.LoadList("TestSpriteList");
             
             AddSpriteList(testSL);
+        }
+
+        /// <summary>
+        /// The config's settings are read again whenever the debug menu changes the config.
+        /// </summary>
+        protected override void GameSpecificLoadContent()
+        {
+            SetupConfigDebugMenuItems(delegate () { GetGameVarSettings(); });
         }
     }
 }

@@ -145,16 +145,25 @@ namespace MonoProtoFramework
         /// </summary>
         public static String GetFilenamePath(string filename, string datadirectory, string devdirectory)
         {
-            if (System.IO.File.Exists(datadirectory + "\\" + filename))
+            if (System.IO.File.Exists(PlatformPath(datadirectory + "\\" + filename)))
             {
                 return (datadirectory + "\\" + filename);
             }
-            else if (System.IO.File.Exists(devdirectory + "\\" + filename))
+            else if (System.IO.File.Exists(PlatformPath(devdirectory + "\\" + filename)))
             {
                 return (devdirectory + "\\" + filename);
             }
 
             throw new Exception("File not found: " + filename +"\nShould probably be in "+ System.IO.Directory.GetCurrentDirectory()+"\\"+datadirectory + "\nIf you are using a downloaded zip file of the game please check you have correctly extracted all files to the directory structure");
+        }
+
+        /// <summary>
+        /// Paths are joined with backslashes and assets are looked up by those strings, so a file
+        /// is opened through this, which gives the separator of the platform it runs on.
+        /// </summary>
+        public static string PlatformPath(string path)
+        {
+            return path.Replace('\\', System.IO.Path.DirectorySeparatorChar);
         }
 
 

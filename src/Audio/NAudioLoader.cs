@@ -72,15 +72,15 @@ namespace MonoProtoFramework.Audio
                 NAudio.Wave.WaveStream pcmStream = null;
                 if ( isMp3 )
                 {
-                    pcmStream = new NAudio.Wave.Mp3FileReader( "Audio\\" + filename + ".mp3" );
+                    pcmStream = new NAudio.Wave.Mp3FileReader( UtilityFunctions.PlatformPath("Audio\\" + filename + ".mp3") );
                 }
                 else if ( filename.Contains( ".wav" ) )
                 {
-                    pcmStream = new NAudio.Wave.AudioFileReader( "Audio\\" + filename );
+                    pcmStream = new NAudio.Wave.AudioFileReader( UtilityFunctions.PlatformPath("Audio\\" + filename) );
                 }
                 else
                 {
-                    pcmStream = new NAudio.Vorbis.VorbisWaveReader( "Audio\\" + filename + ".ogg" );
+                    pcmStream = new NAudio.Vorbis.VorbisWaveReader( UtilityFunctions.PlatformPath("Audio\\" + filename + ".ogg") );
                 }
 
                 NAudio.Wave.WaveChannel32 loopStream = null;

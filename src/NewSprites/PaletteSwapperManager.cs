@@ -156,7 +156,7 @@ namespace MonoProtoFramework.NewSprites
 				Name = name;
 				collections = new List<Collection>();
 
-				FileStream fstream = File.OpenRead(path + "\\" + name + ".png");
+				FileStream fstream = File.OpenRead(UtilityFunctions.PlatformPath(path + "\\" + name + ".png"));
 				var texture = Texture2D.FromStream(Renderer.StaticGraphicsDevice, fstream);
 				fstream.Close();
 
@@ -173,7 +173,7 @@ namespace MonoProtoFramework.NewSprites
 					if (IsInCollection && colorData[i].A == 0) IsInCollection = false;
 				}
 
-				string txtFile = path + "\\" + name + ".txt";
+				string txtFile = UtilityFunctions.PlatformPath(path + "\\" + name + ".txt");
 				if (File.Exists(txtFile)) {
 					string content = File.ReadAllText(txtFile);
 					string[] contents = content.Split(',');
