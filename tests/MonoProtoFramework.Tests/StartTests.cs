@@ -1,0 +1,44 @@
+using System;
+using System.Diagnostics;
+using System.Reflection;
+using System.Threading;
+using Xunit;
+
+namespace MonoProtoFramework.Tests
+{
+    public class StartTests
+    {
+        /// <summary>
+        /// Runs the test game as Program.Main does, on a real window (under Xvfb): it shows the
+        /// splash screen while its loading thread runs, then runs its menu state. The game is
+        /// closed once it has drawn 60 frames after loading; any exception fails the test.
+        /// </summary>
+        [Fact]
+        public void TestGameLoadsAndRunsItsMenu()
+        {
+            // A game made by an earlier test leaves the effects' content manager on its disposed device.
+            typeof(Renderer).GetField("effectsContent", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            int framesWhenReady = -1;
+            using (TestGame game = new TestGame())
+            {
+                Thread closer = new Thread(() =>
+                {
+                    Stopwatch time = Stopwatch.StartNew();
+                    while (BaseGame.LoadStatus != BaseGame.LoadStatuses.Ready && time.Elapsed < TimeSpan.FromSeconds(60))
+                        Thread.Sleep(20);
+                    framesWhenReady = Renderer.FramesDrawn;
+                    while (Renderer.FramesDrawn < framesWhenReady + 60 && time.Elapsed < TimeSpan.FromSeconds(90))
+                        Thread.Sleep(20);
+                    game.Exit();
+                });
+                closer.Start();
+                game.Run();
+                closer.Join();
+
+                Assert.Equal(BaseGame.LoadStatuses.Ready, BaseGame.LoadStatus);
+                Assert.True(Renderer.FramesDrawn >= framesWhenReady + 60);
+                Assert.IsType<TestGameStateMenu>(game.currentGameState);
+            }
+        }
+    }
+}
