@@ -13,24 +13,25 @@ namespace MonoProtoFramework
         private static void Main(string[] args)
         {
             // The using block disposes the game once Run returns, when the game exits.
-            try
+            using (TestGame game = new TestGame())
             {
-                using (TestGame game = new TestGame())
+                try
                 {
                     game.Run();
                 }
-            }
-            catch (System.Exception e)
-            {
-                // The failed game is disposed first; the error screen is a game of its own.
-                using (MyErrorHandler errorHandler = new MyErrorHandler(e))
+                catch (System.Exception e)
                 {
-                    errorHandler.ErrorText = e.Message;
-                    errorHandler.StackTrace = e.StackTrace;
-                    errorHandler.InnerErrorText = e.InnerException?.Message ?? "";
-                    errorHandler.InnerStackTrace = e.InnerException?.StackTrace ?? "";
-                    errorHandler.Version = typeof(Program).Assembly.GetName().Version.ToString();
-                    errorHandler.Run();
+                    // The error screen is a game of its own, opened while the failed game still
+                    // exists: opened after its disposal, the GL driver crashed.
+                    using (MyErrorHandler errorHandler = new MyErrorHandler(e))
+                    {
+                        errorHandler.ErrorText = e.Message;
+                        errorHandler.StackTrace = e.StackTrace;
+                        errorHandler.InnerErrorText = e.InnerException?.Message ?? "";
+                        errorHandler.InnerStackTrace = e.InnerException?.StackTrace ?? "";
+                        errorHandler.Version = typeof(Program).Assembly.GetName().Version.ToString();
+                        errorHandler.Run();
+                    }
                 }
             }
         }
