@@ -27,7 +27,7 @@ namespace MonoProtoFramework.Tests
         private static void WithLoadedGame(Action<EffectTestGame> test)
         {
             // Renderer keeps the content manager of its effects in a static made from the first game's
-            // services; a game made by an earlier test would leave it pointing at a disposed device.
+            // services; a game made by an earlier test would leave it on that game's device.
             typeof(Renderer).GetField("effectsContent", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             // UILabel's statics look up these two frames, which the game's sprite sheets provide.
             SpriteSheets.SpritesByName ??= new Dictionary<string, Dictionary<string, SpriteFrame>>();
@@ -36,7 +36,7 @@ namespace MonoProtoFramework.Tests
             SpriteSheets.SpritesByName["Pixel"].TryAdd("Pixel", new SpriteFrame());
             SpriteSheets.SpritesByName["Pixel"].TryAdd("DoublePixel", new SpriteFrame());
 
-            using EffectTestGame game = new EffectTestGame();
+            EffectTestGame game = Games.Keep(new EffectTestGame());
             ((IGraphicsDeviceManager)BaseGame.graphics).CreateDevice();
             game.renderer.Load(game.Content);
             UILabel.Load(game.Content);

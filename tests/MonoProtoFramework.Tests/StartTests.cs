@@ -16,29 +16,27 @@ namespace MonoProtoFramework.Tests
         [Fact]
         public void TestGameLoadsAndRunsItsMenu()
         {
-            // A game made by an earlier test leaves the effects' content manager on its disposed device.
+            // A game made by an earlier test leaves the effects' content manager on its own device.
             typeof(Renderer).GetField("effectsContent", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             int framesWhenReady = -1;
-            using (TestGame game = new TestGame())
+            TestGame game = Games.Keep(new TestGame());
+            Thread closer = new Thread(() =>
             {
-                Thread closer = new Thread(() =>
-                {
-                    Stopwatch time = Stopwatch.StartNew();
-                    while (BaseGame.LoadStatus != BaseGame.LoadStatuses.Ready && time.Elapsed < TimeSpan.FromSeconds(60))
-                        Thread.Sleep(20);
-                    framesWhenReady = Renderer.FramesDrawn;
-                    while (Renderer.FramesDrawn < framesWhenReady + 60 && time.Elapsed < TimeSpan.FromSeconds(90))
-                        Thread.Sleep(20);
-                    game.Exit();
-                });
-                closer.Start();
-                game.Run();
-                closer.Join();
+                Stopwatch time = Stopwatch.StartNew();
+                while (BaseGame.LoadStatus != BaseGame.LoadStatuses.Ready && time.Elapsed < TimeSpan.FromSeconds(60))
+                    Thread.Sleep(20);
+                framesWhenReady = Renderer.FramesDrawn;
+                while (Renderer.FramesDrawn < framesWhenReady + 60 && time.Elapsed < TimeSpan.FromSeconds(90))
+                    Thread.Sleep(20);
+                game.Exit();
+            });
+            closer.Start();
+            game.Run();
+            closer.Join();
 
-                Assert.Equal(BaseGame.LoadStatuses.Ready, BaseGame.LoadStatus);
-                Assert.True(Renderer.FramesDrawn >= framesWhenReady + 60);
-                Assert.IsType<TestGameStateMenu>(game.currentGameState);
-            }
+            Assert.Equal(BaseGame.LoadStatuses.Ready, BaseGame.LoadStatus);
+            Assert.True(Renderer.FramesDrawn >= framesWhenReady + 60);
+            Assert.IsType<TestGameStateMenu>(game.currentGameState);
         }
     }
 }
