@@ -1,5 +1,6 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
+using System.IO;
 
 namespace MonoProtoFramework
 {
@@ -14,6 +15,17 @@ namespace MonoProtoFramework
         {
             isDebugEnabled = true;
             uiManager = new TestUIManager();
+        }
+
+        /// <summary>
+        /// Every wav in SoundPath, joined with a backslash as SoundDefinition looks them up.
+        /// </summary>
+        protected override void AddPrototypeSpecificSoundEffects()
+        {
+            foreach (FileInfo file in new DirectoryInfo(SoundPath).GetFiles("*.wav"))
+            {
+                soundeffects.Add(new AutoReloadedSoundEffect(SoundPath + "\\" + file.Name));
+            }
         }
 
         /// <summary>
