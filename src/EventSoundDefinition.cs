@@ -119,7 +119,7 @@ namespace MonoProtoFramework
 		public override string ToString()
 		{
 			StringBuilder builder = new StringBuilder();
-			builder.Append(Volume + "|");
+			builder.Append(Volume.ToString(BaseGame.parsingCulture) + "|");
 			for (int i = 0; i < sounds.Count; i++)
 			{
 				if (i == sounds.Count - 1)
