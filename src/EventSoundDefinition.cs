@@ -154,7 +154,7 @@ namespace MonoProtoFramework
 			{
 				if (!sounds[i].ValidID)
 				{
-					File.Copy(Path.Combine(BaseGame.SoundPath, "PLACEHOLDER.wav"), Path.Combine(BaseGame.SoundPath, sounds[i].WavName + ".wav"));
+					File.Copy(Path.Combine(BaseGame.SoundPath, "PLACEHOLDER.wav"), UtilityFunctions.PlatformPath(Path.Combine(BaseGame.SoundPath, sounds[i].WavName + ".wav")));
 					BaseGame.AddSoundEffect(new AutoReloadedSoundEffect((BaseGame.SoundPath + "\\" + sounds[i].WavName + ".wav")));
 					sounds[i].FindID();
 				}
