@@ -1467,6 +1467,9 @@ namespace MonoProtoFramework
                                     }
 
                                     uiManager.Update(this);
+                                    // Fades, delayed starts and disposing finished sounds; the
+                                    // framework has no reverb areas.
+                                    SoundManager.Update(false);
 
 
                                     UpdateFrames++;
