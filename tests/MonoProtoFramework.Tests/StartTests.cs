@@ -2,12 +2,24 @@ using System;
 using System.Diagnostics;
 using System.Reflection;
 using System.Threading;
+using Microsoft.Xna.Framework.Audio;
 using Xunit;
 
 namespace MonoProtoFramework.Tests
 {
     public class StartTests
     {
+        /// <summary>
+        /// A game made by an earlier test leaves the effects' content manager on its disposed device,
+        /// and MonoGame's audio shut down but marked initialized, so no sound would open OpenAL again.
+        /// </summary>
+        internal static void ForgetEarlierGame()
+        {
+            typeof(Renderer).GetField("effectsContent", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            FieldInfo audio = typeof(SoundEffect).GetField("_systemState", BindingFlags.NonPublic | BindingFlags.Static);
+            audio.SetValue(null, Enum.ToObject(audio.FieldType, 0));
+        }
+
         /// <summary>
         /// Runs the test game as Program.Main does, on a real window (under Xvfb): it shows the
         /// splash screen while its loading thread runs, then runs its menu state. The game is
@@ -16,8 +28,7 @@ namespace MonoProtoFramework.Tests
         [Fact]
         public void TestGameLoadsAndRunsItsMenu()
         {
-            // A game made by an earlier test leaves the effects' content manager on its disposed device.
-            typeof(Renderer).GetField("effectsContent", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            ForgetEarlierGame();
             int framesWhenReady = -1;
             using (TestGame game = new TestGame())
             {
