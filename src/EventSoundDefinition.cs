@@ -119,7 +119,7 @@ namespace MonoProtoFramework
 		public override string ToString()
 		{
 			StringBuilder builder = new StringBuilder();
-			builder.Append(Volume + "|");
+			builder.Append(Volume.ToString(BaseGame.parsingCulture) + "|");
 			for (int i = 0; i < sounds.Count; i++)
 			{
 				if (i == sounds.Count - 1)
@@ -154,7 +154,7 @@ namespace MonoProtoFramework
 			{
 				if (!sounds[i].ValidID)
 				{
-					File.Copy(Path.Combine(BaseGame.SoundPath, "PLACEHOLDER.wav"), Path.Combine(BaseGame.SoundPath, sounds[i].WavName + ".wav"));
+					File.Copy(Path.Combine(BaseGame.SoundPath, "PLACEHOLDER.wav"), UtilityFunctions.PlatformPath(Path.Combine(BaseGame.SoundPath, sounds[i].WavName + ".wav")));
 					BaseGame.AddSoundEffect(new AutoReloadedSoundEffect((BaseGame.SoundPath + "\\" + sounds[i].WavName + ".wav")));
 					sounds[i].FindID();
 				}
