@@ -118,7 +118,7 @@ namespace MonoProtoFramework
             AddCommand("forceCrash", ForceCrash, "Forces a crash for testing.");
             AddCommand("exit", ExitDelegate, "Closes the command console and returns to game (can also press Esc).");
             AddCommand("collectGarbage", CollectGarbageDelegate, "Forcibly collects garbage.");
-            AddCommand("findcommand", CommandFindDelegate, "Forcibly collects garbage.");
+            AddCommand("findcommand", CommandFindDelegate, "\"findcommand <text>\" lists the commands whose names contain that text.");
             AddCommand("retrylastcommandnodebugcatch", RetryLastCommandNoDebugCatchDelegate, "Tries last command without catching exceptions.");
         }
 
