@@ -566,9 +566,9 @@ namespace MonoProtoFramework
                 if (!BypassDrawingMainTarget)
                     DrawLighting(gameTime, state, forFullMapRender);
                 UILabel.RenderQueuedText(game, UILabel.TextLayer.AfterUI, false, Color.White);
-                ScreenShotter.TakeScreenshotIfQueued(finalTarget);
                 State = States.Final;
                 FinalDraw(finalTarget, state, forFullMapRender);
+                ScreenShotter.TakeScreenshotIfQueued(finalTarget);
                 // Per-frame lists and flags are cleared after the final draw, so anything added
                 // for this frame must be added before Draw is called.
                 postGameLayerTargets.Clear();

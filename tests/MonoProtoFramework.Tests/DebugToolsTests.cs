@@ -1,7 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Reflection;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
 using Xunit;
 
 namespace MonoProtoFramework.Tests
@@ -12,6 +15,12 @@ namespace MonoProtoFramework.Tests
     /// </summary>
     public class DebugToolsTests
     {
+        private sealed class ScreenshotTestGame : BaseGame
+        {
+            // The default loads the test game's sprite list; none is needed here.
+            protected override void GameSpecificInit() { }
+        }
+
         /// <summary>The console's output lines, as Command.Draw draws them; Command has no public reader.</summary>
         private static List<string> ConsoleOutput =>
             (List<string>)typeof(Command).GetField("s_output", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
@@ -57,6 +66,55 @@ namespace MonoProtoFramework.Tests
                 Assert.Equal("Command failed, check you are passing in the right parameters\nForces a crash for testing.", printed[1]);
                 Assert.Equal(new Exception().Message, printed[2]);
             });
+        }
+
+        [Fact]
+        public void ScreenshotCommandSavesTheFrameDrawnToTheScreenAsAPng()
+        {
+            string screenshotPath = ScreenShotter.ScreenshotPath;
+            ScreenShotter.ScreenshotPath = Path.Combine(Directory.CreateTempSubdirectory().FullName, "Screenshots");
+            try
+            {
+                using ScreenshotTestGame game = new ScreenshotTestGame();
+                // The window keeps its first size until its events are handled, which this test
+                // does not do, so the back buffer is made that size.
+                BaseGame.graphics.PreferredBackBufferWidth = game.Window.ClientBounds.Width;
+                BaseGame.graphics.PreferredBackBufferHeight = game.Window.ClientBounds.Height;
+                ((IGraphicsDeviceManager)BaseGame.graphics).CreateDevice();
+                GraphicsDevice device = game.GraphicsDevice;
+                WithConsole(before =>
+                {
+                    ScreenShotter.Configure(game);
+                    device.SetRenderTarget(null);
+                    device.Clear(Color.CornflowerBlue);
+
+                    // The renderer calls this every frame; nothing is written until the command runs.
+                    ScreenShotter.TakeScreenshotIfQueued(null);
+                    Assert.False(Directory.Exists(ScreenShotter.ScreenshotPath));
+
+                    Command.RunCommand("screenshot");
+                    ScreenShotter.TakeScreenshotIfQueued(null);
+                    string file = Assert.Single(Directory.GetFiles(ScreenShotter.ScreenshotPath));
+                    Assert.Equal("Screenshot saved to " + file, ConsoleOutput.Last());
+
+                    using FileStream stream = File.OpenRead(file);
+                    using Texture2D shot = Texture2D.FromStream(device, stream);
+                    Assert.Equal(device.PresentationParameters.BackBufferWidth, shot.Width);
+                    Assert.Equal(device.PresentationParameters.BackBufferHeight, shot.Height);
+                    Color[] pixels = new Color[shot.Width * shot.Height];
+                    shot.GetData(pixels);
+                    Assert.True(pixels.All(pixel => pixel == Color.CornflowerBlue));
+
+                    // The screenshot is taken once per command.
+                    ScreenShotter.TakeScreenshotIfQueued(null);
+                    Assert.Single(Directory.GetFiles(ScreenShotter.ScreenshotPath));
+                });
+            }
+            finally
+            {
+                Directory.Delete(Path.GetDirectoryName(ScreenShotter.ScreenshotPath), true);
+                ScreenShotter.ScreenshotPath = screenshotPath;
+            }
         }
     }
 }
