@@ -2670,6 +2670,7 @@ namespace MonoProtoFramework
             {
                 RecordError(text);
             }
+            Banners.Add(new GUIControlBanner(text, Banners.Count * GUIControlBanner.Height, color));
         }
 
         public static void RecordError(string text)

@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -114,6 +115,24 @@ namespace MonoProtoFramework.Tests
             {
                 Directory.Delete(Path.GetDirectoryName(ScreenShotter.ScreenshotPath), true);
                 ScreenShotter.ScreenshotPath = screenshotPath;
+            }
+        }
+
+        [Fact]
+        public void AddBannerQueuesABannerOncePerText()
+        {
+            IList banners = (IList)typeof(BaseGame).GetField("Banners", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            int before = banners.Count;
+            try
+            {
+                BaseGame.AddBanner("Config 1 is saved");
+                BaseGame.AddBanner("Config 1 is saved");
+                Assert.Equal(before + 1, banners.Count);
+            }
+            finally
+            {
+                while (banners.Count > before)
+                    banners.RemoveAt(banners.Count - 1);
             }
         }
     }
