@@ -14,6 +14,7 @@ namespace MonoProtoFramework
         {
             isDebugEnabled = true;
             uiManager = new TestUIManager();
+            uiDebug.SetManager(uiManager);
         }
 
         /// <summary>
