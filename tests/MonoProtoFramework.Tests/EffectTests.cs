@@ -36,6 +36,7 @@ namespace MonoProtoFramework.Tests
             SpriteSheets.SpritesByName["Pixel"].TryAdd("Pixel", new SpriteFrame());
             SpriteSheets.SpritesByName["Pixel"].TryAdd("DoublePixel", new SpriteFrame());
 
+            GameDevice.ForgetContextsOfDisposedGames();
             using EffectTestGame game = new EffectTestGame();
             ((IGraphicsDeviceManager)BaseGame.graphics).CreateDevice();
             game.renderer.Load(game.Content);

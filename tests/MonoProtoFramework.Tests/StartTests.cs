@@ -18,6 +18,7 @@ namespace MonoProtoFramework.Tests
         {
             // A game made by an earlier test leaves the effects' content manager on its disposed device.
             typeof(Renderer).GetField("effectsContent", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            GameDevice.ForgetContextsOfDisposedGames();
             int framesWhenReady = -1;
             using (TestGame game = new TestGame())
             {
