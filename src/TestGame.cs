@@ -15,6 +15,7 @@ namespace MonoProtoFramework
         {
             isDebugEnabled = true;
             uiManager = new TestUIManager();
+            uiDebug.SetManager(uiManager);
         }
 
         /// <summary>
