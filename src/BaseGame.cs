@@ -575,7 +575,7 @@ namespace MonoProtoFramework
             Stopwatch sw = new Stopwatch();
             sw.Start();
             allSprites = SpriteList.LoadList(DataPath + "\\AllSpritesList");
-            allSprites.Setup();
+            comboSpriteData = ComboSpriteData.Load();
             sw.Stop();
             Console.WriteLine("All sprite setup: " + sw.ElapsedMilliseconds + "ms");
 
@@ -841,6 +841,9 @@ namespace MonoProtoFramework
             // The derived game must override this hook. The base version throws so a game cannot
             // run without choosing its textures.
             AddPrototypeSpecificBackgroundTextures();
+            // The sprite list finds its images among the background textures, so it is set up once
+            // they are all added.
+            allSprites.Setup();
             // The mouse cursor sprite comes from the "Effects" sprite sheet, so SpriteSheets.Init
             // must run before this line.
             mouseInput = new MouseInput(this, SpriteSheets.GetSpriteFrame("Effects", "MouseCursor", false).AutoReloadTexture, false);

@@ -38,6 +38,10 @@ namespace MonoProtoFramework.Tests
                 Assert.Equal(BaseGame.LoadStatuses.Ready, BaseGame.LoadStatus);
                 Assert.True(Renderer.FramesDrawn >= framesWhenReady + 60);
                 Assert.IsType<TestGameStateMenu>(game.currentGameState);
+                // The start loads the combo sprite data and sets the sprite list up over the
+                // loaded textures.
+                Assert.NotEmpty(BaseGame.comboSpriteData.comboSprites);
+                Assert.Equal("UpriseTextures.png", BaseGame.allSprites.sprites[0].GetTextureName());
             }
         }
     }
