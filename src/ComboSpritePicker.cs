@@ -269,7 +269,7 @@ namespace MonoProtoFramework
                 // starts past the bottom.
                 if (v_offset + sprite_size.Y > pickerStart.Y)
                 {
-                    dataToUse.comboSprites[i].EditorDraw(game, new Point(start_at_x,v_offset), -1, false, false);
+                    dataToUse.comboSprites[FilteredSpriteList[i]].EditorDraw(game, new Point(start_at_x,v_offset), -1, false, false);
                     if (selectedSpriteIdx == i)
                     {
                         game.DrawRectOutline(Color.Gold, new Rectangle(start_at_x, v_offset, sprite_size.X, sprite_size.Y), 1f);
