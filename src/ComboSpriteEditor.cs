@@ -160,9 +160,9 @@ namespace MonoProtoFramework
             }
         }
 
-        GUIControlCheckbox SnappingComponents = new GUIControlCheckbox(new Rectangle(1120, 10, 100, 30), "Snap", false, false, Color.DarkGray, null);
+        GUIControlCheckbox SnappingComponents = new GUIControlCheckbox(new Rectangle(870, 60, 100, 30), "Snap", false, false, Color.DarkGray, null);
 
-        GUIControlCheckbox FilterTreeOnly = new GUIControlCheckbox(new Rectangle(1000, 10, 100, 30), "Tree Only", true, false, Color.DarkGray, null);
+        GUIControlCheckbox FilterTreeOnly = new GUIControlCheckbox(new Rectangle(750, 60, 100, 30), "Tree Only", true, false, Color.DarkGray, null);
 
         bool MovingComponent = false;
 
@@ -299,6 +299,7 @@ namespace MonoProtoFramework
                     // The entry is popped even when its type matches none of the branches above,
                     // so unknown entries are dropped without being undone.
                     undoManager.PopLastAction();
+                    currentComboSpriteCounter.SetValue(currentComboSpriteIdx);
                 }
             }
         }
@@ -353,6 +354,7 @@ namespace MonoProtoFramework
             dataToUse.comboSprites.RemoveAt(undoOperationAddComboSprite.comboSpriteID);
             if (currentComboSpriteIdx > dataToUse.comboSprites.Count - 1)
                 currentComboSpriteIdx = dataToUse.comboSprites.Count - 1;
+            currentComboSpriteCounter.SetMax(dataToUse.comboSprites.Count - 1);
         }
 
         private void CloneButton_Clicked(object sender)
@@ -542,6 +544,7 @@ namespace MonoProtoFramework
         }
 
         Point movingComponentStart;
+        Point movingComponentFrom;
 
 
         public void Update()
@@ -629,6 +632,7 @@ namespace MonoProtoFramework
                     {
                         MovingComponent = true;
                         movingComponentStart = BaseGame.MouseRelativePosition.Location;
+                        movingComponentFrom = SelectedComboSprite.GetCurrentComponentPosition();
                     }
                     else
                     {
@@ -671,7 +675,9 @@ namespace MonoProtoFramework
                         {
                             SelectComponentAtMousePosition();//actually clicked, cycle
                         }else
-                            undoManager.PushToStack(new UndoOperationMoveComponent(currentComboSpriteIdx, SelectedComboSprite.currentComponent, movingComponentStart - BaseGame.MouseRelativePosition.Location));
+                            // The component's own offset, which differs from the mouse's when it
+                            // snapped.
+                            undoManager.PushToStack(new UndoOperationMoveComponent(currentComboSpriteIdx, SelectedComboSprite.currentComponent, movingComponentFrom - SelectedComboSprite.GetCurrentComponentPosition()));
                     }
                 }
 
@@ -745,7 +751,9 @@ namespace MonoProtoFramework
                         //where do we drop it?
                         dropItem = Math.Min(SelectedComboSprite.components.Count-1, (BaseGame.mouseInput.MousePosition.Y - sizeOfListOnScreen) / 25); 
                     }
-                    undoManager.PushToStack(new UndoOperationComponentOrder(currentComboSpriteIdx, draggingComponent, dropItem));
+                    // A press and release on the same row only selects, so there is nothing to undo.
+                    if (dropItem != draggingComponent)
+                        undoManager.PushToStack(new UndoOperationComponentOrder(currentComboSpriteIdx, draggingComponent, dropItem));
                     IsDraggingComponent = false;
 
                 }

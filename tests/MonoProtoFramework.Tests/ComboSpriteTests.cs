@@ -1,3 +1,4 @@
+using System.IO;
 using Microsoft.Xna.Framework;
 using MonoProtoFramework;
 using Xunit;
@@ -41,6 +42,60 @@ namespace MonoProtoFramework.Tests
             combo.RemoveCurrentComponent();
             Assert.Equal(new[] { inserted }, combo.components);
             Assert.Equal(0, combo.currentComponent);
+        }
+
+        /// <summary>
+        /// The editor saves with Save and the program loads the same file at start.
+        /// </summary>
+        [Fact]
+        public void SavedDataLoadsBackWithItsComponents()
+        {
+            string dataPath = BaseGame.DataPath;
+            BaseGame.DataPath = Directory.CreateTempSubdirectory().FullName;
+            try
+            {
+                ComboSpriteData saved = new ComboSpriteData();
+                ComboSprite tree = new ComboSprite();
+                tree.AddComponent(new ComboSpriteComponent(0) { RelativeLocation = new Point(48, 80) });
+                tree.AddComponent(new AnimComboSpriteComponent(2) { RelativeLocation = new Point(-6, 4), Flip = 3 });
+                tree.Tags.Add("Tree");
+                saved.comboSprites.Add(tree);
+                saved.comboSprites.Add(new ComboSprite());
+                saved.Save();
+
+                ComboSpriteData loaded = ComboSpriteData.Load();
+                Assert.Equal(2, loaded.comboSprites.Count);
+                Assert.Equal(new[] { "Tree" }, loaded.comboSprites[0].Tags);
+                Assert.Empty(loaded.comboSprites[1].components);
+                ComboSpriteComponent trunk = loaded.comboSprites[0].components[0];
+                ComboSpriteComponent leaves = loaded.comboSprites[0].components[1];
+                Assert.IsType<ComboSpriteComponent>(trunk);
+                Assert.Equal((0, new Point(48, 80), 0), (trunk.SpriteIdx, trunk.RelativeLocation, trunk.Flip));
+                Assert.IsType<AnimComboSpriteComponent>(leaves);
+                Assert.Equal((2, new Point(-6, 4), 3), (leaves.SpriteIdx, leaves.RelativeLocation, leaves.Flip));
+            }
+            finally
+            {
+                BaseGame.DataPath = dataPath;
+            }
+        }
+
+        /// <summary>
+        /// Before the first save there is no file; the program then starts with no combo sprites.
+        /// </summary>
+        [Fact]
+        public void LoadingWithoutAFileGivesNoComboSprites()
+        {
+            string dataPath = BaseGame.DataPath;
+            BaseGame.DataPath = Directory.CreateTempSubdirectory().FullName;
+            try
+            {
+                Assert.Empty(ComboSpriteData.Load().comboSprites);
+            }
+            finally
+            {
+                BaseGame.DataPath = dataPath;
+            }
         }
     }
 }
