@@ -125,10 +125,10 @@ namespace MonoProtoFramework.GUI
             {
                 game.DrawColoredRectangle(controlRect, backColor);
             }
-            if (BaseGame.allSprites != null)
+            if (BaseGame.allSprites != null && BaseGame.allSprites.sprites.Count > 5092)
             {
-                // When the sprite list is loaded the box is drawn from fixed sprite indexes;
-                // otherwise it is drawn from the GUI texture sheet.
+                // When the sprite list holds the box sprites it is drawn from those fixed indexes;
+                // otherwise (no list, or one without them) it is drawn from the GUI texture sheet.
                 game.DrawSprite(BaseGame.allSprites.sprites[5092], checkbox, mouseover ? Color.White : new Color(230, 230, 230));
                 if (enabled)
                 {
