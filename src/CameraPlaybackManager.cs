@@ -309,6 +309,7 @@ namespace MonoProtoFramework
                         CamerasToPlayback.Add(inprogressRecordCamera);
                         SelectedCameraPlayback = CamerasToPlayback.Count - 1;
                         inprogressRecordCamera = null;
+                        Recording = false;
                     }
 
                     if (managerMode == CameraManagerMode.EDIT_PATH)
