@@ -203,8 +203,9 @@ namespace MonoProtoFramework
                 // use.
                 if (BaseGame.WasKeyPressed_Old(Keys.Enter) && SelectedCameraPlayback >= 0 && SelectedCameraPlayback < CamerasToPlayback.Count)
                 {
-                    // Resets the timer and index before the mode is chosen and playback starts.
-                    CamerasToPlayback[SelectedCameraPlayback].PrepForPlayback();
+                    // Resets the timer and index before the mode is chosen and playback starts; a
+                    // reverse playback starts from the last point.
+                    CamerasToPlayback[SelectedCameraPlayback].PrepForPlayback(checkboxReverse.Checked);
                     SetPlayMode();
                     managerMode = CameraManagerMode.PLAYBACK;
                 }
@@ -513,7 +514,7 @@ namespace MonoProtoFramework
 
         public CameraPlaybackBase() { }
 
-        internal virtual void PrepForPlayback()
+        internal virtual void PrepForPlayback(bool reverse)
         {
             StartPlaybackTime = BaseGame.gametime.TotalGameTime.TotalSeconds;
         }
@@ -541,10 +542,10 @@ namespace MonoProtoFramework
         public List<PathPoint> path;
 
         int currentPoint = 0;
-        internal override void PrepForPlayback()
+        internal override void PrepForPlayback(bool reverse)
         {
-            base.PrepForPlayback();
-            currentPoint = 0;
+            base.PrepForPlayback(reverse);
+            currentPoint = reverse ? path.Count - 1 : 0;
         }
 
         internal override void Update(CameraPlaybackMode playback)
@@ -709,10 +710,10 @@ namespace MonoProtoFramework
 
         int currentPoint = 0;
 
-        internal override void PrepForPlayback()
+        internal override void PrepForPlayback(bool reverse)
         {
-            base.PrepForPlayback();
-            currentPoint = 0;
+            base.PrepForPlayback(reverse);
+            currentPoint = reverse ? recordedPoints.Count - 1 : 0;
         }
 
         internal override void Update(CameraPlaybackMode playback)
