@@ -2899,7 +2899,7 @@ namespace MonoProtoFramework
         public void SaveToAllConfigs()
         {
             string[] fileArray = Directory.GetFiles(DataPath, "Config*.xml");
-            for (int a = 1; a < fileArray.Length; a++)
+            for (int a = 1; a <= fileArray.Length; a++)
             {
                 configManager.SaveConfig("Config" + a);
             }
