@@ -2906,7 +2906,7 @@ namespace MonoProtoFramework
         public void SaveToAllConfigs()
         {
             string[] fileArray = Directory.GetFiles(DataPath, "Config*.xml");
-            for (int a = 1; a < fileArray.Length; a++)
+            for (int a = 1; a <= fileArray.Length; a++)
             {
                 configManager.SaveConfig("Config" + a);
             }
