@@ -25,6 +25,7 @@ namespace MonoProtoFramework
             BaseGame.AddBackgroundTexture(new AutoReloadedTexture2D(GraphicsPath + "\\UpriseTextures.png", false));
 
             testSL = SpriteList.LoadList("TestSpriteList");
+            testSL.Setup();
             
             AddSpriteList(testSL);
         }
