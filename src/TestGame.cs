@@ -26,6 +26,8 @@ namespace MonoProtoFramework
 
             testSL = SpriteList.LoadList("TestSpriteList");
             testSL.Setup();
+            // The editor's tools (stamps, brushes, palette, frame drawing) read allSprites.
+            allSprites = testSL;
             
             AddSpriteList(testSL);
         }
