@@ -467,10 +467,10 @@ namespace MonoProtoFramework
                     if (BaseGame.WasKeyPressed(Keys.X))
                     {
                         // The checker and the exporter both clear and fill the static
-                        // directoryCache, so a running check is stopped before exporting.
+                        // directoryCache, so a running check is let finish before exporting.
                         if (checkspriteThread != null && checkspriteThread.IsAlive)
                         {
-                            checkspriteThread.Abort();
+                            checkspriteThread.Join();
                         }
 
                         // Ctrl+Shift+X exports base sprites for both lists, and adds seasonal
@@ -3208,8 +3208,7 @@ namespace MonoProtoFramework
         /// </summary>
         public void CheckAllSprites()
         {
-            // CheckedSprites is set only after all four checks finish, so a thread aborted mid-way
-            // leaves it false and allows another run.
+            // CheckedSprites is set only after all four checks finish.
             if (Directory.Exists("..\\..\\Sprites\\") && CheckedSprites == false)
             {
                 CheckSprites(false, SpriteSelectionMode.GENERATED);
