@@ -1173,7 +1173,7 @@ namespace MonoProtoFramework
         private void OpenImageFile()
         {
             BaseGame.AddBanner("Trying to open image file....");
-            System.Diagnostics.Process.Start( BaseGame.GetTexture(listForInfo[spriteInfoIdx].OverallImageIndex).FilePath );
+            System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(UtilityFunctions.PlatformPath(BaseGame.GetTexture(listForInfo[spriteInfoIdx].OverallImageIndex).FilePath)) { UseShellExecute = true });
         }
         public static void OpenImageFile(int spriteIdx, bool isExpanded)
         {
@@ -3091,7 +3091,7 @@ namespace MonoProtoFramework
                         game.DrawString("Selected count:" + selectedSprites.Count, new Vector2(xmax, yLine += 20), textColor, TextAlignment.BottomRightJ);
 
                         game.DrawString("Mode " + GetEditorMode(), new Vector2(xmax, yLine += 20), textColor, TextAlignment.BottomRightJ);
-                        game.DrawString(CurrentSpriteList.OptionalUpcomingImages.Contains(Path.GetFileName(BaseGame.GetTexture(currentimage).FilePath)) ? "OPTIONAL" : "", new Vector2(xmax, yLine += 20), Color.HotPink, TextAlignment.BottomRightJ);
+                        game.DrawString(CurrentSpriteList.OptionalUpcomingImages.Contains(Path.GetFileName(UtilityFunctions.PlatformPath(BaseGame.GetTexture(currentimage).FilePath))) ? "OPTIONAL" : "", new Vector2(xmax, yLine += 20), Color.HotPink, TextAlignment.BottomRightJ);
                         game.DrawString("Unused space " + GetUnusedSpace(), new Vector2(xmax, yLine += 20), textColor, TextAlignment.BottomRightJ);
                         if (editMode == SpriteListEditMode.GENERATE)
                         {
@@ -3209,7 +3209,7 @@ namespace MonoProtoFramework
         public void CheckAllSprites()
         {
             // CheckedSprites is set only after all four checks finish.
-            if (Directory.Exists("..\\..\\Sprites\\") && CheckedSprites == false)
+            if (Directory.Exists(UtilityFunctions.PlatformPath("..\\..\\Sprites\\")) && CheckedSprites == false)
             {
                 CheckSprites(false, SpriteSelectionMode.GENERATED);
                 CheckSprites(false, SpriteSelectionMode.HAND_CREATED);
@@ -3517,7 +3517,7 @@ namespace MonoProtoFramework
                     }
                 }
                 // File.Create overwrites an existing export in place.
-                using (Stream file = File.Create(fullFileName))
+                using (Stream file = File.Create(UtilityFunctions.PlatformPath(fullFileName)))
                 {
                     image.Write(file, MagickFormat.Png32);
                 }
@@ -3580,7 +3580,7 @@ namespace MonoProtoFramework
                 }
                 // Paths are relative to the working directory, two levels up, using backslash
                 // separators.
-                d = new DirectoryInfo("..\\..\\Sprites\\" + subdir + "\\");
+                d = new DirectoryInfo(UtilityFunctions.PlatformPath("..\\..\\Sprites\\" + subdir + "\\"));
                 directoryCache[mode][specificSubDir] = FindExportDir(specificSubDir, d, d);
             }
             imageDirectory = directoryCache[mode][specificSubDir];
@@ -3592,7 +3592,7 @@ namespace MonoProtoFramework
             {
                 BaseGame.AddBanner("No folder prepared in "+mode+" for "+sprite.GetTextureName()+". Placed in Lost.", Color.Red);
                 imageDirectory = "..\\..\\Sprites\\Lost\\"+subdir+"\\" + specificSubDir;
-                Directory.CreateDirectory(imageDirectory);
+                Directory.CreateDirectory(UtilityFunctions.PlatformPath(imageDirectory));
                 directoryCache[mode][specificSubDir] = imageDirectory;
             }
 
@@ -3600,15 +3600,15 @@ namespace MonoProtoFramework
             // to "<folder>\17.png". Reordering the list therefore changes which file a sprite maps
             // to.
             fullFileName = String.Format("{0}\\{1}.png", imageDirectory, filenameID);
-            if (File.Exists(fullFileName))
+            if (File.Exists(UtilityFunctions.PlatformPath(fullFileName)))
             {
-                DateTime lastProcessed = File.GetLastWriteTime(fullFileName);
+                DateTime lastProcessed = File.GetLastWriteTime(UtilityFunctions.PlatformPath(fullFileName));
                 // Staleness is judged from file modification times. For seasonal variants the
                 // override texture's own file time replaces the base texture's.
-                DateTime lastChanged = File.GetLastWriteTime( sprite.GetTexturePath() );
+                DateTime lastChanged = File.GetLastWriteTime( UtilityFunctions.PlatformPath(sprite.GetTexturePath()) );
                 if (overrideTexture != null)
                 {
-                    lastChanged = File.GetLastWriteTime(BaseGame.backgroundtextures[overrideTexture.Value].FilePath);
+                    lastChanged = File.GetLastWriteTime(UtilityFunctions.PlatformPath(BaseGame.backgroundtextures[overrideTexture.Value].FilePath));
                 }
                 // The export is strictly newer than the source and not forced, so it counts as
                 // current.
