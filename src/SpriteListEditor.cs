@@ -1887,6 +1887,7 @@ namespace MonoProtoFramework
 
             CurrentSpriteIndex = CurrentSpriteList.sprites.Count - 1;
             UpdateList();
+            spriteTagEditor.AssignedTags = CurrentSpriteList.sprites[CurrentSpriteIndex].Tags;
         }
 
         Rectangle newSpriteSize;
@@ -2672,7 +2673,7 @@ namespace MonoProtoFramework
         /// </summary>
         public void Draw(BaseGame game)
         {
-            game.DrawColoredRectangle(BaseGame.CameraWindowRect, Color.LightSlateGray);
+            game.DrawColoredRectangle(BaseGame.CameraWindowRect, BaseGame.BackgroundColor);
 
             if (tagMode || tileRectMode || tileStampMode)
             {

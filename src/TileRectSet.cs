@@ -26,7 +26,7 @@ namespace MonoProtoFramework
 
         int SPRITE_TEST_DISTANCE = 35;
 
-        public int Count => sprites.Count;
+        public int Count => sprites.Count(p => p != -1);
 
         /// <summary>
         /// Complete means that no slot holds -1; on an empty list it is true.
