@@ -1,0 +1,194 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using Microsoft.Xna.Framework.Graphics;
+using Xunit;
+
+namespace MonoProtoFramework.Tests
+{
+    /// <summary>
+    /// Makes the test game and loads it as the program does (Initialize, then ManualLoad, which
+    /// hands TestSpriteList to the sprite list editor, makes it allSprites and registers the
+    /// console commands), on the test's own thread and without running its loop: a second game
+    /// loop in one process (StartTests runs one) crashes natively. The game and its device stay
+    /// until the tests are done.
+    /// </summary>
+    public class LoadedTestGame : IDisposable
+    {
+        private readonly TestGame game;
+        private readonly PropertyInfo loadStatus = typeof(BaseGame).GetProperty("LoadStatus");
+        private readonly object oldStatus;
+        private readonly HashSet<string> textureNames = (HashSet<string>)typeof(BaseGame).GetField("textureNames", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+        private readonly HashSet<string> oldNames;
+
+        public LoadedTestGame()
+        {
+            // A game made by an earlier test leaves its effects' content manager on a disposed
+            // device, and its texture names (adding the textures again would throw); the names
+            // and the load status are put back afterwards.
+            typeof(Renderer).GetField("effectsContent", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            oldStatus = loadStatus.GetValue(null);
+            oldNames = new HashSet<string>(textureNames);
+            textureNames.Clear();
+
+            game = new TestGame();
+            ((Microsoft.Xna.Framework.IGraphicsDeviceManager)BaseGame.graphics).CreateDevice();
+            typeof(BaseGame).GetMethod("Initialize", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(game, null);
+            typeof(BaseGame).GetMethod("ManualLoad", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(game, null);
+            Assert.Equal(BaseGame.LoadStatuses.Ready, BaseGame.LoadStatus);
+        }
+
+        public void Dispose()
+        {
+            // MonoGame queues a disposed device's GL context for the next device to delete; by
+            // then this game's window is gone and a game run later (StartTests) crashes natively.
+            // The context is deleted here while the window still exists.
+            List<IntPtr> contexts = (List<IntPtr>)typeof(GraphicsDevice).GetField("_disposeContexts", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            int queued = contexts.Count;
+            game.GraphicsDevice.Dispose();
+            Delegate deleteContext = (Delegate)typeof(GraphicsDevice).Assembly.GetType("Sdl+GL").GetField("DeleteContext").GetValue(null);
+            for (int i = queued; i < contexts.Count; i++)
+                deleteContext.DynamicInvoke(contexts[i]);
+            contexts.RemoveRange(queued, contexts.Count - queued);
+            game.Dispose();
+            loadStatus.SetValue(null, oldStatus);
+            textureNames.Clear();
+            textureNames.UnionWith(oldNames);
+        }
+    }
+
+    public class SpriteListEditorTests : IClassFixture<LoadedTestGame>
+    {
+        /// <summary>
+        /// Ctrl+S's SaveList writes the list, its tile stamps and the upcoming images; LoadList and
+        /// Setup read them back as they were.
+        /// </summary>
+        [Fact]
+        public void SavedListLoadsBackWithItsSpritesTagsStampsAndSheets()
+        {
+            SpriteList list = BaseGame.allSprites;
+            Assert.Equal("TestSpriteList", list.filename);
+            string folder = Path.Combine(Path.GetTempPath(), "SpriteListEditorTests" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            string oldDataPath = BaseGame.DataPath;
+            BaseGame.DataPath = folder;
+            try
+            {
+                list.filename = Path.Combine(folder, "Saved");
+                list.OptionalUpcomingImages.Add("UpriseTextures.png");
+                list.SaveList();
+
+                SpriteList loaded = SpriteList.LoadList(list.filename);
+                loaded.Setup();
+
+                Assert.Equal(list.sprites.Count, loaded.sprites.Count);
+                for (int i = 0; i < list.sprites.Count; i++)
+                {
+                    Assert.Equal(list.sprites[i].sourcerect, loaded.sprites[i].sourcerect);
+                    Assert.Equal(list.sprites[i].Origin, loaded.sprites[i].Origin);
+                    Assert.Equal(list.sprites[i].Tags, loaded.sprites[i].Tags);
+                    Assert.Equal(list.sprites[i].GetTextureName(), loaded.sprites[i].GetTextureName());
+                }
+                Assert.Equal(list.tagNames, loaded.tagNames);
+                Assert.Equal(list.TileStampTagNames, loaded.TileStampTagNames);
+                Assert.Equal(list.TileStamps.Count, loaded.TileStamps.Count);
+                for (int i = 0; i < list.TileStamps.Count; i++)
+                    Assert.Equal(list.TileStamps[i].ToString(), loaded.TileStamps[i].ToString());
+                Assert.Equal(list.compactSprites.Count, loaded.compactSprites.Count);
+                for (int i = 0; i < list.compactSprites.Count; i++)
+                {
+                    Assert.Equal(list.compactSprites[i].sourcerect, loaded.compactSprites[i].sourcerect);
+                    Assert.Equal(list.compactSprites[i].OverallImageIndex, loaded.compactSprites[i].OverallImageIndex);
+                    Assert.Equal(list.compactSprites[i].GetSpriteCount(), loaded.compactSprites[i].GetSpriteCount());
+                    Assert.Equal(list.compactSprites[i].SpriteGap, loaded.compactSprites[i].SpriteGap);
+                }
+                Assert.Equal(list.expandedSprites.Count, loaded.expandedSprites.Count);
+                Assert.Equal(list.tileRects[0].sprites, loaded.tileRects[0].sprites);
+                Assert.Equal(list.tileUIBoxes[0].sprites, loaded.tileUIBoxes[0].sprites);
+                Assert.Contains("UpriseTextures.png", loaded.OptionalUpcomingImages);
+            }
+            finally
+            {
+                list.filename = "TestSpriteList";
+                list.OptionalUpcomingImages.Remove("UpriseTextures.png");
+                BaseGame.DataPath = oldDataPath;
+                Directory.Delete(folder, true);
+            }
+        }
+
+        /// <summary>
+        /// The console's SLE_DuplicateSelectedSprites and SLE_MoveSelectedSprites act on the list
+        /// the editor was handed: the copies are appended, selected, and then moved.
+        /// </summary>
+        [Fact]
+        public void ConsoleDuplicatesAndMovesTheEditorsSelectedSprites()
+        {
+            SpriteList list = BaseGame.allSprites;
+            HashSet<int> selected = BaseGame.spriteListEditor.GetSelectedSprites();
+            int count = list.sprites.Count;
+            selected.Clear();
+            selected.Add(1);
+            selected.Add(0);
+
+            Command.RunCommand("SLE_DuplicateSelectedSprites");
+            Command.RunCommand("SLE_MoveSelectedSprites 5 7");
+
+            Assert.Equal(count + 2, list.sprites.Count);
+            Assert.Equal(new HashSet<int> { count, count + 1 }, selected);
+            for (int i = 0; i < 2; i++)
+            {
+                Microsoft.Xna.Framework.Rectangle copy = list.sprites[count + i].sourcerect;
+                Assert.Equal(list.sprites[i].sourcerect.Location + new Microsoft.Xna.Framework.Point(5, 7), copy.Location);
+                Assert.Equal(list.sprites[i].sourcerect.Size, copy.Size);
+                Assert.Equal(list.sprites[i].OverallImageIndex, list.sprites[count + i].OverallImageIndex);
+            }
+            list.sprites.RemoveRange(count, 2);
+            selected.Clear();
+        }
+
+        /// <summary>
+        /// Exporting a hand-cut sprite renders it and writes it through Magick.NET as a PNG of its
+        /// size, under ..\..\Sprites, in Lost when no folder is prepared for its image.
+        /// </summary>
+        [Fact]
+        public void ExportWritesTheSpriteAsAPngWhereTheCodePutsIt()
+        {
+            Sprite sprite = BaseGame.allSprites.sprites[0];
+            string folder = Path.Combine("..", "..", "Sprites", "Lost", "HandSprites", sprite.GetTextureName());
+            try
+            {
+                Assert.True(SpriteListEditor.ExportSprite(sprite, 0, SpriteSelectionMode.HAND_CREATED));
+
+                using (ImageMagick.MagickImage image = new ImageMagick.MagickImage(Path.Combine(folder, "0.png")))
+                {
+                    Assert.Equal((uint)sprite.sourcerect.Width, image.Width);
+                    Assert.Equal((uint)sprite.sourcerect.Height, image.Height);
+                    Assert.Equal(new byte[] { 200, 60, 60, 255 }, image.GetPixels().GetPixel(0, 0).ToArray());
+                }
+            }
+            finally
+            {
+                Directory.Delete(Path.Combine("..", "..", "Sprites"), true);
+            }
+        }
+
+        /// <summary>
+        /// A brush made again from the same tiles, in any order, is the brush already made; a brush
+        /// holds its tiles padded with empty (-1) slots.
+        /// </summary>
+        [Fact]
+        public void SameTilesFindTheExistingBrush()
+        {
+            SpriteList list = new SpriteList();
+            bool unsaved = SpriteListEditor.UnsavedChanges;
+
+            Assert.Equal(0, list.AddTileRectIfUniqueOrReturnIdx(new HashSet<int> { 0, 1, 2, 15, 16, 17 }));
+            Assert.Equal(0, list.AddTileRectIfUniqueOrReturnIdx(new HashSet<int> { 17, 16, 15, 2, 1, 0 }));
+            Assert.Equal(1, list.AddTileRectIfUniqueOrReturnIdx(new HashSet<int> { 0, 1, 2, 15, 16, 18 }));
+            Assert.Equal(2, list.tileRects.Count);
+
+            SpriteListEditor.UnsavedChanges = unsaved;
+        }
+    }
+}
