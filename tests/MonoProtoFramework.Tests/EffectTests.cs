@@ -36,11 +36,18 @@ namespace MonoProtoFramework.Tests
             SpriteSheets.SpritesByName["Pixel"].TryAdd("Pixel", new SpriteFrame());
             SpriteSheets.SpritesByName["Pixel"].TryAdd("DoublePixel", new SpriteFrame());
 
-            using EffectTestGame game = new EffectTestGame();
-            ((IGraphicsDeviceManager)BaseGame.graphics).CreateDevice();
-            game.renderer.Load(game.Content);
-            UILabel.Load(game.Content);
-            test(game);
+            EffectTestGame game = new EffectTestGame();
+            try
+            {
+                ((IGraphicsDeviceManager)BaseGame.graphics).CreateDevice();
+                game.renderer.Load(game.Content);
+                UILabel.Load(game.Content);
+                test(game);
+            }
+            finally
+            {
+                GameDisposal.DisposeWithItsContext(game);
+            }
         }
 
         [Fact]

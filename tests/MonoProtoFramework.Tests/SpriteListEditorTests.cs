@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
-using Microsoft.Xna.Framework.Graphics;
 using Xunit;
 
 namespace MonoProtoFramework.Tests
@@ -41,17 +40,7 @@ namespace MonoProtoFramework.Tests
 
         public void Dispose()
         {
-            // MonoGame queues a disposed device's GL context for the next device to delete; by
-            // then this game's window is gone and a game run later (StartTests) crashes natively.
-            // The context is deleted here while the window still exists.
-            List<IntPtr> contexts = (List<IntPtr>)typeof(GraphicsDevice).GetField("_disposeContexts", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-            int queued = contexts.Count;
-            game.GraphicsDevice.Dispose();
-            Delegate deleteContext = (Delegate)typeof(GraphicsDevice).Assembly.GetType("Sdl+GL").GetField("DeleteContext").GetValue(null);
-            for (int i = queued; i < contexts.Count; i++)
-                deleteContext.DynamicInvoke(contexts[i]);
-            contexts.RemoveRange(queued, contexts.Count - queued);
-            game.Dispose();
+            GameDisposal.DisposeWithItsContext(game);
             loadStatus.SetValue(null, oldStatus);
             textureNames.Clear();
             textureNames.UnionWith(oldNames);
