@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Reflection;
 using Microsoft.Xna.Framework;
 using Xunit;
 
@@ -19,6 +20,15 @@ namespace MonoProtoFramework.Tests
         {
             made.Add(game);
             return game;
+        }
+
+        /// <summary>
+        /// Renderer keeps the content manager of its effects in a static made from the first game's
+        /// services; a game made by an earlier test would leave it on that game's device.
+        /// </summary>
+        public static void ForgetEarlierGame()
+        {
+            typeof(Renderer).GetField("effectsContent", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         }
     }
 }

@@ -76,7 +76,7 @@ namespace MonoProtoFramework.Tests
             ScreenShotter.ScreenshotPath = Path.Combine(Directory.CreateTempSubdirectory().FullName, "Screenshots");
             try
             {
-                StartTests.ForgetEarlierGame();
+                Games.ForgetEarlierGame();
                 ScreenshotTestGame game = Games.Keep(new ScreenshotTestGame());
                 // The window keeps its first size until its events are handled, which this test
                 // does not do, so the back buffer is made that size.

@@ -26,9 +26,7 @@ namespace MonoProtoFramework.Tests
         /// <summary>Creates the game and its GraphicsDevice, then loads as BaseGame does: Renderer.Load and UILabel.Load.</summary>
         private static void WithLoadedGame(Action<EffectTestGame> test)
         {
-            // Renderer keeps the content manager of its effects in a static made from the first game's
-            // services; a game made by an earlier test would leave it on that game's device.
-            typeof(Renderer).GetField("effectsContent", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            Games.ForgetEarlierGame();
             // UILabel's statics look up these two frames, which the game's sprite sheets provide.
             SpriteSheets.SpritesByName ??= new Dictionary<string, Dictionary<string, SpriteFrame>>();
             if (!SpriteSheets.SpritesByName.ContainsKey("Pixel"))

@@ -17,7 +17,7 @@ namespace MonoProtoFramework.Tests
         [Fact]
         public void EventPlayedAfterCreatingItsMissingWavIsLogged()
         {
-            StartTests.ForgetEarlierGame();
+            Games.ForgetEarlierGame();
             string dataPath = BaseGame.DataPath, soundPath = BaseGame.SoundPath;
             List<AutoReloadedSoundEffect> soundeffects = BaseGame.soundeffects;
             string temp = Directory.CreateTempSubdirectory().FullName;

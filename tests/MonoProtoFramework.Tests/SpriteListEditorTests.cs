@@ -23,10 +23,9 @@ namespace MonoProtoFramework.Tests
 
         public LoadedTestGame()
         {
-            // A game made by an earlier test leaves its effects' content manager on a disposed
-            // device, and its texture names (adding the textures again would throw); the names
-            // and the load status are put back afterwards.
-            typeof(Renderer).GetField("effectsContent", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            // A game made by an earlier test leaves its texture names (adding the textures again
+            // would throw); the names and the load status are put back afterwards.
+            Games.ForgetEarlierGame();
             oldStatus = loadStatus.GetValue(null);
             oldNames = new HashSet<string>(textureNames);
             textureNames.Clear();

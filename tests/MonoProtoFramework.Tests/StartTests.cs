@@ -1,6 +1,5 @@
 using System;
 using System.Diagnostics;
-using System.Reflection;
 using System.Threading;
 using Xunit;
 
@@ -9,14 +8,6 @@ namespace MonoProtoFramework.Tests
     public class StartTests
     {
         /// <summary>
-        /// A game made by an earlier test leaves the effects' content manager on that game's device.
-        /// </summary>
-        internal static void ForgetEarlierGame()
-        {
-            typeof(Renderer).GetField("effectsContent", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-        }
-
-        /// <summary>
         /// Runs the test game as Program.Main does, on a real window (under Xvfb): it shows the
         /// splash screen while its loading thread runs, then runs its menu state. The game is
         /// closed once it has drawn 60 frames after loading; any exception fails the test.
@@ -24,7 +15,7 @@ namespace MonoProtoFramework.Tests
         [Fact]
         public void TestGameLoadsAndRunsItsMenu()
         {
-            ForgetEarlierGame();
+            Games.ForgetEarlierGame();
             int framesWhenReady = -1;
             TestGame game = Games.Keep(new TestGame());
             Thread closer = new Thread(() =>
