@@ -38,7 +38,9 @@ namespace MonoProtoFramework
             BaseGame.AddBackgroundTexture(new AutoReloadedTexture2D(GraphicsPath + "\\UpriseTextures.png", false));
 
             testSL = SpriteList.LoadList("TestSpriteList");
-            testSL.Setup();
+            // Frames are drawn, and the editor's stamps, brushes and palette read their sprites, from
+            // allSprites, so the list the editor edits is the game's list; BaseGame sets it up.
+            allSprites = testSL;
             
             AddSpriteList(testSL);
         }

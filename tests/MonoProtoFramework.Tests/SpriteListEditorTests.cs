@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using Xunit;
 
@@ -51,6 +52,19 @@ namespace MonoProtoFramework.Tests
         /// The list the test game handed the editor, TestSpriteList.
         /// </summary>
         static SpriteList EditorList => ((List<SpriteList>)typeof(SpriteListEditor).GetField("targetLists", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(BaseGame.spriteListEditor))[0];
+
+        /// <summary>
+        /// The stamp editor, brushes, palette and frame drawing read allSprites: the test game's
+        /// allSprites is the list it hands the editor, and a stamp's tiles are live sprites in it.
+        /// </summary>
+        [Fact]
+        public void TheEditorsListIsTheOneItsStampsAndFramesAreDrawnFrom()
+        {
+            Assert.Same(EditorList, BaseGame.allSprites);
+            Sprite tile = BaseGame.allSprites.GetExpandedSprite(EditorList.TileStamps[0].tileCollection[0, 0]);
+            Assert.False(tile.Dead);
+            Assert.Equal("UpriseTextures.png", tile.GetTextureName());
+        }
 
         /// <summary>
         /// Ctrl+S's SaveList writes the list, its tile stamps and the upcoming images; LoadList and
@@ -146,7 +160,7 @@ namespace MonoProtoFramework.Tests
         [Fact]
         public void ExportWritesTheSpriteAsAPngWhereTheCodePutsIt()
         {
-            Sprite sprite = EditorList.sprites[0];
+            Sprite sprite = EditorList.sprites.First(s => s.GetTextureName() == "BackgroundTiles.png");
             string folder = Path.Combine("..", "..", "Sprites", "Lost", "HandSprites", sprite.GetTextureName());
             try
             {
