@@ -312,6 +312,7 @@ namespace MonoProtoFramework
                     this.expandedSprites[this.expandedSprites.Count - 1].SourceImageID = item.SourceImageIndex;
                     this.expandedSprites[this.expandedSprites.Count - 1].UID = this.expandedSprites.Count - 1;
                     this.expandedSprites[this.expandedSprites.Count - 1].Dead = true;
+                    this.expandedSprites[this.expandedSprites.Count - 1].Type = SpriteTypes.Auto;
                 }
                 return;
             }
@@ -334,6 +335,7 @@ namespace MonoProtoFramework
                     this.expandedSprites[this.expandedSprites.Count - 1].SourceImageID = item.SourceImageIndex;
 
                     this.expandedSprites[this.expandedSprites.Count - 1].UID = this.expandedSprites.Count - 1;
+                    this.expandedSprites[this.expandedSprites.Count - 1].Type = SpriteTypes.Auto;
                 }
             }
             if (CompletedSetup)

@@ -196,5 +196,30 @@ namespace MonoProtoFramework.Tests
 
             SpriteListEditor.UnsavedChanges = unsaved;
         }
+
+        /// <summary>
+        /// Generate Tiles adds a grid in front of the first fake block, which gives up that many
+        /// slots: the sprites before and after keep their indices, and every expanded sprite is
+        /// still drawn as a generated (Auto) frame.
+        /// </summary>
+        [Fact]
+        public void GeneratedGridTakesFakeSlotsAndKeepsLaterIndices()
+        {
+            SpriteList list = new SpriteList();
+            list.compactSprites.Add(new CompactSpriteGenerator(0, 0, 64, 64, 1, 32, 32, 0));
+            list.compactSprites.Add(new CompactSpriteGenerator(0, 0, 64, 64, 1, 32, 32, 0) { FakeSprites = 10 });
+            list.compactSprites.Add(new CompactSpriteGenerator(0, 0, 32, 32, 2, 32, 32, 0));
+
+            list.AddCompactSprite(new CompactSpriteGenerator(0, 0, 64, 32, 3, 32, 32, 0));
+
+            Assert.Equal(8, list.compactSprites[2].FakeSprites);
+            Assert.Equal(15, list.expandedSprites.Count);
+            Assert.Equal(1, list.GetExpandedSprite(3).OverallImageIndex);
+            Assert.Equal(new Microsoft.Xna.Framework.Rectangle(32, 0, 32, 32), list.GetExpandedSprite(5).sourcerect);
+            Assert.Equal(3, list.GetExpandedSprite(5).OverallImageIndex);
+            Assert.True(list.GetExpandedSprite(6).Dead);
+            Assert.Equal(2, list.GetExpandedSprite(14).OverallImageIndex);
+            Assert.All(list.expandedSprites, s => Assert.Equal(MonoProtoFramework.NewSprites.SpriteTypes.Auto, s.Type));
+        }
     }
 }
