@@ -465,11 +465,9 @@ namespace MonoProtoFramework
 
             BaseGame.profilingAssistance.REPORT_TIMING(ReportSection.AllSprites, ReportSection.LoadTileStamps);
 
+            // Expanded sprites are made Auto where UncompactSprite makes them.
             foreach (Sprite s in sprites)
                 s.Type = SpriteTypes.Custom;
-
-            foreach (Sprite s in expandedSprites)
-                s.Type = SpriteTypes.Auto;
         }
 
         /// <summary>
