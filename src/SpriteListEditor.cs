@@ -388,8 +388,8 @@ namespace MonoProtoFramework
                     list.sprites.Add(new Sprite());
                 }
                 CurrentSpriteIndex = list.sprites.Count - 1;
-                // With no generated sprites this is -1, which the draw code treats as "nothing to
-                // show".
+                // The list must be set up (its generated sprites made) before it is added, or this
+                // is -1 and the generated mode reads past the list.
                 CurrentGeneratedSpriteIndex = list.expandedSprites.Count - 1;
                 spriteTagEditor = new TagEditor(CurrentSpriteList.sprites[CurrentSpriteIndex].Tags, CurrentSpriteList.tagNames);
                 UpdateList();

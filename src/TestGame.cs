@@ -41,15 +41,15 @@ namespace MonoProtoFramework
             // Frames are drawn, and the editor's stamps, brushes and palette read their sprites, from
             // allSprites, so the list the editor edits is the game's list; BaseGame sets it up.
             allSprites = testSL;
-            
-            AddSpriteList(testSL);
         }
 
         /// <summary>
-        /// The config's settings are read again whenever the debug menu changes the config.
+        /// The config's settings are read again whenever the debug menu changes the config. The
+        /// editor takes the list here, once BaseGame has set it up and made its generated sprites.
         /// </summary>
         protected override void GameSpecificLoadContent()
         {
+            AddSpriteList(testSL);
             SetupConfigDebugMenuItems(delegate () { GetGameVarSettings(); });
         }
     }
