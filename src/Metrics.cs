@@ -368,9 +368,10 @@ namespace MonoProtoFramework
         public Dictionary<ReportSection, SavedProfile> StoredProfiles = new Dictionary<ReportSection, SavedProfile>();
 
         /// <summary>
-        /// Stays null until the first StoreLastFrame, and Draw reads its Count.
+        /// Starts empty, as Draw, the history view and ProfilingClear read it before the first
+        /// StoreLastFrame.
         /// </summary>
-        public List<Dictionary<ReportSection, SavedProfile>> PastFrames = null;
+        public List<Dictionary<ReportSection, SavedProfile>> PastFrames = new List<Dictionary<ReportSection, SavedProfile>>();
 
         private ProfilingHistoryView profilingHistoryView = new ProfilingHistoryView();
     }
