@@ -405,11 +405,11 @@ namespace MonoProtoFramework.Debug
 
             // Right Shift gives small steps, Right Control gives large steps, and Shift wins when
             // both are held.
-            if (BaseGame.IsKeyDown_Old(Keys.RightShift, false))
+            if (BaseGame.IsKeyDown_Old(Keys.RightShift, true))
             {
                 variable.DecSmall(editingindex);
             }
-            else if (BaseGame.IsKeyDown_Old(Keys.RightControl, false))
+            else if (BaseGame.IsKeyDown_Old(Keys.RightControl, true))
             {
                 variable.DecLarge(editingindex);
             }
@@ -421,11 +421,11 @@ namespace MonoProtoFramework.Debug
         {
             if (editingindex == -1) return;
 
-            if (BaseGame.IsKeyDown_Old(Keys.RightShift, false))
+            if (BaseGame.IsKeyDown_Old(Keys.RightShift, true))
             {
                 variable.IncSmall(editingindex);
             }
-            else if (BaseGame.IsKeyDown_Old(Keys.RightControl, false))
+            else if (BaseGame.IsKeyDown_Old(Keys.RightControl, true))
             {
                 variable.IncLarge(editingindex);
             }
