@@ -188,7 +188,7 @@ namespace MonoProtoFramework.Debug
                     }
                     else
                     {
-                        variableindex = variableslist.Count - 1;
+                        variableindex = Math.Max(0, variableslist.Count - 1);
                     }
                     UpdateFirstOnscreenVariable(variableslist.Count < MAX_VARIABLES_ON_SCREEN ? 0 : variableindex);
 
