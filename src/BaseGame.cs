@@ -2169,8 +2169,8 @@ namespace MonoProtoFramework
             // The mouse is scaled from window pixels into the visible camera area, then offset by
             // its origin. At 1280 wide with a 640-wide camera window at X=100, mouse X 640 maps to
             // 100 + 320 = 420.
-            MouseRelativePosition.X = (int)(((float)mouseInput.MousePosition.X / GameWindowWidth) * CameraWindowRect.Width) + CameraWindowRect.X;
-            MouseRelativePosition.Y = (int)(((float)mouseInput.MousePosition.Y / GameWindowHeight) * CameraWindowRect.Height) + CameraWindowRect.Y;
+            MouseRelativePosition.X = (int)((float)mouseInput.MousePosition.X * CameraWindowRect.Width / GameWindowWidth) + CameraWindowRect.X;
+            MouseRelativePosition.Y = (int)((float)mouseInput.MousePosition.Y * CameraWindowRect.Height / GameWindowHeight) + CameraWindowRect.Y;
         }
 
         public static List<string> DebugStrings = new List<string>();
