@@ -46,7 +46,12 @@ namespace MonoProtoFramework.Tests
         }
     }
 
-    public class SpriteListEditorTests : IClassFixture<LoadedTestGame>
+    /// <summary>The test classes that share the loaded test game.</summary>
+    [CollectionDefinition("Loaded test game")]
+    public class LoadedTestGameCollection : ICollectionFixture<LoadedTestGame> { }
+
+    [Collection("Loaded test game")]
+    public class SpriteListEditorTests
     {
         /// <summary>
         /// The list the test game handed the editor, TestSpriteList.
@@ -64,6 +69,27 @@ namespace MonoProtoFramework.Tests
             Sprite tile = BaseGame.allSprites.GetExpandedSprite(EditorList.TileStamps[0].tileCollection[0, 0]);
             Assert.False(tile.Dead);
             Assert.Equal("UpriseTextures.png", tile.GetTextureName());
+        }
+
+        /// <summary>
+        /// F5 (Toggle Manual/Generated) after the start: the editor took the list once it was set
+        /// up, so its current generated sprite is one of the list's and the select mode reads it.
+        /// </summary>
+        [Fact]
+        public void AfterTheStartTheEditorSwitchesToGeneratedSprites()
+        {
+            SpriteListEditor editor = BaseGame.spriteListEditor;
+            MethodInfo toggle = typeof(SpriteListEditor).GetMethod("ToggleHandGenerated", BindingFlags.NonPublic | BindingFlags.Instance);
+            toggle.Invoke(editor, null);
+            try
+            {
+                typeof(SpriteListEditor).GetMethod("SelectModeUpdate", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(editor, null);
+                Assert.InRange(editor.CurrentGeneratedSpriteIndex, 0, EditorList.expandedSprites.Count - 1);
+            }
+            finally
+            {
+                toggle.Invoke(editor, null);
+            }
         }
 
         /// <summary>
