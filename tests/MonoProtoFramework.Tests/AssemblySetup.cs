@@ -1,10 +1,13 @@
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using Microsoft.Xna.Framework;
 using Xunit;
+using Xunit.Abstractions;
 
 // The framework keeps its state in statics (paths, the game instance), so tests run one at a time.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
+[assembly: TestCollectionOrderer("MonoProtoFramework.Tests.ErrorScreenLast", "MonoProtoFramework.Tests")]
 
 namespace MonoProtoFramework.Tests
 {
@@ -24,11 +27,27 @@ namespace MonoProtoFramework.Tests
 
         /// <summary>
         /// Renderer keeps the content manager of its effects in a static made from the first game's
-        /// services; a game made by an earlier test would leave it on that game's device.
+        /// services; a game made by an earlier test would leave it on that game's device. A loaded
+        /// game also leaves its texture names (adding the textures again would throw) and its load
+        /// status (a new game would skip its load).
         /// </summary>
         public static void ForgetEarlierGame()
         {
             typeof(Renderer).GetField("effectsContent", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            ((HashSet<string>)typeof(BaseGame).GetField("textureNames", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
+            typeof(BaseGame).GetProperty("LoadStatus").SetValue(null, BaseGame.LoadStatuses.AwaitingSplashScreen);
+        }
+    }
+
+    /// <summary>
+    /// Program.Main disposes its game, and no game opens a window in the process after that, so
+    /// the error screen's test, which runs Program.Main, runs last.
+    /// </summary>
+    public class ErrorScreenLast : ITestCollectionOrderer
+    {
+        public IEnumerable<ITestCollection> OrderTestCollections(IEnumerable<ITestCollection> testCollections)
+        {
+            return testCollections.OrderBy(collection => collection.DisplayName == "Error screen");
         }
     }
 }

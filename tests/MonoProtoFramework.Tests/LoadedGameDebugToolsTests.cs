@@ -1,17 +1,126 @@
+using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Input;
 using MonoProtoFramework.Debug;
+using MonoProtoFramework.GUI;
+using WindowsSpecific;
 using Xunit;
 
 namespace MonoProtoFramework.Tests
 {
     /// <summary>
-    /// The debug tools of the test game once it has started (loaded as the program loads it).
+    /// The debug tools and editors of the test game once it has started (loaded as the program
+    /// loads it), driven through the game's own Update where the keyboard is all they read.
     /// </summary>
     [Collection("Loaded test game")]
     public class LoadedGameDebugToolsTests
     {
+        private static readonly MethodInfo GameUpdate = typeof(BaseGame).GetMethod("Update", BindingFlags.NonPublic | BindingFlags.Instance);
+        private static readonly object Platform = typeof(Game).GetField("Platform", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(BaseGame.gameInstance);
+        private static double seconds = 2000;
+
+        /// <summary>Focuses or unfocuses the window, as the platform does when it is clicked away from.</summary>
+        private static void SetWindowActive(bool active)
+        {
+            Platform.GetType().GetProperty("IsActive").SetValue(Platform, active);
+        }
+
+        /// <summary>
+        /// One frame of the game's own Update with these keys held: the keyboard MonoGame reads is
+        /// the list its SDL platform fills from key events, which a test fills instead.
+        /// </summary>
+        private static void Frame(params Keys[] down)
+        {
+            List<Keys> keys = (List<Keys>)typeof(Keyboard).GetField("_keys", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            keys.Clear();
+            keys.AddRange(down);
+            GameUpdate.Invoke(BaseGame.gameInstance, new object[] { new GameTime(TimeSpan.FromSeconds(seconds += 1 / 60.0), TimeSpan.FromSeconds(1 / 60.0)) });
+        }
+
+        /// <summary>A press: a frame with the key and the modifiers down, one with the modifiers, one with none.</summary>
+        private static void Press(Keys key, params Keys[] held)
+        {
+            Frame(new List<Keys>(held) { key }.ToArray());
+            Frame(held);
+            Frame();
+        }
+
+        /// <summary>
+        /// F8 cycles the FPS overlay Off, Basic, Advanced and back to Off; from Advanced, Shift+F8
+        /// goes to Performance, and again back to Off.
+        /// </summary>
+        [Fact]
+        public void F8CyclesTheFpsOverlay()
+        {
+            SetWindowActive(true);
+            Assert.Equal(DebugManager.FPSState.Off, DebugManager.showfps);
+            Press(Keys.F8);
+            Assert.Equal(DebugManager.FPSState.Basic, DebugManager.showfps);
+            Press(Keys.F8);
+            Assert.Equal(DebugManager.FPSState.Advanced, DebugManager.showfps);
+            Press(Keys.F8);
+            Assert.Equal(DebugManager.FPSState.Off, DebugManager.showfps);
+            Press(Keys.F8);
+            Press(Keys.F8);
+            Press(Keys.F8, Keys.LeftShift);
+            Assert.Equal(DebugManager.FPSState.Performance, DebugManager.showfps);
+            Press(Keys.F8, Keys.LeftShift);
+            Assert.Equal(DebugManager.FPSState.Off, DebugManager.showfps);
+        }
+
+        /// <summary>
+        /// With F9's grid on, M puts the mouse's position in the game's coordinates on the system
+        /// clipboard.
+        /// </summary>
+        [Fact]
+        public void F9GridMCopiesTheMousePositionToTheClipboard()
+        {
+            SetWindowActive(true);
+            // The window stands at (300, 50) and runs past the right of the 1280-wide screen, where
+            // the pointer cannot go.
+            BaseGame.mouseInput.SetMousePosition(new Point(600, 250));
+            Press(Keys.F9);
+            try
+            {
+                Press(Keys.M);
+                Assert.Equal("600,250", new ClipboardWorkContainer().GetClipboardContents());
+            }
+            finally
+            {
+                Press(Keys.F9);
+            }
+        }
+
+        /// <summary>
+        /// P pauses: the update count stops while paused, and Esc starts it again.
+        /// </summary>
+        [Fact]
+        public void PStopsTheUpdateCountAndEscStartsItAgain()
+        {
+            SetWindowActive(true);
+            Frame();
+            int frames = BaseGame.UpdateFrames;
+            Frame();
+            Assert.Equal(frames + 1, BaseGame.UpdateFrames);
+
+            Press(Keys.P);
+            Assert.True(BaseGame.IsPaused);
+            frames = BaseGame.UpdateFrames;
+            Frame();
+            Frame();
+            Assert.Equal(frames, BaseGame.UpdateFrames);
+
+            Press(Keys.Escape);
+            Assert.False(BaseGame.IsPaused);
+            frames = BaseGame.UpdateFrames;
+            Frame();
+            Assert.Equal(frames + 1, BaseGame.UpdateFrames);
+        }
         /// <summary>
         /// The console's profiling commands, run before the game has stored a frame, and their
         /// views drawn as the game draws them.
@@ -61,6 +170,79 @@ namespace MonoProtoFramework.Tests
                 File.Delete(added);
                 index.Value = 1;
                 index.MaxValue = 1;
+            }
+        }
+
+        /// <summary>
+        /// In the timeline editor (F10) a right-click adds an event at the time under the mouse,
+        /// and a left-click at that time puts the event's timing in the property window.
+        /// </summary>
+        [Fact]
+        public void TimelineRightClickAddsAnEventAndLeftClickShowsItsTiming()
+        {
+            SetWindowActive(true);
+            TimelineEditor editor = (TimelineEditor)typeof(BaseGame).GetField("timelineEditor", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(BaseGame.gameInstance);
+            List<TimelineEvent> events = ((Timeline)typeof(TimelineEditor).GetField("timeline", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(editor)).Events;
+            PropertyWindow window = (PropertyWindow)typeof(TimelineEditor).GetField("propertywindow", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(editor);
+            Press(Keys.F10);
+            try
+            {
+                // The timeline starts at x 100 and, zoomed in, shows 40 pixels a unit: x 300 is time 5.
+                BaseGame.mouseInput.SetMousePosition(new Point(300, 130));
+                Frame();
+                int count = events.Count;
+                // The clicks the mouse's update reads from a released button, handed to the editor's
+                // update as BaseGame.Update does.
+                BaseGame.mouseInput.mouseRightClicked = true;
+                editor.Update(BaseGame.gametime);
+                Assert.Equal(count + 1, events.Count);
+                Assert.Equal(5, events[count].timing.Value);
+
+                BaseGame.mouseInput.mouseRightClicked = false;
+                BaseGame.mouseInput.mouseLeftClicked = true;
+                editor.Update(BaseGame.gametime);
+                List<GUIControlBase> controls = (List<GUIControlBase>)typeof(PropertyWindow).GetField("controls", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(window);
+                Assert.Same(events[count].timing, ((GUIControlSlider)Assert.Single(controls)).GetVariable());
+            }
+            finally
+            {
+                BaseGame.mouseInput.mouseLeftClicked = false;
+                Press(Keys.F10);
+            }
+        }
+
+        /// <summary>
+        /// A shipped PNG written anew while the window is inactive is loaded again when the window
+        /// is activated.
+        /// </summary>
+        [Fact]
+        public void APngWrittenWhileInactiveIsReloadedOnActivation()
+        {
+            AutoReloadedTexture2D asset = BaseGame.assetManager.Assets.OfType<AutoReloadedTexture2D>().First(a => a.FileName == "BackgroundTiles.png");
+            string file = UtilityFunctions.PlatformPath(asset.FilePath);
+            byte[] shipped = File.ReadAllBytes(file);
+            SetWindowActive(false);
+            try
+            {
+                using (Texture2D red = new Texture2D(BaseGame.gameInstance.GraphicsDevice, 2, 2))
+                using (FileStream stream = File.Create(file))
+                {
+                    red.SetData(new[] { Color.Red, Color.Red, Color.Red, Color.Red });
+                    red.SaveAsPng(stream, 2, 2);
+                }
+                File.SetLastWriteTime(file, asset.FileWriteDate.AddMinutes(1));
+                SetWindowActive(true);
+
+                Color[] pixels = new Color[4];
+                asset.Texture.GetData(pixels);
+                Assert.All(pixels, pixel => Assert.Equal(Color.Red, pixel));
+            }
+            finally
+            {
+                SetWindowActive(false);
+                File.WriteAllBytes(file, shipped);
+                File.SetLastWriteTime(file, asset.FileWriteDate.AddMinutes(1));
+                SetWindowActive(true);
             }
         }
     }

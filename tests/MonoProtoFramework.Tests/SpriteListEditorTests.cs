@@ -24,12 +24,10 @@ namespace MonoProtoFramework.Tests
 
         public LoadedTestGame()
         {
-            // A game made by an earlier test leaves its texture names (adding the textures again
-            // would throw); the names and the load status are put back afterwards.
-            Games.ForgetEarlierGame();
+            // The texture names and the load status an earlier game left are put back afterwards.
             oldStatus = loadStatus.GetValue(null);
             oldNames = new HashSet<string>(textureNames);
-            textureNames.Clear();
+            Games.ForgetEarlierGame();
 
             game = Games.Keep(new TestGame());
             ((Microsoft.Xna.Framework.IGraphicsDeviceManager)BaseGame.graphics).CreateDevice();
