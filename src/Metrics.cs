@@ -334,11 +334,6 @@ namespace MonoProtoFramework
 
         internal void StoreLastFrame()
         {
-            if (PastFrames == null)
-            {
-                PastFrames = new List<Dictionary<ReportSection, SavedProfile>>();
-            }
-
             PastFrames.Add(new Dictionary<ReportSection, SavedProfile>());
             foreach (KeyValuePair<ReportSection, SavedProfile> keyValuePair in StoredProfiles)
             {
