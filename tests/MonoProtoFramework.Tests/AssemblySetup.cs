@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
 using Xunit;
 using Xunit.Abstractions;
 
@@ -23,6 +24,16 @@ namespace MonoProtoFramework.Tests
         {
             made.Add(game);
             return game;
+        }
+
+        /// <summary>
+        /// Holds these keys down on the keyboard MonoGame reads, in place of the list its SDL
+        /// platform fills from key events. Each call hands over a new list, so a game running on
+        /// another thread reads the old keys or the new ones, never a list being changed.
+        /// </summary>
+        public static void HoldKeys(params Keys[] down)
+        {
+            typeof(Keyboard).GetMethod("SetKeys", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { new List<Keys>(down) });
         }
 
         /// <summary>

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Diagnostics;
 using System.Reflection;
 using System.Threading;
@@ -28,17 +27,15 @@ namespace MonoProtoFramework.Tests
                 Stopwatch time = Stopwatch.StartNew();
                 while ((BaseGame.gameInstance == earlier || BaseGame.LoadStatus != BaseGame.LoadStatuses.Ready) && time.Elapsed < TimeSpan.FromSeconds(60))
                     Thread.Sleep(20);
-                // The keyboard MonoGame reads is the list its SDL platform fills from key events;
-                // the console's line is set as typed.
-                MethodInfo setKeys = typeof(Keyboard).GetMethod("SetKeys", BindingFlags.NonPublic | BindingFlags.Static);
+                // The console's line is set as typed.
                 FieldInfo line = typeof(Command).GetField("s_currentCommandLine", BindingFlags.NonPublic | BindingFlags.Static);
                 foreach (string typed in new[] { null, "forcecrash", "retrylastcommandnodebugcatch" })
                 {
                     if (typed != null)
                         line.SetValue(null, typed);
-                    setKeys.Invoke(null, new object[] { new List<Keys> { typed == null ? Keys.F1 : Keys.Enter } });
+                    Games.HoldKeys(typed == null ? Keys.F1 : Keys.Enter);
                     Thread.Sleep(300);
-                    setKeys.Invoke(null, new object[] { new List<Keys>() });
+                    Games.HoldKeys();
                     Thread.Sleep(300);
                 }
                 PropertyInfo running = typeof(Game).GetProperty("Instance", BindingFlags.NonPublic | BindingFlags.Static);

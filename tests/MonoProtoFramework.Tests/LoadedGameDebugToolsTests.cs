@@ -30,15 +30,10 @@ namespace MonoProtoFramework.Tests
             Platform.GetType().GetProperty("IsActive").SetValue(Platform, active);
         }
 
-        /// <summary>
-        /// One frame of the game's own Update with these keys held: the keyboard MonoGame reads is
-        /// the list its SDL platform fills from key events, which a test fills instead.
-        /// </summary>
+        /// <summary>One frame of the game's own Update with these keys held.</summary>
         private static void Frame(params Keys[] down)
         {
-            List<Keys> keys = (List<Keys>)typeof(Keyboard).GetField("_keys", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-            keys.Clear();
-            keys.AddRange(down);
+            Games.HoldKeys(down);
             GameUpdate.Invoke(BaseGame.gameInstance, new object[] { new GameTime(TimeSpan.FromSeconds(seconds += 1 / 60.0), TimeSpan.FromSeconds(1 / 60.0)) });
         }
 
