@@ -233,6 +233,7 @@ namespace MonoProtoFramework.Audio
                     ms = new MemoryStream();
                       FS.Position = StoredMusicInfo[musicID].Offset;
                     ms.Write( br.ReadBytes( StoredMusicInfo[musicID].ActualSize ), 0, StoredMusicInfo[musicID].ActualSize );
+                    ms.Position = 0;
                      musicResult.FileName = StoredMusicInfo[musicID].Filename;
                     NAudioLoader.SetupSound( musicResult, ms, AudioFileType.ogg );
                     if ( playOnLoad )
