@@ -97,7 +97,14 @@ namespace MonoProtoFramework
 			else
 			{
 				// Other input sizes reuse the render-size targets without checking their size.
-				// They are null if no render-size blur has run yet.
+				// They are created at half render size if no render-size blur has run yet.
+				if (tempTargetRenderSizeA == null || tempTargetRenderSizeB == null)
+				{
+					tempTargetRenderSizeA?.Dispose();
+					tempTargetRenderSizeB?.Dispose();
+					tempTargetRenderSizeA = new RenderTarget2D(Renderer.StaticGraphicsDevice, Renderer.RenderSize.X / 2, Renderer.RenderSize.Y / 2);
+					tempTargetRenderSizeB = new RenderTarget2D(Renderer.StaticGraphicsDevice, Renderer.RenderSize.X / 2, Renderer.RenderSize.Y / 2);
+				}
 				halfResTarget1 = tempTargetRenderSizeA;
 				halfResTarget2 = tempTargetRenderSizeB;
 			}
