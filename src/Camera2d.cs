@@ -320,21 +320,22 @@ namespace MonoProtoFramework {
                 if (Vector2.Distance(destTarget, MidPoint) < maxposchangeperframe.Value) {
                     MidPoint = destTarget;
                 } else {
-                    // toAdd is computed but never applied, so outside the step distance the
-                    // midpoint does not move on this path.
+                    // Outside the step distance the midpoint moves one step of
+                    // maxposchangeperframe toward the target.
                     Vector2 target = destTarget - MidPoint;
                     float new_angle = VectorMath.GetAngleForVectorInDegrees(target, false);
                     Vector2 toAdd = VectorMath.GetVectorForAngleInDegreesAndLength(maxposchangeperframe.Value, new_angle);
+                    midPointPos.Value += toAdd;
                 }
             } else {
                 if (zoom1 > zoom2) {
                     Zoom = zoom2;
-                    // Zoom was just set, but the getter still returns the old animated value, so
-                    // this centre uses the previous zoom.
-                    MidPoint = new Vector2(minx + (BaseGame.GameWindowWidth / Zoom) / 2, miny + height / 2);
+                    // The Zoom getter still returns the old animated value, so this centre uses
+                    // the newly set target zoom instead.
+                    MidPoint = new Vector2(minx + (BaseGame.GameWindowWidth / zoom.Value) / 2, miny + height / 2);
                 } else {
                     Zoom = zoom1;
-                    MidPoint = new Vector2(minx + width / 2, miny + (BaseGame.GameWindowHeight / Zoom) / 2);
+                    MidPoint = new Vector2(minx + width / 2, miny + (BaseGame.GameWindowHeight / zoom.Value) / 2);
                 }
             }
        }
