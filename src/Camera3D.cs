@@ -105,13 +105,13 @@ namespace MonoProtoFramework
                 cameraArc -= currentTime * ratio;
             }
             cameraArc += BaseGame.currentGamePadState.ThumbSticks.Right.Y * currentTime * 0.05f;
-            // The arc is clamped to plus or minus 90 degrees so the camera never flips over the
-            // top.
+            // The arc is clamped to -44..90 degrees; the reference already rises 45 degrees, so
+            // this keeps the camera short of straight overhead and it never flips over the top.
             if (cameraArc > 90.0f)
                 cameraArc = 90.0f;
             else
-                if (cameraArc < -90.0f)
-                    cameraArc = -90.0f;
+                if (cameraArc < -44.0f)
+                    cameraArc = -44.0f;
 
             // Check for input to rotate the camera around the target
             if (currentKeyboardState.IsKeyDown(Keys.Right))
