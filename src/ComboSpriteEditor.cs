@@ -735,7 +735,7 @@ namespace MonoProtoFramework
             {
                 if (!BaseGame.mouseInput.mouseLeftPressed)
                 {
-                    int dropItem = -1;
+                    int dropItem = SelectedComboSprite.currentComponent;
                     // The list top is 200 px, moved by the scrollbar offset only when the rows (25
                     // px each) are taller than the visible area, window height minus 220.
                     int sizeOfListOnScreen = 200;
@@ -745,7 +745,7 @@ namespace MonoProtoFramework
                     }
 
                     // This repeats the drop row formula from Draw. When the mouse is above the
-                    // list top, dropItem stays -1 and that value goes into the undo entry.
+                    // list top, dropItem stays at the component's current position.
                     if (BaseGame.mouseInput.MousePosition.Y > sizeOfListOnScreen)
                     {
                         //where do we drop it?
