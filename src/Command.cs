@@ -717,8 +717,7 @@ namespace MonoProtoFramework
         private static void ProcessCurrentCommand()
         {
             
-            // The line is cleared only after ProcessCommand returns, because ProcessCommand reads
-            // it and may replace it with a completion.
+            // The line is cleared after ProcessCommand returns.
             ProcessCommand(s_currentCommandLine);
             s_currentCommandLine = "";
         }
@@ -753,16 +752,16 @@ namespace MonoProtoFramework
 
                 CommandEntry outCommand;
                 bool success = false;
-                // Unknown name: try prefix completion of the prompt line. On success the completed
+                string completed = command;
+                // Unknown name: try prefix completion of the given line. On success the completed
                 // command runs, but splitStrings still holds the typed tokens, so arguments[0] is
                 // what was typed.
                 if(!s_commands.TryGetValue(splitStrings[0], out outCommand))
                 {
-                    BeforeAutocomplete = s_currentCommandLine;
-                    s_currentCommandLine = FindNextCommandBasedOnLine(BeforeAutocomplete, s_currentCommandLine);
-                    if (s_commands.TryGetValue(s_currentCommandLine, out outCommand))
+                    completed = FindNextCommandBasedOnLine(command, command);
+                    if (s_commands.TryGetValue(completed, out outCommand))
                     {
-                        command = s_currentCommandLine;
+                        command = completed;
                         success = true;
                     }
                 }
@@ -772,7 +771,7 @@ namespace MonoProtoFramework
                 if (success)
                 {
                     // The retry command runs outside the try so its exception is not caught here.
-                    if (s_currentCommandLine == "retrylastcommandnodebugcatch") { outCommand.m_function(splitStrings); return; }
+                    if (completed == "retrylastcommandnodebugcatch") { outCommand.m_function(splitStrings); return; }
                     try
                     {
                         outCommand.m_function(splitStrings);
@@ -784,9 +783,9 @@ namespace MonoProtoFramework
                         if (s_commands.ContainsKey(splitStrings[0])){
                             Print("Command failed, check you are passing in the right parameters\n"+s_commands[splitStrings[0]].m_help);
                         }
-                        else if (s_commands.ContainsKey(s_currentCommandLine))
+                        else if (s_commands.ContainsKey(completed))
                         {
-                            Print("Command failed, check you are passing in the right parameters\n" + s_commands[s_currentCommandLine].m_help);
+                            Print("Command failed, check you are passing in the right parameters\n" + s_commands[completed].m_help);
 
                         }
 
