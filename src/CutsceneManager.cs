@@ -52,7 +52,7 @@ namespace MonoProtoFramework
         public List<GameScriptCommandBase> Commands = new List<GameScriptCommandBase>();
         public Color currentFillColor = Color.Black;
         public NewSprites.NewSprite ImageToDisplay = new NewSprites.NewSprite();
-        public float ImageAlpha = 1;
+        public float ImageAlpha = 0;
         internal void DrawOverlay(BaseGame game)
         {
             // Draws nothing while a renderer transition is running and has not yet finished
