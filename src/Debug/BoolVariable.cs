@@ -84,8 +84,8 @@ namespace MonoProtoFramework.Debug
 
         public override double GetPercent()
         {
-            // Returns 0 to 100, while the numeric variables return a 0 to 1 fraction.
-            return countervalue ? 100 : 0;
+            // Returns 0 or 1, matching the 0 to 1 fraction the numeric variables return.
+            return countervalue ? 1 : 0;
         }
 
         /// <summary>
