@@ -240,6 +240,8 @@ namespace MonoProtoFramework.Debug
         public void ClearMenuItems()
         {
             menuItems.Clear();
+            highlightedoption = 0;
+            activeState = null;
         }
 
         /// <summary>
