@@ -252,9 +252,14 @@ namespace MonoProtoFramework.Debug
                 for (int i = 0; i < MAX_GRAPH_POINTS; i++)
                 {
                     // Starting from the newest index puts the newest sample at the left edge and
-                    // the oldest one next to it. The index only stays in range because latest is
-                    // below MAX_GRAPH_POINTS and at least -1.
+                    // the oldest one next to it. The index is wrapped back into range at both ends,
+                    // since latest is below MAX_GRAPH_POINTS and at least -1.
                     int index = latestdrawframegraphposition + i;
+
+                    if (index < 0)
+                    {
+                        index += MAX_GRAPH_POINTS;
+                    }
 
                     if (index >= MAX_GRAPH_POINTS)
                     {
@@ -266,6 +271,11 @@ namespace MonoProtoFramework.Debug
                     game.DrawColoredRectangle(new Rectangle(700 + i * WIDTH_PER_FRAME, (int)drawframegraphpositions[index], WIDTH_PER_FRAME, DRAW_START_Y_POS - (int)drawframegraphpositions[index]), Color.Gold);
 
                     int index2 = latestupdateframegraphposition + i;
+
+                    if (index2 < 0)
+                    {
+                        index2 += MAX_GRAPH_POINTS;
+                    }
 
                     if (index2 >= MAX_GRAPH_POINTS)
                     {
