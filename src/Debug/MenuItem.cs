@@ -255,7 +255,7 @@ namespace MonoProtoFramework.Debug
         /// </summary>
         internal override void InterpretLeft()
         {
-            if (!menusubsections[highlightedoption].Editing)
+            if (!menusubsections[highlightedoption].Editing && !(menusubsections[highlightedoption] is MenuSection && ((MenuSection)menusubsections[highlightedoption]).SectionOpen))
                 SectionOpen = false;
             else
                 menusubsections[highlightedoption].InterpretLeft();
