@@ -84,9 +84,9 @@ namespace MonoProtoFramework.Debug
 
         public override void SetPercent(double newpercent)
         {
-            // Scales by 1/newpercent, not newpercent. For example, 0.5 gives min + 2 * (max -
-            // min), and 0 gives infinity.
-            Vector2 newval = (this.maxvalue - this.minvalue) * new Vector2(1 / (float)newpercent, 1 / (float)newpercent) + this.minvalue;
+            // Scales by newpercent. For example, 0.5 gives min + 0.5 * (max -
+            // min), and 0 gives min.
+            Vector2 newval = (this.maxvalue - this.minvalue) * new Vector2((float)newpercent, (float)newpercent) + this.minvalue;
             this.Value = newval;
         }
 
