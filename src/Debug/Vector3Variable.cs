@@ -69,12 +69,12 @@ namespace MonoProtoFramework.Debug
         }
 
         /// <summary>
-        /// Maps a fraction onto the min-to-max range by dividing by it, so a fraction of 0 yields
-        /// infinity in each component.
+        /// Maps a fraction onto the min-to-max range linearly, so a fraction of 0 yields
+        /// the minimum in each component.
         /// </summary>
         public override void SetPercent ( double newpercent )
         {
-            Vector3 newValue = ( maxvalue - minvalue ) * new Vector3( 1f / (float)newpercent, 1f / (float)newpercent, 1f / (float)newpercent ) + minvalue;
+            Vector3 newValue = ( maxvalue - minvalue ) * new Vector3( (float)newpercent, (float)newpercent, (float)newpercent ) + minvalue;
 
             Value = newValue;
         }
