@@ -90,8 +90,7 @@ namespace MonoProtoFramework.Entity
                 }
 
                 // Clamps at 0 after DoT ticks.
-                if (this.Health < 0)
-                    this.Health = 0;
+                this.CheckHealthState();
             }
         }
         /// <summary>
