@@ -303,7 +303,7 @@ namespace MonoProtoFramework.GUI
                 UI_Border b = new UI_Border(controlRect, spriteColor);
                 b.Draw(game);
             }
-            else if (sprite == -1 || (!expanded && sprite > BaseGame.allSprites.sprites.Count))
+            else if (sprite == -1 || (!expanded && sprite >= BaseGame.allSprites.sprites.Count))
             {
                 game.DrawGUITexture(sourcerect, controlRect, spriteColor);
             }
