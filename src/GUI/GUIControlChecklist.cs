@@ -202,6 +202,11 @@ namespace MonoProtoFramework.GUI
                     fullOptions[a].Active = true;
                 }
             }
+
+            if (filteroffset > FilteredOptions.Count - 1)
+            {
+                filteroffset = Math.Max(0, FilteredOptions.Count - 1);
+            }
         }
         
         public override void ResetToDefault()
@@ -220,7 +225,7 @@ namespace MonoProtoFramework.GUI
             if (mouseover)
             {
                 // Wheel down moves one row further into the list, wheel up one row back;
-                // filteroffset is not reset when the filter shrinks the list.
+                // filteroffset is clamped when the filter shrinks the list.
                 if (BaseGame.mouseInput.GetScrollWheelDifference() < 0)
                 {
                     if (filteroffset < FilteredOptions.Count - 1)
