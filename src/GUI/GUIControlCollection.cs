@@ -276,8 +276,8 @@ namespace MonoProtoFramework.GUI
                 if (BaseGame.WasKeyPressed_Old(Keys.End))
                 {
                     // End, unlike the other keys, is not clamped, so with short content this
-                    // offset goes negative.
-                    SetOffset(controlRect.Height - onscreenArea.Height);
+                    // offset goes negative. With no onscreen area set it goes to 0.
+                    SetOffset(onscreenArea.Height == 0 ? 0 : controlRect.Height - onscreenArea.Height);
                 }
 
                 
