@@ -52,6 +52,8 @@ namespace MonoProtoFramework.GUI
         public override void ResetToDefault()
         {
             countervalue = initialValue;
+            upbutton.Active = countervalue != maxvalue;
+            downbutton.Active = countervalue != minvalue;
             IndexChangeEvent();
         }
 
