@@ -424,17 +424,17 @@ namespace MonoProtoFramework.GUI
                     this.scrollBar.SetPercentScrolled(this.scrollBar.PercentScrolled - this.scrollBar.percentPerScroll);
                 }
 
-                if(BaseGame.WasKeyPressed(Keys.Home))
+                if(BaseGame.WasKeyPressed(Keys.Home) && FilteredOptions.Count > 0)
                 {
                     index = 0;
                     scrollBar.SetPercentScrolled(0);
 
                     ActionsForChange();
                 }
-                if(BaseGame.WasKeyPressed(Keys.End))
+                if(BaseGame.WasKeyPressed(Keys.End) && FilteredOptions.Count > 0)
                 {
-                    // On an empty list this makes index -1, so CurrentIndex would throw in
-                    // ActionsForChange.
+                    // Skipped on an empty list, where index would become -1 and CurrentIndex
+                    // would throw in ActionsForChange.
                     index = FilteredOptions.Count - 1; 
                     scrollBar.SetPercentScrolled(1);
 
@@ -698,11 +698,11 @@ namespace MonoProtoFramework.GUI
         }
 
         /// <summary>
-        /// Tests against the fixed limit, not OverrideHeight.
+        /// Tests against OverrideHeight when set, otherwise the fixed limit.
         /// </summary>
         private bool NeedsScrollbar()
         {
-            return MAX_DROPDOWN_HEIGHT < (FilteredOptions.Count * OPTION_HEIGHT);
+            return (OverrideHeight != -1 ? OverrideHeight : MAX_DROPDOWN_HEIGHT) < (FilteredOptions.Count * OPTION_HEIGHT);
         }
 
         /// <summary>
