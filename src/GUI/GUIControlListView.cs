@@ -8,8 +8,8 @@ namespace MonoProtoFramework.GUI
 {
     /// <summary>
     /// Filterable list of options with single selection. "selected" is an index into the filtered
-    /// list, not into the full list, so it points at a different option whenever the filter
-    /// changes.
+    /// list, not into the full list. SetFilterText and ClearFilterText remap it to the same
+    /// option; ShowFilterTextOnly leaves the index as it is.
     /// </summary>
     public class GUIControlListView : GUIControlBase
     {
@@ -54,8 +54,13 @@ namespace MonoProtoFramework.GUI
         }
         public void SetFilterText(string newfilter)
         {
+            ChecklistOption selectedOption = selected >= 0 && selected < FilteredOptions.Count ? FilteredOptions[selected] : null;
             FilterText = newfilter;
             RefreshFilteredList();
+            if (selectedOption != null)
+            {
+                selected = FilteredOptions.IndexOf(selectedOption);
+            }
 
         }
 
@@ -71,8 +76,7 @@ namespace MonoProtoFramework.GUI
 
         public void ClearFilterText()
         {
-            FilterText = "";
-            RefreshFilteredList();
+            SetFilterText("");
         }
         private void RefreshFilteredList(bool alwaysInclude=true)
         {
