@@ -7,8 +7,8 @@ using MonoProtoFramework;
 namespace MonoProtoFramework.GUI
 {
     /// <summary>
-    /// Row of image buttons, one per choice. Only the first optionsonscreen buttons get a real
-    /// rectangle; the rest start with an empty one.
+    /// Row of image buttons, one per choice. Only the first optionsonscreen buttons start on
+    /// screen; the rest are placed when the arrows scroll.
     /// </summary>
     public class GUIControlMultiChoiceLarge : GUIControlBase
     {
@@ -62,7 +62,7 @@ namespace MonoProtoFramework.GUI
                 }
                 else {
                     buttons.Add(new GUIControlButton(sourceImages[i],
-                        new Rectangle(), choices[i]));
+                        new Rectangle(0, 0, optionwidth, optionheight), choices[i]));
                 }
 
                 // optionidx always equals i here, so this wires the button just added.
@@ -98,7 +98,7 @@ namespace MonoProtoFramework.GUI
                 else
                 {
                     buttons.Add(new GUIControlButton(sourceSprites[i],
-                        new Rectangle(), choices[i]));
+                        new Rectangle(0, 0, optionwidth, optionheight), choices[i]));
                 }
 
                 buttons[optionidx].Clicked += HandleChoiceClickEvent;
@@ -194,11 +194,11 @@ namespace MonoProtoFramework.GUI
             int optiongap;
             CommonInit(controlRect, name, options, index, OptionWidth, OptionHeight, EnableLeftRight, fill, out optiongap, out x2);
             int optionidx = 0;
-            // This lays out all buttons, including the ones past optionsonscreen, which were made
-            // with empty rectangles.
+            // This lays out all buttons, including the ones outside the visible range, which are
+            // not drawn.
             foreach (GUIControlButton b in buttons)
             {
-                b.UpdateLocation(x2 + (OptionWidth + optiongap) * optionidx, controlRect.Center.Y - OptionHeight / 2);
+                b.UpdateLocation(x2 + (OptionWidth + optiongap) * (optionidx - displayindex), controlRect.Center.Y - OptionHeight / 2);
 
                 optionidx++;
             }
@@ -224,7 +224,7 @@ namespace MonoProtoFramework.GUI
                 rightbutton.Update();
             }
 
-            for (int i = 0; i < buttons.Count; i++)
+            for (int i = displayindex; i < buttons.Count && i < displayindex + optionsonscreen; i++)
             {
                 buttons[i].Update();
             }
@@ -241,7 +241,7 @@ namespace MonoProtoFramework.GUI
             }
 
 
-            for (int i = 0; i < buttons.Count; i++)
+            for (int i = displayindex; i < buttons.Count && i < displayindex + optionsonscreen; i++)
             {
                 buttons[i].Draw(game);
             }
@@ -249,7 +249,7 @@ namespace MonoProtoFramework.GUI
 
 
         /// <summary>
-        /// Only moves displayindex and the arrow states. Button positions and the current choice do
+        /// Moves displayindex, the arrow states and the button positions. The current choice does
         /// not change.
         /// </summary>
         void HandleLeftOptionEvent(object sender)
@@ -260,6 +260,7 @@ namespace MonoProtoFramework.GUI
                 leftbutton.Active = false;
 
             rightbutton.Active = true;
+            LayoutButtons();
         }
 
         /// <summary>
@@ -273,6 +274,14 @@ namespace MonoProtoFramework.GUI
                 rightbutton.Active = false;
 
             leftbutton.Active = true;
+            LayoutButtons();
+        }
+
+        private void LayoutButtons()
+        {
+            int startx = controlRect.X + 10 + (EnableLeftRight ? leftbutton.Location.Width : 0);
+            for (int i = 0; i < buttons.Count; i++)
+                buttons[i].UpdateLocation(startx + (OptionWidth + OptionWidth / 4) * (i - displayindex), controlRect.Center.Y - OptionHeight / 2);
         }
 
 
