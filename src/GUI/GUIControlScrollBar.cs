@@ -140,10 +140,13 @@ namespace MonoProtoFramework.GUI
             {
                 // Drag adds the mouse delta since last frame, scaled to the same range used to
                 // place the thumb.
-                if (panelHeight < scrollAreaRect.Height)
-                    percentScrolled += (float)(BaseGame.mouseInput.MousePosition.Y - mouseStartYPos) / (panelHeight);
-                else
-                    percentScrolled += (float)(BaseGame.mouseInput.MousePosition.Y - mouseStartYPos) / (scrollAreaRect.Height);
+                if (BaseGame.mouseInput.MousePosition.Y != mouseStartYPos)
+                {
+                    if (panelHeight < scrollAreaRect.Height)
+                        percentScrolled += (float)(BaseGame.mouseInput.MousePosition.Y - mouseStartYPos) / (panelHeight);
+                    else
+                        percentScrolled += (float)(BaseGame.mouseInput.MousePosition.Y - mouseStartYPos) / (scrollAreaRect.Height);
+                }
                 mouseStartYPos = BaseGame.mouseInput.MousePosition.Y;
                 changed = true;
             }
