@@ -77,8 +77,8 @@ namespace MonoProtoFramework.GUI
                 }
                 for (int i = 0; i < this.toggleOptions.Count; i++)
                 {
-                    // Unselected buttons get a fully transparent colour.
-                    this.toggleOptions[i].SetColor((i == selected) ? Color.White : Color.LightGray * 0f);
+                    // Unselected buttons get a faint tint.
+                    this.toggleOptions[i].SetColor((i == selected) ? Color.White : Color.LightGray * UNSELECTED_ALPHA);
                 }
             }
         }
