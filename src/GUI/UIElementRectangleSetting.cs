@@ -66,12 +66,12 @@ namespace MonoProtoFramework.GUI
 
         public override void Draw(BaseGame game)
         {
-            Image.Draw();
+            Image?.Draw();
         }
 
         public void Draw(BaseGame game, Point startLocation)
         {
-            Image.Draw(null, new Rectangle(startLocation, OnScreenRect.Size));
+            Image?.Draw(null, new Rectangle(startLocation, OnScreenRect.Size));
         }
 
         enum MovingPart
