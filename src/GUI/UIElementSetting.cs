@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 using Microsoft.Xna.Framework;
@@ -49,7 +50,7 @@ namespace MonoProtoFramework.GUI
         public override string ToString()
         {
             var builder = new StringBuilder();
-            builder.Append(Name + "," + scaledPosition.X + "," + scaledPosition.Y);
+            builder.Append(Name + "," + scaledPosition.X.ToString(CultureInfo.InvariantCulture) + "," + scaledPosition.Y.ToString(CultureInfo.InvariantCulture));
             if (!String.IsNullOrEmpty(TextureName))
             { 
                 builder.Append("," + TextureName);
