@@ -22,7 +22,7 @@ namespace MonoProtoFramework.GUI {
             if (split.Length == 3) {
                 this.scaledPosition = new Vector2(UtilityFunctions.ParseFloat(split[1]), UtilityFunctions.ParseFloat(split[2]));
                 this.scaledSize = new Vector2();
-            }else {
+            }else if (split.Length > 1) {
                 this.scaledPosition = new Vector2(UtilityFunctions.ParseFloat(split[1]), UtilityFunctions.ParseFloat(split[2]));
                 this.scaledSize = new Vector2(UtilityFunctions.ParseFloat(split[3]), UtilityFunctions.ParseFloat(split[4]));
                 // The style field is optional.
