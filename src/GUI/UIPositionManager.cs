@@ -281,7 +281,8 @@ namespace MonoProtoFramework.GUI
 				if (BaseGame.mouseInput.GetScrollWheelDifference() > 0)
 				{
 					UIPositionManager.MoveDownList();
-					while ((UIPositionManager.UIPositions[UIPositionManager.CurrentPositionToEdit].element == ElementUsage.PC_Specific && BaseGame.LastUsedController) || (UIPositionManager.UIPositions[UIPositionManager.CurrentPositionToEdit].element == ElementUsage.GC_Specific && !BaseGame.LastUsedController))
+					int steps = 0;
+					while (steps++ < UIPositionManager.ElementDropdown.OptionCount && ((UIPositionManager.UIPositions[UIPositionManager.CurrentPositionToEdit].element == ElementUsage.PC_Specific && BaseGame.LastUsedController) || (UIPositionManager.UIPositions[UIPositionManager.CurrentPositionToEdit].element == ElementUsage.GC_Specific && !BaseGame.LastUsedController)))
 					{
 						UIPositionManager.MoveDownList();
 					}
@@ -289,7 +290,8 @@ namespace MonoProtoFramework.GUI
 				if (BaseGame.mouseInput.GetScrollWheelDifference() < 0)
 				{
 					UIPositionManager.MoveUpList();
-					while ((UIPositionManager.UIPositions[UIPositionManager.CurrentPositionToEdit].element == ElementUsage.PC_Specific && BaseGame.LastUsedController) || (UIPositionManager.UIPositions[UIPositionManager.CurrentPositionToEdit].element == ElementUsage.GC_Specific && !BaseGame.LastUsedController))
+					int steps2 = 0;
+					while (steps2++ < UIPositionManager.ElementDropdown.OptionCount && ((UIPositionManager.UIPositions[UIPositionManager.CurrentPositionToEdit].element == ElementUsage.PC_Specific && BaseGame.LastUsedController) || (UIPositionManager.UIPositions[UIPositionManager.CurrentPositionToEdit].element == ElementUsage.GC_Specific && !BaseGame.LastUsedController)))
 					{
 						UIPositionManager.MoveUpList();
 					}
