@@ -56,7 +56,7 @@ namespace MonoProtoFramework
                 {
                     start = BaseGame.allSprites.compactSprites.Count - 1;
                 }
-                for (int i = start - 1; i >= 0; i--)
+                for (int i = start - 1, tries = 0; i >= 0 && tries <= BaseGame.allSprites.compactSprites.Count; i--, tries++)
                 {
                     if (IsCompactSpriteTileStampCompatible(i))
                     {
@@ -66,7 +66,7 @@ namespace MonoProtoFramework
                     else if(i == 0)
                     {
                         // Setting i to Count makes the loop's decrement restart at the last index,
-                        // so the search wraps. If no sheet is compatible, this loops forever.
+                        // so the search wraps. If no sheet is compatible, the try count ends it.
                         i = BaseGame.allSprites.compactSprites.Count;
                     }
                 }
@@ -75,12 +75,12 @@ namespace MonoProtoFramework
             {
                 int start = GetCompactSpriteThatUsesImage(paletteImage);
                 // When the current sheet is the last one, the search starts again from the
-                // beginning. The scan begins at start + 1, so index 0 is skipped.
+                // beginning. The scan begins at start + 1, so index 0 is tried.
                 if (start == BaseGame.allSprites.compactSprites.Count - 1)
                 {
-                    start = 0;
+                    start = -1;
                 }
-                for (int i = start + 1; i < BaseGame.allSprites.compactSprites.Count ; i++)
+                for (int i = start + 1, tries = 0; i < BaseGame.allSprites.compactSprites.Count && tries <= BaseGame.allSprites.compactSprites.Count; i++, tries++)
                 {
                     if (IsCompactSpriteTileStampCompatible(i))
                     {
@@ -89,9 +89,9 @@ namespace MonoProtoFramework
                     }
                     else if (i == BaseGame.allSprites.compactSprites.Count-1)
                     {
-                        // Setting i to 0 makes the increment restart at index 1, so the search
-                        // wraps. If no sheet is compatible, this never ends.
-                        i = 0;
+                        // Setting i to -1 makes the increment restart at index 0, so the search
+                        // wraps. If no sheet is compatible, the try count ends it.
+                        i = -1;
                     }
                 }
             }
