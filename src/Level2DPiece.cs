@@ -61,7 +61,7 @@ namespace MonoProtoFramework
         }
         /// <summary>
         /// Only the stored angle changes here; the collision box keeps its old corners until
-        /// SetRotation is called.
+        /// SetRotation or AdjustDestination is called.
         /// </summary>
         public virtual void AdjustRotation(float adjustvalue)
         {
@@ -77,13 +77,16 @@ namespace MonoProtoFramework
         }
 
         /// <summary>
-        /// Collision is built from the position once and is not moved by this, so it stays where
-        /// the piece was created.
+        /// Collision, when present, is rebuilt at the new position so it follows the piece.
         /// </summary>
         public virtual void AdjustDestination(float x, float y)
         {
             destination.X += x;
             destination.Y += y;
+            if (Collision != null)
+            {
+                Collision = new Level2DCollision(destination, sprite.sourcerect, rotation);
+            }
         }
 
         public float Scale
