@@ -39,9 +39,11 @@ namespace MonoProtoFramework
             this.text = text;
             fontOverride = font;
             currentposition = startpos;
-            // This constructor reads BaseGame.gametime without a null check, unlike the other
-            // overload.
-            starttime = BaseGame.gametime.TotalGameTime.TotalSeconds;
+            // A missing game time counts as time zero, as in the other overload.
+            if (BaseGame.gametime != null)
+                starttime = BaseGame.gametime.TotalGameTime.TotalSeconds;
+            else
+                starttime = 0;
             positiondelta = changepos;
             this.duration = duration;
             fadeSetting = fadeout;
