@@ -240,7 +240,7 @@ namespace MonoProtoFramework.NewSprites
                     // The length limit allows a separator plus up to two digits after the base
                     // name. For "walk" it accepts "walk_0" through "walk_99" and rejects longer
                     // names that only start with "walk".
-                    if (kvp.Key.StartsWith(matchName) && kvp.Key.Length <= matchName.Length + 3)
+                    if (kvp.Key.StartsWith(matchName + "_") && kvp.Key.Length <= matchName.Length + 3)
                     {
                         // The +1 skips the '_' before the number. For "walk_07" the index is 7.
                         frameNames.Add(UtilityFunctions.ParseInt(kvp.Key.Substring(matchName.Length+1)), kvp.Key);
@@ -325,9 +325,9 @@ namespace MonoProtoFramework.NewSprites
             Ended = false;
             count = 0;
             frame = 0;
-            // After a reset the current DefaultFrameLength becomes the override, which replaces
-            // any length that was passed to Get.
-            OverrideFrameLength = DefaultFrameLength;
+            // After a reset the current DefaultFrameLength becomes the override (or none when it is 0),
+            // which replaces any length that was passed to Get.
+            OverrideFrameLength = DefaultFrameLength != 0 ? DefaultFrameLength : (int?)null;
 
             UpdateSpriteFrame();
         }
