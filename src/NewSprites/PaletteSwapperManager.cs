@@ -214,10 +214,10 @@ namespace MonoProtoFramework.NewSprites
 								Color destination = collections[row].GetColor(rowId, c);
 								// Each original colour maps to one texel: blue picks one of 64
 								// 32x32 tiles (8 across), red and green divided by 8 pick the
-								// texel inside it. For origin (16, 40, 9): tile (1*32, 0) plus (2,
-								// 5) gives (34, 5).
+								// texel inside it. For origin (16, 40, 9): tile (2*32, 0) plus (2,
+								// 5) gives (66, 5).
 								Vector2 myPos = new Vector2(origin.R / 8f, origin.G / 8f);
-								Vector2 senderPos = new Vector2((origin.B % 8) * 32, ((int)Math.Floor(origin.B / 32f)) * 32);
+								Vector2 senderPos = new Vector2(((origin.B / 4) % 8) * 32, ((int)Math.Floor(origin.B / 32f)) * 32);
 								if (pass == 0) { }
 								else frame.Draw(myPos + senderPos, destination, 0, null, SpriteEffects.None, true);
 							}
