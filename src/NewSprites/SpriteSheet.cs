@@ -302,7 +302,7 @@ namespace MonoProtoFramework.NewSprites
                 // The crop rectangle holds left, top, right and bottom as X, Y, Width and Height.
                 // The destination moves and shrinks by the same amounts multiplied by the scale.
                 source = new Rectangle(source.X + cropInLTRB.Value.X, source.Y + cropInLTRB.Value.Y,
-                   source.Width - cropInLTRB.Value.X - cropInLTRB.Value.X - cropInLTRB.Value.Width, source.Height - cropInLTRB.Value.Y - cropInLTRB.Value.Height);
+                   source.Width - cropInLTRB.Value.X - cropInLTRB.Value.Width, source.Height - cropInLTRB.Value.Y - cropInLTRB.Value.Height);
 
                 loc.X += (int)(cropInLTRB.Value.X * scale.X);
                 loc.Y += (int)(cropInLTRB.Value.Y * scale.Y);
@@ -337,7 +337,7 @@ namespace MonoProtoFramework.NewSprites
                     if (Emission != null)
                         Renderer.Instance.HasAddedActualEmissionSprite = true;
                     else if (AutoBlackEmission)
-                        c = Color.Black * ((float)c.A);
+                        c = Color.Black * (c.A / 255f);
 
                     if(relativePartialSource != null)
                         Renderer.Instance.EmissionSprites.Add(new DrawData(spr, loc, c, rotation, origin == null ? spr.Origin : origin.Value, spriteEffect, relativePartialSource, relativePartialSourcePercent, cropInLTRB, false, forceScale)
@@ -363,7 +363,7 @@ namespace MonoProtoFramework.NewSprites
             // seasonal versions can also queue emission and mask from this path.
             if(Seasonals != null && SeasonSpriteManager.CURRENT_SEASON <= 4 && checkAlts)
             {
-                Seasonals[SeasonSpriteManager.CURRENT_SEASON].Draw(location, color, rotation, origin, spriteEffect, false, relativePartialSource, false, null, null);
+                Seasonals[SeasonSpriteManager.CURRENT_SEASON].Draw(location, color, rotation, origin, spriteEffect, false, relativePartialSource, relativePartialSourcePercent, null, null);
                 return;
             }
 
@@ -375,7 +375,7 @@ namespace MonoProtoFramework.NewSprites
 
             if (cropInLTRB != null)
                 source = new Rectangle(source.X + cropInLTRB.Value.X, source.Y + cropInLTRB.Value.Y,
-                    source.Width - cropInLTRB.Value.X - cropInLTRB.Value.X - cropInLTRB.Value.Width, source.Height - cropInLTRB.Value.Y - cropInLTRB.Value.Height);
+                    source.Width - cropInLTRB.Value.X - cropInLTRB.Value.Width, source.Height - cropInLTRB.Value.Y - cropInLTRB.Value.Height);
 
             Vector2 scale;
             if (forceScale != null)
