@@ -127,7 +127,7 @@ namespace MonoProtoFramework.NewSprites
             }
 
             // Only Auto and Custom get ID arrays. Any lookup under SpriteTypes.Old throws
-            // KeyNotFoundException. LoadOrigins does exactly that whenever origins.txt has lines.
+            // KeyNotFoundException. LoadOrigins checks for the key before indexing.
             SpritesById = new Dictionary<SpriteTypes, SpriteFrame[]>();
             SpritesById.Add(SpriteTypes.Auto,new SpriteFrame[MaxAuto+1]);
             SpritesById.Add(SpriteTypes.Custom,new SpriteFrame[MaxCustom+1]);
@@ -340,7 +340,7 @@ namespace MonoProtoFramework.NewSprites
             for (int i = 0; i < origins.Length; i++)
             {
 
-                if (SpritesById[SpriteTypes.Old][i] != null)
+                if (HasSpriteFrame(i, SpriteTypes.Old))
                 {
                     string[] split = origins[i].Split(',');
                     SpritesById[SpriteTypes.Old][i].Origin =
