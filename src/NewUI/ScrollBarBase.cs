@@ -110,7 +110,7 @@ namespace MonoProtoFramework.NewUI {
                                 // later mouse deltas divided by dragRatio give an absolute scroll
                                 // value.
                                 if (ScrollableElement.ContentSize.Y > ScrollableElement.ViewPortSize.Y)
-                                    grabPosition.Y -= ScrollableElement.ScrollPosition.Y * dragRatio;
+                                    grabPosition.Y -= (InvertVertical ? -1 : 1) * ScrollableElement.ScrollPosition.Y * dragRatio;
                             }
                         }
                     } else if (direction == Directions.Horizontal) {
