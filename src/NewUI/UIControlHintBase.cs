@@ -101,7 +101,7 @@ namespace MonoProtoFramework.NewUI
             if (buttonPosition == ButtonPosition.Left)
                 spriteKeyBackR = new UISprite(this, SpriteGroup, "left_key_right", Point.Zero) { NeverDim = mode == Modes.Paper };
             else
-                spriteKeyBackR = new UISprite(this, SpriteGroup, "left_key_left", Point.Zero) { NeverDim = mode == Modes.Paper, SpriteEffect = SpriteEffects.FlipVertically };
+                spriteKeyBackR = new UISprite(this, SpriteGroup, "left_key_left", Point.Zero) { NeverDim = mode == Modes.Paper, SpriteEffect = SpriteEffects.FlipHorizontally };
 
             // Button circle
             spriteButtonBack = new UISprite(this, SpriteGroup, "left_button", Point.Zero) { Visible = false, NeverDim = mode == Modes.Paper };
@@ -119,7 +119,7 @@ namespace MonoProtoFramework.NewUI
             // flipped right cap.
             if (buttonPosition == ButtonPosition.BottomMiddle)
             {
-                spriteLeft = new UISprite(this, SpriteGroup, "right", Point.Zero) { NeverDim = mode == Modes.Paper, SpriteEffect = SpriteEffects.FlipVertically };
+                spriteLeft = new UISprite(this, SpriteGroup, "right", Point.Zero) { NeverDim = mode == Modes.Paper, SpriteEffect = SpriteEffects.FlipHorizontally };
                 // Move everything down
                 spriteButton.Align(Aligns.TM);
                 // Shifts the key pieces 18 pixels down, below the description. labelKey gets 22 so
