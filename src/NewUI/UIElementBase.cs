@@ -754,7 +754,18 @@ namespace MonoProtoFramework.NewUI
 
         public UIElementBase OffsetBelowPreviousChild(int adjustment = 0)
         {
-            int lowest = LowestChildBottom();
+            int lowest = 0;
+            if (Parent != null)
+                foreach (UIElementBase sibling in Parent.children)
+                {
+                    if (sibling == this)
+                        break;
+                    if (sibling.IgnoreSizeAndPosition)
+                        continue;
+                    if (sibling.VAlign != VAligns.Bottom)
+                        lowest = MathHelper.Max(lowest, sibling.Offset.Bottom);
+                    lowest = sibling.LowestChildBottom(lowest);
+                }
             Offset.Location = new Point(0, lowest + adjustment);
 
             return this;
@@ -959,10 +970,6 @@ namespace MonoProtoFramework.NewUI
         {
             this.game = game;
 
-            // Removal requests apply only to the frame they are made in; they are cleared at the
-            // start of this element's own Update, after its parent has already checked them.
-            ListsToRemoveThisElementFrom.Clear();
-
             UpdateShake();
 
             // Features update even for disabled elements; a removal request takes effect only
@@ -1059,6 +1066,11 @@ namespace MonoProtoFramework.NewUI
                         child.OnDestroy();
                 children.RemoveAll(c => c.ReadyToDestroy || c.ShouldRemoveFromThisList(children));
             }
+
+            // Removal requests apply only to the frame they are made in; they are cleared once
+            // this element has checked its children against them.
+            foreach (UIElementBase child in children)
+                child.ListsToRemoveThisElementFrom.Clear();
 
             // JustSelected is true only during the Update after SelectAction.
             JustSelected = false;
@@ -1353,11 +1365,11 @@ namespace MonoProtoFramework.NewUI
                 Animation = Animations.None;
                 AnimationBlockClosingRoot = false;
                 animateTime = 0;
-                // The finish callback is cleared after invoking, so it fires once; a callback that
-                // starts a new AnimateIn keeps its own callback only if it is passed through
-                // AnimateIn, which overwrites this field.
-                actionOnAnimationFinish?.Invoke();
+                // The finish callback is cleared before invoking, so it fires once; a callback that
+                // starts a new AnimateIn keeps the new callback passed through AnimateIn.
+                Action finishedAction = actionOnAnimationFinish;
                 actionOnAnimationFinish = null;
+                finishedAction?.Invoke();
             }
         }
 
