@@ -155,7 +155,7 @@ namespace MonoProtoFramework.NewUI {
                 AmountMovedThisFrame = Element.MousePositionInside - MousePositionInsideLastFrame;
             } else {
                 AmountMovedThisFrame = Element.Position.Location - lastPosition;
-                AmountMovedSinceGrab = Element.Offset.Location - last;
+                AmountMovedSinceGrab = Element.Offset.Location - ElementOffsetWhenGrabbed;
             }
             if (doNotMoveElement) Element.Offset.Location = last;
             Element.UpdatePosition(true);
