@@ -101,7 +101,7 @@ namespace MonoProtoFramework.NewUI {
                 }
             }
             clickedToMouseSelect = selected;
-            if (setElementAsSelected) Element.Root.Select(Element);
+            if (setElementAsSelected && selected) Element.Root.Select(Element);
             if (instantAnimation) {
                 // The lerp jumps straight to its end value, and EnabledUpdate runs immediately so
                 // the offset matches it in the same frame.
