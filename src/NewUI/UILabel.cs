@@ -825,6 +825,8 @@ namespace MonoProtoFramework.NewUI
                                 charactersToWrite += 0.6f * typewriterSpeed;
                                 if (charactersToWrite >= maxChars)
                                     charactersToWrite = maxChars;
+                                for (int k = previousCharactesToWrite + 1; k < (int)charactersToWrite; k++)
+                                    if (GetCharacter(k)?[0] == INSTRUCTIONCHAR) { charactersToWrite = k; break; }
                             }
                             else WaitForButtonPress = true;
 
@@ -1087,7 +1089,7 @@ namespace MonoProtoFramework.NewUI
         public void ActualDraw(BaseGame game, Color color, Matrix? matrix = null)
         {
             // Empty text returns before touching the effect or the batch.
-            if (RawText.Length == 0)
+            if (invalid || RawText.Length == 0)
                 return;
             effect.Parameters["pixel"].SetValue(Vector2.One / TextDraw.TextureDimensions.ToVector2());
             effect.Parameters["antiAliasValue"].SetValue(TextAntiAliasingPercent / 100f);
@@ -1371,6 +1373,8 @@ namespace MonoProtoFramework.NewUI
                         bool firstCharacterDraw = countCharacters >= (overrideCharacterLimit.HasValue ? overrideCharacterLimit.Value : charactersToWrite);
                         if (BIONIC_BOLD_ENABLED && bioReadCharacterCount < boldAllowance)
                             bold = true;
+                        else if (BIONIC_BOLD_ENABLED)
+                            bold = allBold;
 
                         bool add = true;
                         if (sb != null && !firstCharacterDraw)
