@@ -696,6 +696,8 @@ namespace MonoProtoFramework.NewUI
                     root.InvokeAfterClose();
                 tempRemoveRoots.Clear();
             }
+            if (roots.Count == 0)
+                AwaitCloseRoots = 0;
             if (AwaitCloseRoots > 0)
             {
                 if (CurrentRoot != null)
