@@ -301,12 +301,12 @@ namespace MonoProtoFramework.NewUI
 				{
 					Point scale = Point.Zero;
 					int j, k;
-					for (k = 0; k < (repeat == Repeats.Y ? 1 : Offset.Width - GridSize * 2); k += Source[i].Width)
+					for (k = 0; k < (repeat == Repeats.Y ? 1 : Offset.Width - GridSize * 2); k += Math.Abs(Source[i].Width))
 					{
 						if (repeat != Repeats.Y) scale.X = MathHelper.Clamp(Offset.Width - GridSize * 2 - k, 0, Source[i].Width);
 						else scale.X = Source[i].Width;
 
-						for (j = 0; j < (repeat == Repeats.X ? 1 : Offset.Height - GridSize * 2); j += Source[i].Height)
+						for (j = 0; j < (repeat == Repeats.X ? 1 : Offset.Height - GridSize * 2); j += Math.Abs(Source[i].Height))
 						{
 							if (repeat != Repeats.X) scale.Y = MathHelper.Clamp(Offset.Height - GridSize * 2 - j, 0, Source[i].Height);
 							else scale.Y = Source[i].Height;
