@@ -47,14 +47,16 @@ namespace MonoProtoFramework.NewUI
         }
 
         /// <summary>
-        /// With a null group or name no sprite is created here, so UpdateAutoSize and later members
-        /// depend on Sprite being set some other way.
+        /// With a null group or name an empty sprite is created here, as in the constructors
+        /// without a sprite name.
         /// </summary>
         public UISprite(UIElementBase parent, string group, string name, Point position)
             : base(parent, new Rectangle(position, Point.Zero), false)
         {
             if (group != null && name != null)
                 Sprite = new NewSprite(group, name);
+            else
+                Sprite = new NewSprite();
             UpdateAutoSize();
         }
 
