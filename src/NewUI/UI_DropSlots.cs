@@ -82,7 +82,7 @@ namespace MonoProtoFramework.NewUI {
             float dist = float.MaxValue;
             UIElementBase toPlace = null;
             foreach (UIElementBase pos in slots.Keys) {
-                if (slots[pos] != null) continue;
+                if (slots[pos] != null && slots[pos] != elementToPlace) continue;
                 if (Vector2.Distance(pos.Position.Location.ToVector2(), v) < dist) {
                     dist = Vector2.Distance(pos.Position.Location.ToVector2(), v);
                     toPlace = pos;
@@ -95,7 +95,7 @@ namespace MonoProtoFramework.NewUI {
             slots[toPlace] = elementToPlace;
             // The slot position is converted into the element's parent's coordinates, so it can be
             // assigned directly as the element's offset.
-            return elementToPlace.Parent.Position.Location - Position.Location + toPlace.Offset.Location;
+            return Position.Location - elementToPlace.Parent.Position.Location + toPlace.Offset.Location;
         }
 
         /// <summary>
@@ -111,7 +111,7 @@ namespace MonoProtoFramework.NewUI {
             if (slots[pos] == null) {
                 Release(elementToPlace);
                 slots[pos] = elementToPlace;
-                return elementToPlace.Parent.Position.Location - Position.Location + pos.Offset.Location;
+                return Position.Location - elementToPlace.Parent.Position.Location + pos.Offset.Location;
             }
             return null;
         }
