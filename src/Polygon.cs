@@ -3,6 +3,7 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -238,13 +239,13 @@ namespace MonoProtoFramework
             body.Append("v2_");
             foreach (Node node in Nodes)
             {
-                body.Append(node.Position.X);
+                body.Append(node.Position.X.ToString(CultureInfo.InvariantCulture));
                 body.Append(",");
-                body.Append(node.Position.Y);
+                body.Append(node.Position.Y.ToString(CultureInfo.InvariantCulture));
                 body.Append(",");
-                body.Append(node.Width);
+                body.Append(node.Width.ToString(CultureInfo.InvariantCulture));
                 body.Append(",");
-                body.Append(node.Speed);
+                body.Append(node.Speed.ToString(CultureInfo.InvariantCulture));
                 body.Append(",");
             }
             // Drops the comma after the last node's speed.
@@ -353,7 +354,7 @@ namespace MonoProtoFramework
                             // The new node takes the average width of its neighbours and the speed
                             // of the node before it. It is then grabbed at once so it follows the
                             // mouse.
-                            Nodes.Insert(addNewNodeAfter + 1, new Node(pos.X, pos.Y, (Nodes[addNewNodeAfter].Width + Nodes[addNewNodeAfter + 1].Width) / 2, Nodes[addNewNodeAfter].Speed));
+                            Nodes.Insert(addNewNodeAfter + 1, new Node(pos.X, pos.Y, (Nodes[addNewNodeAfter].Width + Nodes[(addNewNodeAfter + 1) % Nodes.Count].Width) / 2, Nodes[addNewNodeAfter].Speed));
                             selectedNode = addNewNodeAfter + 1;
                             addNewNodeAfter = -1;
                             state = States.Grabbed;
