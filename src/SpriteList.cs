@@ -59,6 +59,7 @@ namespace MonoProtoFramework
             sourceimages = new List<string>();
             tagNames = new List<string>();
             tileRects = new List<TileRectSet>();
+            tileUIBoxes = new List<TileRectSet>();
             TileStamps = new List<TileStamp>();
             compactSprites = new List<CompactSpriteGenerator>();
             expandedSprites = new List<Sprite>();
