@@ -511,6 +511,12 @@ namespace MonoProtoFramework
 
                     string fileName = BaseGame.GetTexture(currentImage).FileName;
                     SpriteSelectionMode theMode = (SpriteSelectionMode)(IsExpandedSpriteMode() ? SpriteSelectionMode.GENERATED : SpriteSelectionMode.HAND_CREATED);
+                    // The checker and the exporter share the static caches, so a running check
+                    // is let finish before exporting.
+                    if (checkspriteThread != null && checkspriteThread.IsAlive)
+                    {
+                        checkspriteThread.Join();
+                    }
                     // ForceProcess is static and read by CheckFileNeedsProcessing. It is set only
                     // around this single export, so that run rewrites every matching file
                     // regardless of timestamps.
@@ -707,7 +713,7 @@ namespace MonoProtoFramework
 
                     // Nothing below runs when no list is loaded or the current index is past its
                     // list's end. That includes the remaining key handling and mode updates.
-                    if (currentSpriteListIdx == -1 || ((int)selectMode == 0 ? (CurrentSpriteList.expandedSprites.Count <= CurrentGeneratedSpriteIndex) : (CurrentSpriteList.sprites.Count <= CurrentSpriteIndex)))
+                    if (currentSpriteListIdx == -1 || ((int)selectMode == 0 ? (CurrentGeneratedSpriteIndex < 0 || CurrentSpriteList.expandedSprites.Count <= CurrentGeneratedSpriteIndex) : (CurrentSpriteList.sprites.Count <= CurrentSpriteIndex)))
                         return;
 
                     if (BaseGame.WasKeyPressed(Keys.D7))
@@ -1704,7 +1710,7 @@ namespace MonoProtoFramework
                 }
             }
 
-            if (BaseGame.WasKeyPressed(Keys.L))
+            if (BaseGame.WasKeyPressed(Keys.L) && (LastSelectedSprite != -1 || selectMode == SpriteSelectionMode.HAND_CREATED))
             {
                 // The snap flag makes the camera recentre even when the sprite is already visible.
                 forceCameraSnap = true;
@@ -1894,7 +1900,7 @@ namespace MonoProtoFramework
         
         /// <summary>
         /// Returns the bounding box of all selected sprites. The indices are read from
-        /// expandedSprites, whichever list is currently shown. The -1 X marks "not yet seeded" for
+        /// the list currently shown. The -1 X marks "not yet seeded" for
         /// the first sprite, and an empty selection returns (-1,-1,0,0).
         /// </summary>
         private Rectangle GetSelectedSpriteExtents()
@@ -1905,33 +1911,33 @@ namespace MonoProtoFramework
             {
                 if (extents.X == -1)
                 {
-                    extents = new Rectangle(CurrentSpriteList.expandedSprites[idx].sourcerect.X,
-                        CurrentSpriteList.expandedSprites[idx].sourcerect.Y,
-                        CurrentSpriteList.expandedSprites[idx].sourcerect.Width,
-                        CurrentSpriteList.expandedSprites[idx].sourcerect.Height);
+                    extents = new Rectangle(listForInfo[idx].sourcerect.X,
+                        listForInfo[idx].sourcerect.Y,
+                        listForInfo[idx].sourcerect.Width,
+                        listForInfo[idx].sourcerect.Height);
                 }
 
                 // Moving the left edge left widens the box by the same amount, so its right edge
                 // stays fixed. Example: a box at X=50, W=20 and a sprite at X=30 give X=30, W=40.
-                if (CurrentSpriteList.expandedSprites[idx].sourcerect.X < extents.X)
+                if (listForInfo[idx].sourcerect.X < extents.X)
                 {
-                    extents.Width += CurrentSpriteList.expandedSprites[idx].sourcerect.X - extents.X;
-                    extents.X = CurrentSpriteList.expandedSprites[idx].sourcerect.X;
+                    extents.Width += extents.X - listForInfo[idx].sourcerect.X;
+                    extents.X = listForInfo[idx].sourcerect.X;
                 }
-                if (CurrentSpriteList.expandedSprites[idx].sourcerect.Y < extents.Y)
+                if (listForInfo[idx].sourcerect.Y < extents.Y)
                 {
-                    extents.Height += CurrentSpriteList.expandedSprites[idx].sourcerect.Y - extents.Y;
-                    extents.Y = CurrentSpriteList.expandedSprites[idx].sourcerect.Y;
+                    extents.Height += extents.Y - listForInfo[idx].sourcerect.Y;
+                    extents.Y = listForInfo[idx].sourcerect.Y;
                 }
                 // The right edge grows to cover the sprite. Example: a box spanning 30..70 and a
                 // sprite spanning 60..90 make W=60.
-                if (CurrentSpriteList.expandedSprites[idx].sourcerect.X + CurrentSpriteList.expandedSprites[idx].sourcerect.Width > extents.X + extents.Width)
+                if (listForInfo[idx].sourcerect.X + listForInfo[idx].sourcerect.Width > extents.X + extents.Width)
                 {
-                    extents.Width += (CurrentSpriteList.expandedSprites[idx].sourcerect.X + CurrentSpriteList.expandedSprites[idx].sourcerect.Width) - (extents.X + extents.Width);
+                    extents.Width += (listForInfo[idx].sourcerect.X + listForInfo[idx].sourcerect.Width) - (extents.X + extents.Width);
                 }
-                if (CurrentSpriteList.expandedSprites[idx].sourcerect.Y + CurrentSpriteList.expandedSprites[idx].sourcerect.Height > extents.Y + extents.Height)
+                if (listForInfo[idx].sourcerect.Y + listForInfo[idx].sourcerect.Height > extents.Y + extents.Height)
                 {
-                    extents.Height += (CurrentSpriteList.expandedSprites[idx].sourcerect.Y + CurrentSpriteList.expandedSprites[idx].sourcerect.Height) - (extents.Y + extents.Height);
+                    extents.Height += (listForInfo[idx].sourcerect.Y + listForInfo[idx].sourcerect.Height) - (extents.Y + extents.Height);
                 }
             }
             return extents;
@@ -2511,8 +2517,8 @@ namespace MonoProtoFramework
                 {
                     startingPoint += stepping;
                 }
-                // The stop test compares against the whole texture's size, not the strip's size.
-                if ((startingPoint.X < 0 || startingPoint.X >= BaseGame.GetBackgroundTexture(sprite.OverallImageIndex).Width || startingPoint.Y < 0 || startingPoint.Y >= BaseGame.GetBackgroundTexture(sprite.OverallImageIndex).Height))
+                // The stop test compares against the strip's size.
+                if ((startingPoint.X < 0 || startingPoint.X >= absoluteRect.Width || startingPoint.Y < 0 || startingPoint.Y >= absoluteRect.Height))
                 {
                     break;
                 }
