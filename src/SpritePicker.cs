@@ -373,13 +373,17 @@ namespace MonoProtoFramework
                         if(tag.StartsWith("Frameskip_"))
                         {
                             // A "Frameskip_N" tag spaces frames N sprites apart, so frame 2 with
-                            // skip 3 uses base + 6. This index is not bounds-checked like the one
+                            // skip 3 uses base + 6. This index is bounds-checked like the one
                             // above.
                             frameskip = UtilityFunctions.ParseInt(tag.Replace("Frameskip_",""));
                             break;
                         }
                     }
                     spriteIdx = FilteredSpriteList[si] + (framecount*frameskip);
+                    if (spriteIdx >= BaseGame.allSprites.sprites.Count)
+                    {
+                        break;
+                    }
                 }
                 int width = BaseGame.allSprites.sprites[spriteIdx].sourcerect.Width;
                 int thisheight = BaseGame.allSprites.sprites[spriteIdx].sourcerect.Height;
