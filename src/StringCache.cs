@@ -135,7 +135,7 @@ namespace MonoProtoFramework
         /// Coin is null until Init is called. Concatenation treats null as empty, so costs cached
         /// before then keep no prefix.
         /// </summary>
-        public static string GetCost(int value) { return GetPrepend(coin, value); }
+        public static string GetCost(int value) { return GetPrepend(coin ?? string.Empty, value); }
 
         /// <summary>
         /// Takes an hour from 0 to 23. For example, 0 gives "12" + am, 9 gives "9" + am, 12 gives
