@@ -218,7 +218,7 @@ namespace MonoProtoFramework
 
             foreach (int id in allSelectedSprites)
             {
-                if (BaseGame.allSprites.GetExpandedSprite(id).sourcerect.Width != TILE_SIZE && BaseGame.allSprites.GetExpandedSprite(id).sourcerect.Height != TILE_SIZE)
+                if (BaseGame.allSprites.GetExpandedSprite(id).sourcerect.Width != TILE_SIZE || BaseGame.allSprites.GetExpandedSprite(id).sourcerect.Height != TILE_SIZE)
                 {
                     BaseGame.AddBanner("Sprite height is not the expected width or height of " + TILE_SIZE, Color.Red);
                     stampsourcerect.X = -1;
