@@ -148,8 +148,7 @@ namespace MonoProtoFramework
                     if (BaseGame.WasKeyPressed_Old(Keys.Back))
                     {
                         // After removing the last stamp the index becomes -1 and Finished is set;
-                        // Draw guards against this, but DrawOverlay indexes the list without a
-                        // check.
+                        // Draw and DrawOverlay both guard against this.
                         if (this.CurrentSpriteList.TileStamps.Count > 0)
                         {
                             this.UnsavedChanges = true;
@@ -162,6 +161,10 @@ namespace MonoProtoFramework
                             else if (this.currentStampIdx >= this.CurrentSpriteList.TileStamps.Count)
                             {
                                 this.SetCurrentStamp(this.currentStampIdx - 1);
+                            }
+                            else
+                            {
+                                this.SetCurrentStamp(this.currentStampIdx);
                             }
                         }
                     }
@@ -230,6 +233,8 @@ namespace MonoProtoFramework
         /// </summary>
         public void DrawOverlay(BaseGame game)
         {
+            if (currentStampIdx < 0 || currentStampIdx >= this.CurrentSpriteList.TileStamps.Count)
+                return;
             game.DrawString(BaseGame.GetAutoReloadedTexture(CurrentSpriteList.TileStamps[currentStampIdx].GetImageInTileStamp()).FileName, new Vector2(10, BaseGame.GameWindowHeight - 40), Color.White);
             if (tagMode)
             {
