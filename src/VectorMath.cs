@@ -619,9 +619,9 @@ namespace MonoProtoFramework
             var b = Vector2.One + value;
             // Blends toward the new velocity; an elasticityStrength of 1 replaces it outright.
             velocity += (a / (b * b) - velocity) * elasticityStrength;
-            // Normalize on a zero vector gives a zero result, so a stopped velocity is not raised
+            // A zero vector has no direction to normalize, so a stopped velocity is not raised
             // to minSpeed.
-            if (minSpeed > 0f && velocity.Length() < minSpeed)
+            if (minSpeed > 0f && velocity != Vector2.Zero && velocity.Length() < minSpeed)
             {
                 velocity.Normalize();
                 velocity *= minSpeed;
