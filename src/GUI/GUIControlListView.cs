@@ -91,6 +91,11 @@ namespace MonoProtoFramework.GUI
                     fullOptions[i].Active = true;
                 }
             }
+
+            if (filteroffset > FilteredOptions.Count - 1)
+            {
+                filteroffset = Math.Max(0, FilteredOptions.Count - 1);
+            }
         }
         public override void ResetToDefault()
         {
@@ -111,8 +116,8 @@ namespace MonoProtoFramework.GUI
                 if (BaseGame.mouseInput.GetScrollWheelDifference()<0)
                 {
                     // Scrolling stops with the last filtered option still at the top, so the list
-                    // never scrolls to empty. The offset is not clamped when the filter shrinks
-                    // the list.
+                    // never scrolls to empty. The offset is clamped when the filter shrinks the
+                    // list.
                     if (filteroffset<FilteredOptions.Count-1)
                     {
                         filteroffset++;
