@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 using Microsoft.Xna.Framework;
@@ -258,7 +259,7 @@ namespace MonoProtoFramework.GUI
         public override string ToString()
         {
             var builder = new StringBuilder();
-            builder.Append(Name + "," + scaledPosition.X + "," + scaledPosition.Y + "," + scaledSize.X + "," + scaledSize.Y);
+            builder.Append(Name + "," + scaledPosition.X.ToString(CultureInfo.InvariantCulture) + "," + scaledPosition.Y.ToString(CultureInfo.InvariantCulture) + "," + scaledSize.X.ToString(CultureInfo.InvariantCulture) + "," + scaledSize.Y.ToString(CultureInfo.InvariantCulture));
             if (!string.IsNullOrEmpty(TextureName))
             { 
                 builder.Append("," + TextureName);

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Text;
 using Microsoft.Xna.Framework;
 
@@ -12,7 +13,7 @@ namespace MonoProtoFramework.GUI {
 
         public override string ToString() {
             StringBuilder result = new StringBuilder();
-            result.Append(this.Name + "," + this.scaledPosition.X + "," + this.scaledPosition.Y + "," + this.scaledSize.X + "," + this.scaledSize.Y + "," + tileboxStyle);
+            result.Append(this.Name + "," + this.scaledPosition.X.ToString(CultureInfo.InvariantCulture) + "," + this.scaledPosition.Y.ToString(CultureInfo.InvariantCulture) + "," + this.scaledSize.X.ToString(CultureInfo.InvariantCulture) + "," + this.scaledSize.Y.ToString(CultureInfo.InvariantCulture) + "," + tileboxStyle);
             return result.ToString();
         }
         public override void ParseLine(string line) {
