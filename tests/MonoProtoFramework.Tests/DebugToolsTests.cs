@@ -69,6 +69,20 @@ namespace MonoProtoFramework.Tests
             });
         }
 
+        /// <summary>
+        /// A part of a command's name given to RunCommand runs the command it starts, whatever the
+        /// prompt holds.
+        /// </summary>
+        [Fact]
+        public void RunCommandCompletesThePartNameItIsGiven()
+        {
+            WithConsole(before =>
+            {
+                Command.RunCommand("forcecr");
+                Assert.Equal("> forcecrash", ConsoleOutput[before]);
+            });
+        }
+
         [Fact]
         public void ScreenshotCommandSavesTheFrameDrawnToTheScreenAsAPng()
         {

@@ -116,6 +116,33 @@ namespace MonoProtoFramework.Tests
             Frame();
             Assert.Equal(frames + 1, BaseGame.UpdateFrames);
         }
+
+        /// <summary>
+        /// L in the sprite list editor (F11) jumps to the sprite it was last left on; in generated
+        /// mode (F5), before the editor was ever left, it keeps the current sprite.
+        /// </summary>
+        [Fact]
+        public void LInGeneratedModeBeforeTheEditorWasLeftKeepsTheSprite()
+        {
+            SpriteListEditor editor = BaseGame.spriteListEditor;
+            typeof(SpriteListEditor).GetField("LastSelectedSprite", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(editor, -1);
+            SetWindowActive(true);
+            Press(Keys.F11);
+            try
+            {
+                Press(Keys.F5);
+                int current = editor.CurrentGeneratedSpriteIndex;
+                Press(Keys.L);
+                Assert.Equal(current, editor.CurrentGeneratedSpriteIndex);
+            }
+            finally
+            {
+                Press(Keys.F5);
+                Press(Keys.F11);
+                BaseGame.camera.ResetToScreenSize();
+            }
+        }
+
         /// <summary>
         /// The console's profiling commands, run before the game has stored a frame, and their
         /// views drawn as the game draws them.

@@ -178,6 +178,25 @@ namespace MonoProtoFramework.Tests
         }
 
         /// <summary>
+        /// Shift+7 in hand-made mode makes a sprite over the selected hand sprites' extents, also
+        /// when one of them lies left of the first one selected.
+        /// </summary>
+        [Fact]
+        public void SelectedHandSpritesExtentsCoverThemAll()
+        {
+            SpriteListEditor editor = BaseGame.spriteListEditor;
+            HashSet<int> selected = editor.GetSelectedSprites();
+            selected.Clear();
+            selected.Add(1);
+            selected.Add(0);
+            typeof(SpriteListEditor).GetMethod("UpdateList", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(editor, null);
+            object extents = typeof(SpriteListEditor).GetMethod("GetSelectedSpriteExtents", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(editor, null);
+            selected.Clear();
+
+            Assert.Equal(Microsoft.Xna.Framework.Rectangle.Union(EditorList.sprites[0].sourcerect, EditorList.sprites[1].sourcerect), extents);
+        }
+
+        /// <summary>
         /// Exporting a hand-cut sprite renders it and writes it through Magick.NET as a PNG of its
         /// size, under ..\..\Sprites, in Lost when no folder is prepared for its image.
         /// </summary>
