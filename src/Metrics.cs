@@ -102,47 +102,47 @@ namespace MonoProtoFramework
         internal void Draw(BaseGame game, int ypos)
         {
             double totalTime = GetTotalTime();
-            double num = 0.0;
+            double elapsedBefore = 0.0;
             SectionTiming sectionTiming = null;
             // Bars are placed side by side, with each offset and width proportional to its share
-            // of the total. With a total of 10 ms and num2 = 1230, a 2 ms section that starts
+            // of the total. With a total of 10 ms and barAreaWidth = 1230, a 2 ms section that starts
             // after 3 ms is drawn at x = 10 + 0.3 * 1230 = 379, 246 px wide.
-            int num2 = BaseGame.GameWindowWidth - 50;
+            int barAreaWidth = BaseGame.GameWindowWidth - 50;
             // This is not reset per bar. Sections with no colour of their own reuse the colour of
             // the bar before them, or white for the first bar.
-            Color white = Color.White;
+            Color barColor = Color.White;
             for (int i = 0; i < AllTimings.Count; i++)
             {
-                double num3 = AllTimings[i].timeSpan.TotalSeconds / totalTime;
-                Rectangle rectangle = new Rectangle(10 + (int)(num / totalTime * num2), ypos, (int)(num3 * num2), 30);
+                double share = AllTimings[i].timeSpan.TotalSeconds / totalTime;
+                Rectangle rectangle = new Rectangle(10 + (int)(elapsedBefore / totalTime * barAreaWidth), ypos, (int)(share * barAreaWidth), 30);
                 switch (AllTimings[i].reportSection)
                 {
                     case ReportSection.DrawScene_PreWater:
                     case ReportSection.DrawScene_PostWater:
-                        white = Color.YellowGreen;
+                        barColor = Color.YellowGreen;
                         break;
                     case ReportSection.DrawWater:
-                        white = Color.CornflowerBlue;
+                        barColor = Color.CornflowerBlue;
                         break;
                     case ReportSection.DrawEmission:
-                        white = new Color(180, 220, 255);
+                        barColor = new Color(180, 220, 255);
                         break;
                     case ReportSection.DrawBloom:
-                        white = Color.White;
+                        barColor = Color.White;
                         break;
                     case ReportSection.DrawLighting:
-                        white = new Color(255, 255, 128);
+                        barColor = new Color(255, 255, 128);
                         break;
                     case ReportSection.DrawFinal:
-                        white = Color.IndianRed;
+                        barColor = Color.IndianRed;
                         break;
                     case ReportSection.GameDraw:
-                        white = Color.MediumPurple;
+                        barColor = Color.MediumPurple;
                         break;
                     case ReportSection.DrawMainLayerUI:
                         break;
                     case ReportSection.DrawBlurLayerUI:
-                        white = Color.Gold;
+                        barColor = Color.Gold;
                         break;
                     case ReportSection.DrawLightsMask:
                         break;
@@ -158,16 +158,16 @@ namespace MonoProtoFramework
                         break;
                 }
 
-                game.DrawColoredRectangleWithOutline(rectangle, Color.Black, white);
+                game.DrawColoredRectangleWithOutline(rectangle, Color.Black, barColor);
                 // Bars over 15% show percent and name, bars over 5% show percent only, and
                 // narrower bars get no label.
-                if (num3 > 0.15)
+                if (share > 0.15)
                 {
-                    game.DrawStyledString((num3 * 100.0).ToString("N1") + "% " + AllTimings[i].reportSection, rectangle.Center.ToVector2(), TextStyleEnum.SMALL, GUI.TextAlignment.Centre);
+                    game.DrawStyledString((share * 100.0).ToString("N1") + "% " + AllTimings[i].reportSection, rectangle.Center.ToVector2(), TextStyleEnum.SMALL, GUI.TextAlignment.Centre);
                 }
-                else if (num3 > 0.05)
+                else if (share > 0.05)
                 {
-                    game.DrawStyledString((num3 * 100.0).ToString("N1") + "%", rectangle.Center.ToVector2(), TextStyleEnum.SMALL, GUI.TextAlignment.Centre);
+                    game.DrawStyledString((share * 100.0).ToString("N1") + "%", rectangle.Center.ToVector2(), TextStyleEnum.SMALL, GUI.TextAlignment.Centre);
                 }
 
                 if (rectangle.Intersects(BaseGame.mouseInput.MousePosition))
@@ -176,7 +176,7 @@ namespace MonoProtoFramework
                     sectionTiming = AllTimings[i];
                 }
 
-                num += AllTimings[i].timeSpan.TotalSeconds;
+                elapsedBefore += AllTimings[i].timeSpan.TotalSeconds;
             }
 
             // Converted to ms only after the loop, because the bar geometry above needs seconds.
@@ -195,13 +195,13 @@ namespace MonoProtoFramework
         /// </summary>
         public double GetTotalTime()
         {
-            double num = 0.0;
+            double total = 0.0;
             for (int i = 0; i < AllTimings.Count; i++)
             {
-                num += AllTimings[i].timeSpan.TotalSeconds;
+                total += AllTimings[i].timeSpan.TotalSeconds;
             }
 
-            return num;
+            return total;
         }
     }
 
@@ -254,16 +254,16 @@ namespace MonoProtoFramework
 
         internal void Draw(BaseGame game)
         {
-            int num = 50;
+            int y = 50;
             game.DrawColoredRectangle(new Rectangle(0, 45, BaseGame.GameWindowWidth, 60), Color.Black * 0.8f);
             if (!StorePastFrames)
             {
                 game.DrawStyledString("Not storing", new Microsoft.Xna.Framework.Vector2(10f, 10f), TextStyleEnum.OUTLINED_ERROR, GUI.TextAlignment.Default);
             }
 
-            int num2 = 60;
+            int framesToAverage = 60;
             // Apart from the background, nothing is charted until more than 60 past frames exist.
-            if (PastFrames.Count > num2)
+            if (PastFrames.Count > framesToAverage)
             {
                 if (drawAverageProfile == null)
                 {
@@ -273,7 +273,7 @@ namespace MonoProtoFramework
                 // The reused object holds its own SectionTiming copies, so summing into it never
                 // changes the stored history.
                 drawAverageProfile.AllTimings.Clear();
-                for (int i = 0; i < num2; i++)
+                for (int i = 0; i < framesToAverage; i++)
                 {
                     // Walks the newest 60 frames, newest first. Bar order follows each section's
                     // first appearance in that walk.
@@ -282,18 +282,18 @@ namespace MonoProtoFramework
                         SavedProfile savedProfile = PastFrames[PastFrames.Count - 1 - i][ReportSection.GameDraw];
                         foreach (SectionTiming sectionTiming in savedProfile.AllTimings)
                         {
-                            bool flag = false;
-                            foreach (SectionTiming sectionTiming2 in drawAverageProfile.AllTimings)
+                            bool found = false;
+                            foreach (SectionTiming averaged in drawAverageProfile.AllTimings)
                             {
-                                if (sectionTiming.reportSection == sectionTiming2.reportSection)
+                                if (sectionTiming.reportSection == averaged.reportSection)
                                 {
                                     // Repeats of a section within one frame are summed as well.
-                                    sectionTiming2.timeSpan += sectionTiming.timeSpan;
-                                    flag = true;
+                                    averaged.timeSpan += sectionTiming.timeSpan;
+                                    found = true;
                                 }
                             }
 
-                            if (!flag)
+                            if (!found)
                             {
                                 drawAverageProfile.AllTimings.Add(
                                     new SectionTiming
@@ -306,27 +306,27 @@ namespace MonoProtoFramework
                     }
                 }
 
-                foreach (SectionTiming sectionTiming3 in drawAverageProfile.AllTimings)
+                foreach (SectionTiming averaged in drawAverageProfile.AllTimings)
                 {
                     // This divides by 60 even when a section or GameDraw was missing in some
                     // frames. A section taking 2 ms in only 30 of the 60 frames therefore shows as
                     // 1 ms.
-                    sectionTiming3.timeSpan = new TimeSpan(sectionTiming3.timeSpan.Ticks / num2);
+                    averaged.timeSpan = new TimeSpan(averaged.timeSpan.Ticks / framesToAverage);
                 }
 
-                game.DrawStyledString("Draw", new Microsoft.Xna.Framework.Vector2(10f, num), TextStyleEnum.OUTLINED_SPECIAL, GUI.TextAlignment.Default);
-                drawAverageProfile.Draw(game, num + 20);
-                num += 50;
+                game.DrawStyledString("Draw", new Microsoft.Xna.Framework.Vector2(10f, y), TextStyleEnum.OUTLINED_SPECIAL, GUI.TextAlignment.Default);
+                drawAverageProfile.Draw(game, y + 20);
+                y += 50;
                 // The other profiles are drawn from the current StoredProfiles, not averaged. They
                 // only hold what has been recorded since the last StoreLastFrame.
                 foreach (KeyValuePair<ReportSection, SavedProfile> keyValuePair in StoredProfiles)
                 {
                     if (keyValuePair.Key != ReportSection.GameDraw)
                     {
-                        game.DrawStyledString(keyValuePair.Key.ToString(), new Microsoft.Xna.Framework.Vector2(10f, num),
+                        game.DrawStyledString(keyValuePair.Key.ToString(), new Microsoft.Xna.Framework.Vector2(10f, y),
                             TextStyleEnum.OUTLINED_SPECIAL, GUI.TextAlignment.Default);
-                        keyValuePair.Value.Draw(game, num + 20);
-                        num += 50;
+                        keyValuePair.Value.Draw(game, y + 20);
+                        y += 50;
                     }
                 }
             }
@@ -462,7 +462,7 @@ namespace MonoProtoFramework
             for (int i = offsetFromStart; i < pastFrames.Count; i++)
             {
                 // Bar height is 10 px plus 5 px per ms, so a 16 ms frame is 90 px tall.
-                double num = GetFrameDuration(pastFrames[i]) * 5000.0;
+                double barExtraHeight = GetFrameDuration(pastFrames[i]) * 5000.0;
                 // Hover tests only X, so any height over a frame's column counts.
                 if (BaseGame.mouseInput.MousePosition.X >= point.X && BaseGame.mouseInput.MousePosition.X < point.X + widthPerFrame)
                 {
@@ -470,18 +470,18 @@ namespace MonoProtoFramework
                 }
 
                 // A selected frame shows gold even while hovered.
-                game.DrawColoredRectangle(new Rectangle(point, new Microsoft.Xna.Framework.Point(widthPerFrame, 10 + (int)num)), selectedFrame == i ? Color.Gold : mouseOverFrame == i ? Color.White : Color.Black * 0.8f);
+                game.DrawColoredRectangle(new Rectangle(point, new Microsoft.Xna.Framework.Point(widthPerFrame, 10 + (int)barExtraHeight)), selectedFrame == i ? Color.Gold : mouseOverFrame == i ? Color.White : Color.Black * 0.8f);
                 // Frames longer than 17 ms get a red outline.
                 if (GetFrameDuration(pastFrames[i]) > 0.017)
                 {
-                    game.DrawRectOutline(Color.Red, new Rectangle(point, new Microsoft.Xna.Framework.Point(widthPerFrame, 10 + (int)num)));
+                    game.DrawRectOutline(Color.Red, new Rectangle(point, new Microsoft.Xna.Framework.Point(widthPerFrame, 10 + (int)barExtraHeight)));
                 }
 
                 // The purple outline is drawn after the red one, so it covers it on frames where
                 // GameUpdate started threads.
                 if (pastFrames[i].ContainsKey(ReportSection.GameUpdate) && pastFrames[i][ReportSection.GameUpdate].ThreadsStartedThisFrame > 0)
                 {
-                    game.DrawRectOutline(Color.Purple, new Rectangle(point, new Microsoft.Xna.Framework.Point(widthPerFrame, 10 + (int)num)));
+                    game.DrawRectOutline(Color.Purple, new Rectangle(point, new Microsoft.Xna.Framework.Point(widthPerFrame, 10 + (int)barExtraHeight)));
                 }
 
                 // Each frame takes 7 px, a 5 px bar plus a 2 px gap. The bar that crosses the
@@ -505,32 +505,32 @@ namespace MonoProtoFramework
         /// </summary>
         private double GetFrameDuration(Dictionary<ReportSection, SavedProfile> frame)
         {
-            double num = 0.0;
+            double total = 0.0;
             foreach (KeyValuePair<ReportSection, SavedProfile> keyValuePair in frame)
             {
-                num += keyValuePair.Value.GetTotalTime();
+                total += keyValuePair.Value.GetTotalTime();
             }
 
-            return num;
+            return total;
         }
 
-        private void DrawFrame(BaseGame game, Dictionary<ReportSection, SavedProfile> StoredProfiles)
+        private void DrawFrame(BaseGame game, Dictionary<ReportSection, SavedProfile> frame)
         {
             // Each profile takes a 60 px row, with its label at the top and its bar 30 px below. A
             // GameUpdate entry pushes everything down one line for the thread count.
-            int num = 300;
-            game.DrawStyledString(GetFrameDuration(StoredProfiles) * 1000.0 + "ms", new Microsoft.Xna.Framework.Vector2(10f, num - 30), TextStyleEnum.OUTLINED_SPECIAL, GUI.TextAlignment.Default);
-            if (StoredProfiles.ContainsKey(ReportSection.GameUpdate))
+            int y = 300;
+            game.DrawStyledString(GetFrameDuration(frame) * 1000.0 + "ms", new Microsoft.Xna.Framework.Vector2(10f, y - 30), TextStyleEnum.OUTLINED_SPECIAL, GUI.TextAlignment.Default);
+            if (frame.ContainsKey(ReportSection.GameUpdate))
             {
-                num += 30;
-                game.DrawStyledString(string.Concat(StoredProfiles[ReportSection.GameUpdate].ThreadsStartedThisFrame, " threads started"), new Microsoft.Xna.Framework.Vector2(10f, num - 30), TextStyleEnum.OUTLINED_SPECIAL, GUI.TextAlignment.Default);
+                y += 30;
+                game.DrawStyledString(string.Concat(frame[ReportSection.GameUpdate].ThreadsStartedThisFrame, " threads started"), new Microsoft.Xna.Framework.Vector2(10f, y - 30), TextStyleEnum.OUTLINED_SPECIAL, GUI.TextAlignment.Default);
             }
 
-            foreach (KeyValuePair<ReportSection, SavedProfile> keyValuePair in StoredProfiles)
+            foreach (KeyValuePair<ReportSection, SavedProfile> keyValuePair in frame)
             {
-                game.DrawStyledString(keyValuePair.Key.ToString(), new Microsoft.Xna.Framework.Vector2(10f, num), TextStyleEnum.OUTLINED_SPECIAL, GUI.TextAlignment.Default);
-                keyValuePair.Value.Draw(game, num + 30);
-                num += 60;
+                game.DrawStyledString(keyValuePair.Key.ToString(), new Microsoft.Xna.Framework.Vector2(10f, y), TextStyleEnum.OUTLINED_SPECIAL, GUI.TextAlignment.Default);
+                keyValuePair.Value.Draw(game, y + 30);
+                y += 60;
             }
         }
 

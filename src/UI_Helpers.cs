@@ -35,22 +35,22 @@ public class UI_Helpers
         // The Key parameter does not affect the size. Only the Text width sets the length of the
         // middle section.
         Point sourceSize = ((!highlight) ? BaseGame.allSprites.sprites[3171] : BaseGame.allSprites.sprites[3308]).sourceSize * new Point( 2);
-        int num = BaseGame.GetStringWidth(Text) + 10;
-        int num2 = sourceSize.X;
+        int remainingWidth = BaseGame.GetStringWidth(Text) + 10;
+        int totalWidth = sourceSize.X;
         sourceSize = ((!highlight) ? BaseGame.allSprites.sprites[3172] : BaseGame.allSprites.sprites[3309]).sourceSize * new Point( 2);
-        while (num > 0)
+        while (remainingWidth > 0)
         {
-            if (num < sourceSize.X)
+            if (remainingWidth < sourceSize.X)
             {
-                num2 += num;
+                totalWidth += remainingWidth;
             }
             else
             {
-                num2 += sourceSize.X;
+                totalWidth += sourceSize.X;
             }
-            num -= sourceSize.X;
+            remainingWidth -= sourceSize.X;
         }
-        result.X += num2;
+        result.X += totalWidth;
         sourceSize = ((!highlight) ? BaseGame.allSprites.sprites[3173] : BaseGame.allSprites.sprites[3310]).sourceSize * new Point( 2);
         result.X += sourceSize.X;
         result.Y = sourceSize.Y;
@@ -78,16 +78,16 @@ public class UI_Helpers
         Rectangle result = new Rectangle(location, Point.Zero);
         Point dimensions = DrawSpriteAndGetDrawnSize(game, (!highlight) ? 3171 : 3308, location,imageAlpha);
         game.DrawStyledString(Key, new Vector2(location.X + dimensions.X / 2 - 6, location.Y + dimensions.Y / 2 + 2),TextStyleEnum.OUTLINED_CONTRAST, TextAlignment.Centre);
-        int num = BaseGame.GetStringWidth(Text) + 10;
+        int remainingWidth = BaseGame.GetStringWidth(Text) + 10;
         if (minWidth != 0)
         {
-            num = Math.Max(minWidth - dimensions.X * 2, num);
+            remainingWidth = Math.Max(minWidth - dimensions.X * 2, remainingWidth);
         }
-        int num2 = location.X + dimensions.X;
+        int drawX = location.X + dimensions.X;
         dimensions = ((!highlight) ? BaseGame.allSprites.sprites[3172] : BaseGame.allSprites.sprites[3309]).sourceSize * new Point( 2);
-        while (num > 0)
+        while (remainingWidth > 0)
         {
-            if (num < dimensions.X)
+            if (remainingWidth < dimensions.X)
             {
                 // The last middle piece is scaled to the remaining width, which differs from the
                 // Sprite overload below, where it is cropped.
@@ -95,22 +95,22 @@ public class UI_Helpers
                 (
                     highlight ? 3309 : 3172,
                     0,
-                    new Rectangle(new Point(num2, location.Y), new Point(num, dimensions.Y)),
+                    new Rectangle(new Point(drawX, location.Y), new Point(remainingWidth, dimensions.Y)),
                     Color.White*imageAlpha
                 );
-                num2 += num;
+                drawX += remainingWidth;
             }
             else
             {
-                num2 += DrawSpriteAndGetDrawnSize(game, (!highlight) ? 3172 : 3309, new Point(num2, location.Y),imageAlpha).X;
+                drawX += DrawSpriteAndGetDrawnSize(game, (!highlight) ? 3172 : 3309, new Point(drawX, location.Y),imageAlpha).X;
             }
-            num -= dimensions.X;
+            remainingWidth -= dimensions.X;
         }
-        result.Width += num2 - location.X;
+        result.Width += drawX - location.X;
             // dimensions holds the middle tile size here, so the text x position is based on that
             // width, not on the left cap.
             game.DrawStyledString(Text, new Vector2(location.X + dimensions.X + 20, location.Y + 19), TextStyleEnum.BODY_CONTRAST);
-        location.X = num2;
+        location.X = drawX;
         dimensions = DrawSpriteAndGetDrawnSize(game, (!highlight) ? 3173 : 3310, location , imageAlpha);
         result.Width += dimensions.X;
         result.Height = dimensions.Y;
@@ -187,43 +187,43 @@ public class UI_Helpers
         // location.Y+45).
         game.DrawSprite(sprite, new Vector2(location.X + 42, location.Y + 45) - sprite.sourceSize.ToVector2(), Color.White);
 
-        int num = BaseGame.GetStringWidth(Text) + 10;
+        int remainingWidth = BaseGame.GetStringWidth(Text) + 10;
         if (minWidth != 0)
         {
-            num = Math.Max(minWidth - dimensions.X * 2, num);
+            remainingWidth = Math.Max(minWidth - dimensions.X * 2, remainingWidth);
         }
 
-        int num2 = location.X + dimensions.X;
+        int drawX = location.X + dimensions.X;
         dimensions = ((!highlight) ? BaseGame.allSprites.sprites[3172] : BaseGame.allSprites.sprites[3309]).sourceSize * new Point( 2);
-        while (num > 0)
+        while (remainingWidth > 0)
         {
-            if (num < dimensions.X)
+            if (remainingWidth < dimensions.X)
             {
-                // The remainder is cropped. The source width is num/2 because the frame is drawn
+                // The remainder is cropped. The source width is remainingWidth/2 because the frame is drawn
                 // at double scale.
                 int sprite_id = (!highlight) ? 3172 : 3309;
                 Rectangle srcRectangle = SpriteSheets.GetSource(sprite_id, 0);
                 SpriteSheets.DrawFrame(sprite_id, 
                     0,
-                    new Rectangle(new Point(num2, location.Y), new Point(num, dimensions.Y)),
+                    new Rectangle(new Point(drawX, location.Y), new Point(remainingWidth, dimensions.Y)),
                     Color.White,
                     0,
                     null,
                     SpriteEffects.None,
                     SeasonEnum.NONE,
                     true,
-                    new Rectangle(0, 0, num / 2, srcRectangle.Height));
-                num2 += num;
+                    new Rectangle(0, 0, remainingWidth / 2, srcRectangle.Height));
+                drawX += remainingWidth;
             }
             else
             {
-                num2 += DrawSpriteAndGetDrawnSize(game, (!highlight) ? 3172 : 3309, new Point(num2, location.Y)).X;
+                drawX += DrawSpriteAndGetDrawnSize(game, (!highlight) ? 3172 : 3309, new Point(drawX, location.Y)).X;
             }
-            num -= dimensions.X;
+            remainingWidth -= dimensions.X;
         }
-        result.Width += num2 - location.X;
+        result.Width += drawX - location.X;
         game.DrawStyledString(Text, new Vector2(location.X + dimensions.X + 20, location.Y + 19), TextStyleEnum.BODY_CONTRAST);
-        location.X = num2;
+        location.X = drawX;
         dimensions = DrawSpriteAndGetDrawnSize(game, (!highlight) ? 3173 : 3310, location);
         result.Width += dimensions.X;
         result.Height = dimensions.Y;
@@ -283,21 +283,20 @@ public class UI_Helpers
     public static Rectangle DrawVerticalBox(BaseGame game, Point location, int sprite, int height)
     {
         Rectangle result = new Rectangle(location, Point.Zero);
-        Point sprtLoc = DrawSpriteAndGetDrawnSize(game, sprite, location);
-        // Despite its name, spriteWidth holds the running y coordinate of the next piece.
-        int spriteWidth = location.Y + sprtLoc.Y;
-        sprtLoc = BaseGame.allSprites.sprites[sprite + 1].sourceSize * new Point( 2);
+        Point pieceSize = DrawSpriteAndGetDrawnSize(game, sprite, location);
+        int nextY = location.Y + pieceSize.Y;
+        pieceSize = BaseGame.allSprites.sprites[sprite + 1].sourceSize * new Point( 2);
         while (height > 0)
         {
             // The last piece is cropped to height/2 source rows, which shows height screen pixels
             // at double scale.
-            if (height < sprtLoc.Y)
+            if (height < pieceSize.Y)
             {
                 int sprite_id = (sprite + 1);
                 Rectangle srcRectangle = SpriteSheets.GetSource(sprite_id, 0);
                 SpriteSheets.DrawFrame(sprite_id,
                     0,
-                    new Rectangle(new Point(location.X, spriteWidth), new Point(sprtLoc.X, height)),
+                    new Rectangle(new Point(location.X, nextY), new Point(pieceSize.X, height)),
                     Color.White,
                     0,
                     null,
@@ -305,19 +304,19 @@ public class UI_Helpers
                     SeasonEnum.NONE,
                     true,
                     new Rectangle(0, 0, srcRectangle.Width, height / 2));
-                spriteWidth += height;
+                nextY += height;
             }
             else
             {
-                spriteWidth += DrawSpriteAndGetDrawnSize(game, sprite + 1, new Point(location.X, spriteWidth)).Y;
+                nextY += DrawSpriteAndGetDrawnSize(game, sprite + 1, new Point(location.X, nextY)).Y;
             }
-            height -= sprtLoc.Y;
+            height -= pieceSize.Y;
         }
-        result.Height += spriteWidth - location.Y;
-        location.Y = spriteWidth;
-        sprtLoc = DrawSpriteAndGetDrawnSize(game, sprite + 2, location);
-        result.Width = sprtLoc.X;
-        result.Height += sprtLoc.Y;
+        result.Height += nextY - location.Y;
+        location.Y = nextY;
+        pieceSize = DrawSpriteAndGetDrawnSize(game, sprite + 2, location);
+        result.Width = pieceSize.X;
+        result.Height += pieceSize.Y;
 
         return result;
     }
@@ -351,7 +350,7 @@ public class UI_Helpers
     {
         DrawSpriteIsMouseOver(game, 6551, location);
         int barWidth = BaseGame.allSprites.GetExpandedSprite(typesprite).sourceSize.X;
-        DrawPartialSprite(game, typesprite, location, new Rectangle(0, 0, (int)((Math.Min(max,current) / (double)max) * barWidth), -1));
+        DrawPartialSprite(game, typesprite, location, new Rectangle(0, 0, (int)((Math.Min(max,current) / max) * barWidth), -1));
     }
 
     /// <summary>
@@ -371,7 +370,7 @@ public class UI_Helpers
         // Each cap takes leftrightchunks*2 screen pixels, so both caps take *4. What is left is
         // the width the middle must fill.
         widthToDraw -= leftrightchunks * 4;
-        int num2 = location.X + leftrightchunks * 2;
+        int drawX = location.X + leftrightchunks * 2;
         
         while (widthToDraw > 0)
         {
@@ -379,18 +378,18 @@ public class UI_Helpers
             // cropped piece shows unscaled texture instead of a squashed full middle.
             if (widthToDraw < chunkSize * 2)
             {
-                DrawPartialSprite(game, sprite, new Point(num2, location.Y), new Rectangle(leftrightchunks, 0, widthToDraw / 2, -1), sourceSize / new Point(2));
-                num2 += widthToDraw;
+                DrawPartialSprite(game, sprite, new Point(drawX, location.Y), new Rectangle(leftrightchunks, 0, widthToDraw / 2, -1), sourceSize / new Point(2));
+                drawX += widthToDraw;
             }
             else
             {
-                DrawPartialSprite(game, sprite, new Point(num2, location.Y), new Rectangle(leftrightchunks, 0, chunkSize, -1), sourceSize / new Point(2));
-                num2 += chunkSize * 2;
+                DrawPartialSprite(game, sprite, new Point(drawX, location.Y), new Rectangle(leftrightchunks, 0, chunkSize, -1), sourceSize / new Point(2));
+                drawX += chunkSize * 2;
             }
             widthToDraw -= chunkSize * 2;
         }
 
-        location.X = num2;
+        location.X = drawX;
         DrawPartialSprite(game, sprite, location, new Rectangle(sourceSize.X / 2 - leftrightchunks, 0, leftrightchunks, -1), sourceSize / new Point(2));
         onScreenRect.Height = sourceSize.Y;
         // The hit area runs from the start location to the right edge of a full-width sprite drawn
@@ -409,7 +408,7 @@ public class UI_Helpers
         Rectangle onScreenRect = new Rectangle(location, Point.Zero);
         Point dimensions = BaseGame.allSprites.sprites[sprite].sourceSize * new Point( 2);
         DrawSpriteAndGetDrawnSize(game, sprite, location - new Point(dimensions.X, 0));
-        int num2 = location.X;
+        int drawX = location.X;
         dimensions = BaseGame.allSprites.sprites[sprite + 1].sourceSize * new Point( 2);
         while (widthToDraw > 0)
         {
@@ -417,17 +416,17 @@ public class UI_Helpers
             // rectangle. It is scaled, not cropped.
             if (widthToDraw < dimensions.X)
             {
-                SpriteSheets.DrawFrame(sprite + 1, 0, new Rectangle(new Point(num2, location.Y), new Point(widthToDraw, dimensions.Y)), Color.White);
-                num2 += widthToDraw;
+                SpriteSheets.DrawFrame(sprite + 1, 0, new Rectangle(new Point(drawX, location.Y), new Point(widthToDraw, dimensions.Y)), Color.White);
+                drawX += widthToDraw;
             }
             else
             {
-                DrawSpriteAndGetDrawnSize(game, sprite + 1, new Point(num2, location.Y));
-                num2 += dimensions.X;
+                DrawSpriteAndGetDrawnSize(game, sprite + 1, new Point(drawX, location.Y));
+                drawX += dimensions.X;
             }
             widthToDraw -= dimensions.X;
         }
-        location.X = num2;
+        location.X = drawX;
         dimensions = DrawSpriteAndGetDrawnSize(game, sprite + 2, location);
         onScreenRect.Height = dimensions.Y;
         // The hit rectangle starts at location, after the left cap, so the left cap does not count
@@ -974,16 +973,16 @@ public class UI_Helpers
     public static Rectangle DrawHeadingCentered(BaseGame game, string Text, Point location, bool highlight)
     {
         int stringWidth = BaseGame.GetStringWidth(Text);
-        return DrawBoxCommon(game, Text, location - new Point(stringWidth / 2 + BaseGame.allSprites.sprites[3177].sourceSize.X * 2, 0), highlight ? 3174 : 3177, new Point( 1, 19) ,TextStyleEnum.BODY_CONTRAST);
+        return DrawBoxCommon(game, Text, location - new Point(stringWidth / 2 + BaseGame.allSprites.sprites[3177].sourceSize.X * 2, 0), highlight ? 3174 : 3177, defaultTextOffset ,TextStyleEnum.BODY_CONTRAST);
     }
 
     public static Rectangle DrawHeading(BaseGame game,string Text,Point location)
     {
-        return DrawBoxCommon(game, Text, location, 3177, new Point( 1, 19), TextStyleEnum.BODY_CONTRAST);
+        return DrawBoxCommon(game, Text, location, 3177, defaultTextOffset, TextStyleEnum.BODY_CONTRAST);
     }
     public static Rectangle DrawHeading(BaseGame game, string Text, Point location,int sprite,Point? textoffset = null)
     {
-        return DrawBoxCommon(game, Text, location, sprite, textoffset.HasValue ? textoffset.Value : new Point(1, 19), TextStyleEnum.BODY_CONTRAST);
+        return DrawBoxCommon(game, Text, location, sprite, textoffset.HasValue ? textoffset.Value : defaultTextOffset, TextStyleEnum.BODY_CONTRAST);
     }
 
     public static void DrawNewControlIndicator(BaseGame game,string Text,int buttonSprite,Point location,bool buttonDown)
@@ -1012,10 +1011,10 @@ public class UI_Helpers
 
     public static bool DrawHeadingIsMouseOver(BaseGame game, string Text, Point location)
     {
-        Rectangle boxloc = DrawBoxCommon(game, Text, location, 3177, new Point(1, 19), TextStyleEnum.BODY_CONTRAST);
+        Rectangle boxloc = DrawBoxCommon(game, Text, location, 3177, defaultTextOffset, TextStyleEnum.BODY_CONTRAST);
         if (boxloc.Intersects(BaseGame.mouseInput.MousePosition) && !BaseGame.LastUsedController)
         {
-            DrawBoxCommon(game, Text, location, 3411, new Point(1, 19), TextStyleEnum.BODY_CONTRAST);
+            DrawBoxCommon(game, Text, location, 3411, defaultTextOffset, TextStyleEnum.BODY_CONTRAST);
             return true;
         }
         return false;
@@ -1023,12 +1022,12 @@ public class UI_Helpers
 
     public static Rectangle DrawHighlightedHeading(BaseGame game, string Text, Point location)
     {
-        return DrawBoxCommon(game, Text, location, 3411, new Point(1, 19), TextStyleEnum.BODY_CONTRAST);
+        return DrawBoxCommon(game, Text, location, 3411, defaultTextOffset, TextStyleEnum.BODY_CONTRAST);
     }
 
     public static Rectangle DrawSelectedHeading(BaseGame game, string Text, Point location)
     {
-        return DrawBoxCommon(game, Text, location, 3174, new Point( 1, 19), TextStyleEnum.BODY_CONTRAST);
+        return DrawBoxCommon(game, Text, location, 3174, defaultTextOffset, TextStyleEnum.BODY_CONTRAST);
     }
 
     public static void DrawItemSelectHighlight(BaseGame game, Point center, Point radius,bool usepulse = true,int sprite = 3426)
@@ -1037,8 +1036,8 @@ public class UI_Helpers
         {
             // The pulse adds 1 to 7 px to the radius on a sine wave, so the corners breathe
             // outward.
-            int num = 4 + (int)((float)System.Math.Sin(BaseGame.gametime.TotalGameTime.TotalSeconds * 6.0) * 3f);
-            radius += new Point(num);
+            int pulse = 4 + (int)((float)System.Math.Sin(BaseGame.gametime.TotalGameTime.TotalSeconds * 6.0) * 3f);
+            radius += new Point(pulse);
         }
         // sprite to sprite+3 must be the top-left, top-right, bottom-left and bottom-right
         // corners. Each is drawn inside the square of radius around center, and all use the size
@@ -1054,10 +1053,10 @@ public class UI_Helpers
         // Wraps only to measure height. The string is then drawn from the original message with
         // its own wrap width.
         string text = BaseGame.WrapTextAndGetCursorPos(GlobalFonts.GUIFont, somethingToSay, BaseGame.GameWindowWidth / 2, out Vector2 size);
-        int num = (int)size.Y + 30 + 60;
+        int boxHeight = (int)size.Y + 30 + 60;
         // The box is half the window width plus 100, centred horizontally and moved by Offset. Its
         // height is the text height plus 90.
-        Rectangle onScreenRect = new Rectangle((BaseGame.GameWindowWidth - (BaseGame.GameWindowWidth / 2 + 100)) / 2 + Offset.X, Offset.Y, BaseGame.GameWindowWidth / 2 + 100, num);
+        Rectangle onScreenRect = new Rectangle((BaseGame.GameWindowWidth - (BaseGame.GameWindowWidth / 2 + 100)) / 2 + Offset.X, Offset.Y, BaseGame.GameWindowWidth / 2 + 100, boxHeight);
         UI_TileBox box = new UI_TileBox(onScreenRect, tilebox);
         box.Draw(game);
 
@@ -1117,15 +1116,15 @@ public class UI_Helpers
 		string text = BaseGame.WrapTextAndGetCursorPos(GlobalFonts.GUIFont, message, textWidth, out Vector2 size);
 		// The extra 90 px is fixed vertical padding. marginHeight adds more on top, and the box is
 		// centred vertically on boxCenter.
-		int num = (int)size.Y + 30 + 60 + marginHeight;
+		int boxHeight = (int)size.Y + 30 + 60 + marginHeight;
 		UI_TileBox box = new UI_TileBox
 		(
 			new Rectangle
 			(
 				boxCenter.X - textWidth / 2 - 50, 
-				boxCenter.Y - num / 2, 
+				boxCenter.Y - boxHeight / 2, 
 				textWidth + 100, 
-				num
+				boxHeight
 			), source
 		);
         box.Draw(game);

@@ -25,56 +25,52 @@ namespace MonoProtoFramework.GUI
 			// The edit callback is held back while lines are parsed, so listeners are not notified
 			// once per line. It is restored and invoked once after the whole file has been
 			// applied.
-			Action action = UIPositionManager.MadeUIPositionEdit;
+			Action savedEditCallback = UIPositionManager.MadeUIPositionEdit;
 			UIPositionManager.MadeUIPositionEdit = null;
 			// The file name depends on CurrentRatio, so each aspect ratio keeps its own layout
 			// file.
 			string path = Path.Combine(BaseGame.DataPath, UIPositionManager.GetFilename());
 			// Counts lines whose name matched a known element, for the summary printed at the end.
-			int num = 0;
+			int matchedCount = 0;
 			// If there is no file for this ratio, every element keeps its default-constructed
 			// values.
 			if (File.Exists(path))
 			{
 				using (StreamReader streamReader = new StreamReader(path))
 				{
-					string text;
-					while ((text = streamReader.ReadLine()) != null)
+					string line;
+					while ((line = streamReader.ReadLine()) != null)
 					{
 						// The first token is the element name. Lines are split on ',' first; only
 						// when that yields a single token is '|' tried. The whole line is still
 						// passed to ParseLine, so the element handles its own format.
-						string[] array = text.Split(new char[]
+						string[] tokens = line.Split(new char[]
 						{
 							','
 						});
-						if (array.Length == 1)
+						if (tokens.Length == 1)
 						{
-							array = text.Split(new char[]
+							tokens = line.Split(new char[]
 							{
 								'|'
 							});
 						}
 						// Names in the file with no matching field are skipped without an error,
 						// so renamed or removed fields do not break loading.
-						if (UIPositionManager.NamedUIElements.ContainsKey(array[0]))
+						if (UIPositionManager.NamedUIElements.ContainsKey(tokens[0]))
 						{
-							UIPositionManager.NamedUIElements[array[0]].ParseLine(text);
-							num++;
+							UIPositionManager.NamedUIElements[tokens[0]].ParseLine(line);
+							matchedCount++;
 						}
 					}
 				}
 			}
 			// Restore the callback and invoke it once, so listeners see the freshly loaded layout.
-			UIPositionManager.MadeUIPositionEdit = action;
-			Action madeUIPositionEdit = UIPositionManager.MadeUIPositionEdit;
-			if (madeUIPositionEdit != null)
-			{
-				madeUIPositionEdit();
-			}
+			UIPositionManager.MadeUIPositionEdit = savedEditCallback;
+			UIPositionManager.MadeUIPositionEdit?.Invoke();
 			// For example, "140 of 150 parsed and found" means 10 elements have no saved line and
 			// stay at their defaults.
-			Command.Print(string.Format("{0} of {1} parsed and found", num, UIPositionManager.NamedUIElements.Count));
+			Command.Print(string.Format("{0} of {1} parsed and found", matchedCount, UIPositionManager.NamedUIElements.Count));
 		}
 
 		/// <summary>
@@ -89,11 +85,10 @@ namespace MonoProtoFramework.GUI
 			// Keys must be unique because Dictionary.Add throws on a duplicate. Field names are
 			// unique, so clearing first is enough.
 			UIPositionManager.NamedUIElements.Clear();
-			Type typeFromHandle = typeof(UIPositionManager);
 			// Public and non-public statics are both requested, but private ones are filtered out
 			// below. Settings fields therefore need to be public or otherwise non-private to be
 			// picked up.
-			FieldInfo[] fields = typeFromHandle.GetFields(BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.Public);
+			FieldInfo[] fields = typeof(UIPositionManager).GetFields(BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.Public);
 			foreach (FieldInfo fieldInfo in fields)
 			{
 				// Private statics such as the dropdown, lookup tables and edit state are skipped.
@@ -290,8 +285,8 @@ namespace MonoProtoFramework.GUI
 				if (BaseGame.mouseInput.GetScrollWheelDifference() < 0)
 				{
 					UIPositionManager.MoveUpList();
-					int steps2 = 0;
-					while (steps2++ < UIPositionManager.ElementDropdown.OptionCount && ((UIPositionManager.UIPositions[UIPositionManager.CurrentPositionToEdit].element == ElementUsage.PC_Specific && BaseGame.LastUsedController) || (UIPositionManager.UIPositions[UIPositionManager.CurrentPositionToEdit].element == ElementUsage.GC_Specific && !BaseGame.LastUsedController)))
+					int steps = 0;
+					while (steps++ < UIPositionManager.ElementDropdown.OptionCount && ((UIPositionManager.UIPositions[UIPositionManager.CurrentPositionToEdit].element == ElementUsage.PC_Specific && BaseGame.LastUsedController) || (UIPositionManager.UIPositions[UIPositionManager.CurrentPositionToEdit].element == ElementUsage.GC_Specific && !BaseGame.LastUsedController)))
 					{
 						UIPositionManager.MoveUpList();
 					}
@@ -301,29 +296,29 @@ namespace MonoProtoFramework.GUI
 				// it.
 				if (BaseGame.WasKeyPressed_Old(Keys.F2, false))
 				{
-					UIElementText uielementText2;
-					if ((uielementText2 = (UIPositionManager.UIPositions[UIPositionManager.CurrentPositionToEdit] as UIElementText)) != null)
+					UIElementText uielementText;
+					if ((uielementText = (UIPositionManager.UIPositions[UIPositionManager.CurrentPositionToEdit] as UIElementText)) != null)
 					{
 						UIPositionManager.enteringName = true;
-						UIPositionManager.enterName.EnterMode(uielementText2.Text);
+						UIPositionManager.enterName.EnterMode(uielementText.Text);
 					}
 					else
 					{
-						UIElementControlHint uielementControlHint2;
-						if ((uielementControlHint2 = (UIPositionManager.UIPositions[UIPositionManager.CurrentPositionToEdit] as UIElementControlHint)) != null)
+						UIElementControlHint uielementControlHint;
+						if ((uielementControlHint = (UIPositionManager.UIPositions[UIPositionManager.CurrentPositionToEdit] as UIElementControlHint)) != null)
 						{
 							UIPositionManager.enteringName = true;
-							UIPositionManager.enterName.EnterMode(uielementControlHint2.Text);
+							UIPositionManager.enterName.EnterMode(uielementControlHint.Text);
 						}
 						else
 						{
-							UIElementSpriteSetting uielementSpriteSetting2;
-							if ((uielementSpriteSetting2 = (UIPositionManager.UIPositions[UIPositionManager.CurrentPositionToEdit] as UIElementSpriteSetting)) != null)
+							UIElementSpriteSetting uielementSpriteSetting;
+							if ((uielementSpriteSetting = (UIPositionManager.UIPositions[UIPositionManager.CurrentPositionToEdit] as UIElementSpriteSetting)) != null)
 							{
 								BaseGame.ToggleSpriteListEditorMode();
 								// An expanded sprite opens the picker on the generated sprites;
 								// otherwise on the hand-made ones. The current index is preselected.
-								BaseGame.spriteListEditor.Setup((!uielementSpriteSetting2.isExpanded) ? SpriteSelectionMode.HAND_CREATED : SpriteSelectionMode.GENERATED, true, uielementSpriteSetting2.spriteIdx, "Choose sprite for " + uielementSpriteSetting2.Name);
+								BaseGame.spriteListEditor.Setup((!uielementSpriteSetting.isExpanded) ? SpriteSelectionMode.HAND_CREATED : SpriteSelectionMode.GENERATED, true, uielementSpriteSetting.spriteIdx, "Choose sprite for " + uielementSpriteSetting.Name);
 							}
 						}
 					}
@@ -499,7 +494,7 @@ namespace MonoProtoFramework.GUI
 			// A new dropdown is created on every call, so the ChangedIndex handler is attached to
 			// this instance only.
 			UIPositionManager.ElementDropdown = new GUIControlDropdown(new Rectangle(300, 10, 250, 40), "Elements", list.ToArray(), 0, BaseGame.GameWindowHeight - 30, false);
-			UIPositionManager.ElementDropdown.ChangedIndex += new Action<int>(UIPositionManager.ChangedElement);
+			UIPositionManager.ElementDropdown.ChangedIndex += UIPositionManager.ChangedElement;
 		}
 
 		/// <summary>
