@@ -669,8 +669,7 @@ namespace MonoProtoFramework
 
         public static GUIControlSlider CreateSliderForDebug(PropertyInfo property, Object objectWithProperty, IntVariable intVariable)
         {
-            GUIControlSlider contrl = new GUIControlSlider(new Rectangle(GameWindowWidth - 205, 0, SLIDER_WIDTH, SLIDER_HEIGHT), SLIDER_HEIGHT, property.Name, intVariable, false, TextAlignment.BottomRightJ, delegate (int value) { property.SetValue(objectWithProperty, value); });
-            return contrl;
+            return new GUIControlSlider(new Rectangle(GameWindowWidth - 205, 0, SLIDER_WIDTH, SLIDER_HEIGHT), SLIDER_HEIGHT, property.Name, intVariable, false, TextAlignment.BottomRightJ, delegate (int value) { property.SetValue(objectWithProperty, value); });
 
         }
         public static GUIControlSlider CreateSliderForDebug(PropertyInfo property, Object objectWithProperty, FloatVariable floatVar)
@@ -951,8 +950,7 @@ namespace MonoProtoFramework
         public static Rectangle MakeBoxBasedOnString(string output, Vector2 stringpos, int boxMargin, SpriteFont font = null)
         {
             Vector2 measuredString = font != null ? font.MeasureString(output) : GlobalFonts.GUIFont.MeasureString(output);
-            Rectangle box = new Rectangle((int)(stringpos.X - boxMargin), (int)(stringpos.Y - boxMargin), (int)(measuredString.X + boxMargin * 2), (int)(measuredString.Y + boxMargin * 2));
-            return box;
+            return new Rectangle((int)(stringpos.X - boxMargin), (int)(stringpos.Y - boxMargin), (int)(measuredString.X + boxMargin * 2), (int)(measuredString.Y + boxMargin * 2));
         }
         public static int GetStringWidth(string output, SpriteFont font = null)
         {
@@ -3035,11 +3033,11 @@ namespace MonoProtoFramework
                                         // With a caret, Ctrl+Backspace removes from the previous
                                         // space up to the caret. In "ab cd|", with the caret at 5,
                                         // positions 2 to 4 go and "ab" is left.
-                                        int nextSpace = currentvalue.LastIndexOf(' ', insertPos - 1);
-                                        if (nextSpace != -1)
+                                        int prevSpace = currentvalue.LastIndexOf(' ', insertPos - 1);
+                                        if (prevSpace != -1)
                                         {
                                             changed = true;
-                                            currentvalue = currentvalue.Remove(nextSpace, insertPos - nextSpace);
+                                            currentvalue = currentvalue.Remove(prevSpace, insertPos - prevSpace);
                                         }
                                         else
                                         {
@@ -3061,7 +3059,7 @@ namespace MonoProtoFramework
                                 }
                             }
                         }
-                        else if ((int)keys[a] >= 96 && (int)keys[a] <= 105)
+                        else if (keys[a] >= Keys.NumPad0 && keys[a] <= Keys.NumPad9)
                         {
                             if (currentvalue.Length < maxlength)
                             {
@@ -3162,11 +3160,11 @@ namespace MonoProtoFramework
                                     }
                                     else if (insertPos > 0)
                                     {
-                                        int nextSpace = currentvalue.LastIndexOf(' ', insertPos - 1);
-                                        if (nextSpace != -1)
+                                        int prevSpace = currentvalue.LastIndexOf(' ', insertPos - 1);
+                                        if (prevSpace != -1)
                                         {
                                             changed = true;
-                                            currentvalue = currentvalue.Remove(nextSpace, insertPos - nextSpace);
+                                            currentvalue = currentvalue.Remove(prevSpace, insertPos - prevSpace);
                                         }
                                         else
                                         {
@@ -3185,7 +3183,7 @@ namespace MonoProtoFramework
                                 }
                             }
                         }
-                        else if ((int)keys[a] >= 96 && (int)keys[a] <= 105)
+                        else if (keys[a] >= Keys.NumPad0 && keys[a] <= Keys.NumPad9)
                         {
                             if (currentvalue.Length < maxlength)
                             {
@@ -3213,8 +3211,8 @@ namespace MonoProtoFramework
                     }
                     else
                     {
-                        // Codes 48 to 57 are D0 to D9, the top-row digits.
-                        if ((int)keys[a] >= 48 && (int)keys[a] <= 57)
+                        // D0 to D9 are the top-row digits.
+                        if (keys[a] >= Keys.D0 && keys[a] <= Keys.D9)
                         {
                             if (currentvalue.Length < maxlength)
                             {
@@ -3247,9 +3245,9 @@ namespace MonoProtoFramework
 
         public static bool IsSpecialKey(Keys key)
         {
-            // Codes 65 to 90 are the letters A to Z and 48 to 57 are the digits. These and the
-            // listed punctuation keys count as typeable, and everything else is "special".
-            if ((int)key >= 65 && (int)key <= 90 || (int)key >= 48 && (int)key <= 57 || key == Keys.Space || key == Keys.OemTilde || key == Keys.OemMinus || key == Keys.OemPipe || key == Keys.OemOpenBrackets || key == Keys.OemCloseBrackets || key == Keys.OemSemicolon || key == Keys.OemQuotes || key == Keys.OemComma || key == Keys.OemPeriod || key == Keys.OemQuestion || key == Keys.OemPlus)
+            // The letters A to Z, the digits D0 to D9 and the listed punctuation keys count as
+            // typeable, and everything else is "special".
+            if (key >= Keys.A && key <= Keys.Z || key >= Keys.D0 && key <= Keys.D9 || key == Keys.Space || key == Keys.OemTilde || key == Keys.OemMinus || key == Keys.OemPipe || key == Keys.OemOpenBrackets || key == Keys.OemCloseBrackets || key == Keys.OemSemicolon || key == Keys.OemQuotes || key == Keys.OemComma || key == Keys.OemPeriod || key == Keys.OemQuestion || key == Keys.OemPlus)
             {
                 return false;
             }
@@ -3258,7 +3256,7 @@ namespace MonoProtoFramework
 
         public static bool IsAlphabetKey(Keys key)
         {
-            if ((int)key >= 65 && (int)key <= 90)
+            if (key >= Keys.A && key <= Keys.Z)
             {
                 return true;
             }

@@ -226,7 +226,7 @@ namespace MonoProtoFramework
                 // Start with the prompt line's height so the output lines leave room for it. With
                 // 20px lines in a 360px area: 20 + 17*20 reaches 360, the 17th line is dropped,
                 // and 16 lines are drawn.
-                float fixedLineHeight = GlobalFonts.GUIFont.MeasureString("> " + s_currentCommandLine).Y;
+                float usedHeight = GlobalFonts.GUIFont.MeasureString("> " + s_currentCommandLine).Y;
 
                 // Walk backwards from the newest line, less the scroll offset, until the height
                 // runs out.
@@ -234,8 +234,8 @@ namespace MonoProtoFramework
 
                 for (; topLine >= 0; --topLine)
                 {
-                    fixedLineHeight += GlobalFonts.GUIFont.MeasureString(s_output[topLine]).Y;
-                    if (fixedLineHeight >= outputRect.Height)
+                    usedHeight += GlobalFonts.GUIFont.MeasureString(s_output[topLine]).Y;
+                    if (usedHeight >= outputRect.Height)
                     {
                         // Step back to the last line that still fitted.
                         topLine++;
@@ -268,26 +268,26 @@ namespace MonoProtoFramework
                 game.DrawLine(Color.White * (((float)Math.Sin(BaseGame.gametime.TotalGameTime.TotalSeconds * 2.5)+1)/2), new Vector2(actualWidth, pos.Y), new Vector2(actualWidth, pos.Y + 20), 4);
                 //Draw out the current command (if autocompleted)
 
-                string nextcommandA = FindNextCommandBasedOnLine(string.IsNullOrEmpty(BeforeAutocomplete) ? s_currentCommandLine : BeforeAutocomplete, s_currentCommandLine);
+                string nextCommand = FindNextCommandBasedOnLine(string.IsNullOrEmpty(BeforeAutocomplete) ? s_currentCommandLine : BeforeAutocomplete, s_currentCommandLine);
 
                 // Not cycling with Tab: show the first prefix match faded, with its help.
                 if (string.IsNullOrEmpty(BeforeAutocomplete) || BeforeAutocomplete == s_currentCommandLine)
                 {
                     string helpr = "";
                     // Drop any arguments so the help is looked up by command name alone.
-                    string lookup = nextcommandA.IndexOf(' ') != -1 ? nextcommandA.Remove(nextcommandA.IndexOf(' ')) : nextcommandA;
+                    string lookup = nextCommand.IndexOf(' ') != -1 ? nextCommand.Remove(nextCommand.IndexOf(' ')) : nextCommand;
                     // Help text equal to the name is what AddCommand stores when no help was
                     // given, so it is not shown.
-                    if (s_commands.ContainsKey(lookup) && !string.IsNullOrEmpty(s_commands[lookup].m_help) && s_commands[lookup].m_help != nextcommandA)
+                    if (s_commands.ContainsKey(lookup) && !string.IsNullOrEmpty(s_commands[lookup].m_help) && s_commands[lookup].m_help != nextCommand)
                     {
                         helpr = "  [" + s_commands[lookup].m_help + "]";
                     }
-                    game.DrawString("> " + nextcommandA + "  [" + helpr + "]", pos, ActiveTextColour * 0.4f, GlobalFonts.GUIFont);
+                    game.DrawString("> " + nextCommand + "  [" + helpr + "]", pos, ActiveTextColour * 0.4f, GlobalFonts.GUIFont);
                 }
-                else if (s_currentCommandLine != nextcommandA)
+                else if (s_currentCommandLine != nextCommand)
                 {
                     // While cycling, show the candidate that the next Tab would select.
-                    game.DrawString("Next option:" + nextcommandA, pos + new Vector2(500, 0), ActiveTextColour * 0.4f, GlobalFonts.GUIFont);
+                    game.DrawString("Next option:" + nextCommand, pos + new Vector2(500, 0), ActiveTextColour * 0.4f, GlobalFonts.GUIFont);
                 }
                 string content = "";
                 //Draw the command options
@@ -389,7 +389,7 @@ namespace MonoProtoFramework
                     {
                         if (key == Keys.V && BaseGame.IsCtrlDown())
                         {
-                            s_currentCommandLine += BaseGame.GetValidInputFromString(GameStateEnterName.clipboardThing.GetClipboardContents());
+                            s_currentCommandLine += BaseGame.GetValidInputFromString(GameStateEnterName.clipboard.GetClipboardContents());
                         }
                         else if (key == Keys.Enter)
                         {
@@ -506,14 +506,13 @@ namespace MonoProtoFramework
 
         public static bool IsSpecialKey(Keys key)
         {
-            // 65..90 and 48..57 are Keys.A..Keys.Z and Keys.D0..Keys.D9. Every key reported as not
-            // special here must be mapped in KeyToChar, or it types a space.
-            int k = (int)key;
+            // Every key reported as not special here must be mapped in KeyToChar, or it types a
+            // space.
             if(key == Keys.V && BaseGame.IsCtrlDown())
             {
                 return true;
             }
-            else if (k >= 65 && k <= 90 || k >= 48 && k <= 57 || key == Keys.Space ||
+            else if (key >= Keys.A && key <= Keys.Z || key >= Keys.D0 && key <= Keys.D9 || key == Keys.Space ||
                        key == Keys.OemTilde || key == Keys.OemMinus || key == Keys.OemPipe || key == Keys.OemOpenBrackets ||
                        key == Keys.OemCloseBrackets || key == Keys.OemSemicolon || key == Keys.OemQuotes || key == Keys.OemComma ||
                        key == Keys.OemPeriod || key == Keys.OemQuestion || key == Keys.OemPlus)
@@ -534,8 +533,8 @@ namespace MonoProtoFramework
             {
                 return;
             }
-            string lastord = s_commandHistory[s_commandHistory.Count - 2];
-            commandArguments = lastord.Split();
+            string lastCommandLine = s_commandHistory[s_commandHistory.Count - 2];
+            commandArguments = lastCommandLine.Split();
 
             CommandEntry outCommand;
             if (s_commands.TryGetValue(commandArguments[0], out outCommand))
@@ -546,10 +545,9 @@ namespace MonoProtoFramework
             }
             else
             {
-                string orgRepeat = lastord;
                 // Name not found exactly: fall back to prefix completion, as ProcessCommand does.
-                lastord = FindNextCommandBasedOnLine(orgRepeat, lastord);
-                if (s_commands.TryGetValue(lastord, out outCommand))
+                lastCommandLine = FindNextCommandBasedOnLine(lastCommandLine, lastCommandLine);
+                if (s_commands.TryGetValue(lastCommandLine, out outCommand))
                 {
                     outCommand.m_function(commandArguments);
                 }
@@ -858,17 +856,17 @@ namespace MonoProtoFramework
             char newchar = ' ';
             int k = (int)key;
             // Keys.A..Keys.Z: the enum name's first letter, lowercased unless shift is held.
-            if (k >= 65 && k <= 90)
+            if (key >= Keys.A && key <= Keys.Z)
                 if (shiftPressed)
                     newchar = key.ToString()[0];
                 else
                     newchar = key.ToString().ToLower()[0];
-            else if (k >= 48 && k <= 57 && !shiftPressed)
+            else if (key >= Keys.D0 && key <= Keys.D9 && !shiftPressed)
             {
                 // Keys.D0..Keys.D9 map by offset, e.g. Keys.D7 (55) gives '7'.
                 newchar = (char)(48 + (k - 48));
             }
-            else if (k >= 96 && k <= 105)
+            else if (key >= Keys.NumPad0 && key <= Keys.NumPad9)
             {
                 // Keys.NumPad0..Keys.NumPad9 (96..105) give '0'..'9', e.g. NumPad4 (100) gives
                 // '4'.

@@ -13,7 +13,7 @@ namespace MonoProtoFramework
 	/// </summary>
 	public class GameStateEnterName
 	{
-		public static ClipboardWorkContainer clipboardThing = new ClipboardWorkContainer();
+		public static ClipboardWorkContainer clipboard = new ClipboardWorkContainer();
 
 		SpriteFont font;
 		public string startName = "";
@@ -144,11 +144,11 @@ namespace MonoProtoFramework
 				{
 					// Shift+Ctrl+V replaces the whole text; plain Ctrl+V appends at the end
 					// regardless of the cursor.
-					currentName = BaseGame.GetValidInputFromString(clipboardThing.GetClipboardContents());
+					currentName = BaseGame.GetValidInputFromString(clipboard.GetClipboardContents());
 				}
 				else
 				{
-					currentName += BaseGame.GetValidInputFromString(clipboardThing.GetClipboardContents());
+					currentName += BaseGame.GetValidInputFromString(clipboard.GetClipboardContents());
 				}
 
 				if (!AllowNewLinePaste)
@@ -167,7 +167,7 @@ namespace MonoProtoFramework
 			}
 			else if (BaseGame.IsKeyJustDown(Keys.C) && BaseGame.IsCtrlDown(true))
 			{
-				clipboardThing.PasteToClipboard(currentName);
+				clipboard.PasteToClipboard(currentName);
 			}
 			else
 			{

@@ -19,11 +19,11 @@ namespace MonoProtoFramework
             {
                 // A paste replaces the whole entry with the filtered clipboard text rather than
                 // appending.
-                currentName = BaseGame.GetValidInputFromString(GameStateEnterName.clipboardThing.GetClipboardContents());
+                currentName = BaseGame.GetValidInputFromString(GameStateEnterName.clipboard.GetClipboardContents());
             }
             else if (BaseGame.WasKeyPressed(Keys.C) && BaseGame.IsCtrlDown(false))
             {
-                GameStateEnterName.clipboardThing.PasteToClipboard(currentName);
+                GameStateEnterName.clipboard.PasteToClipboard(currentName);
             }
             else
             {

@@ -117,17 +117,17 @@ namespace MonoProtoFramework.Debug
                 }
                 else if (BaseGame.WasKeyPressed(Keys.R, false))
                 {
-                    GameStateEnterName.clipboardThing.PasteToClipboard(string.Format("{0},{1},{2},{3}", measureRect.X, measureRect.Y, measureRect.Width, measureRect.Height));
+                    GameStateEnterName.clipboard.PasteToClipboard(string.Format("{0},{1},{2},{3}", measureRect.X, measureRect.Y, measureRect.Width, measureRect.Height));
                 }
                 else if (BaseGame.WasKeyPressed(Keys.L, false))
                 {
-                    GameStateEnterName.clipboardThing.PasteToClipboard(string.Format("{0},{1},{2},{3}", measureRect.X - BaseGame.CameraWindowRect.X, measureRect.Y - BaseGame.CameraWindowRect.Y, measureRect.Width, measureRect.Height));
+                    GameStateEnterName.clipboard.PasteToClipboard(string.Format("{0},{1},{2},{3}", measureRect.X - BaseGame.CameraWindowRect.X, measureRect.Y - BaseGame.CameraWindowRect.Y, measureRect.Width, measureRect.Height));
 
                 }
 
                 if (BaseGame.WasKeyPressed(Keys.M, false))
                 {
-                    GameStateEnterName.clipboardThing.PasteToClipboard(string.Format("{0},{1}", BaseGame.MouseRelativePosition.X, BaseGame.MouseRelativePosition.Y));
+                    GameStateEnterName.clipboard.PasteToClipboard(string.Format("{0},{1}", BaseGame.MouseRelativePosition.X, BaseGame.MouseRelativePosition.Y));
                 }
 
             }
@@ -382,9 +382,9 @@ namespace MonoProtoFramework.Debug
             {
                 game.DrawLine(Color.Purple, new Vector2(0, y * GridHeight), new Vector2(BaseGame.GameWindowWidth, y * GridHeight),2);
             }
-            for (int y = 0; y < BaseGame.GameWindowWidth / GridWidth + 1; y++)
+            for (int x = 0; x < BaseGame.GameWindowWidth / GridWidth + 1; x++)
             {
-                game.DrawLine(Color.Purple, new Vector2(y * GridWidth, 0), new Vector2(y * GridWidth, BaseGame.GameWindowHeight),2);
+                game.DrawLine(Color.Purple, new Vector2(x * GridWidth, 0), new Vector2(x * GridWidth, BaseGame.GameWindowHeight),2);
             }
 
             game.DrawColoredRectangle(new Rectangle(BaseGame.mouseInput.MousePosition.X, BaseGame.mouseInput.MousePosition.Y, 2, 2), Color.Pink);
@@ -575,41 +575,41 @@ namespace MonoProtoFramework.Debug
                 return dummyvariable;
         }
 
-        public void UpdateVariable(string variablename, int dummyvariable)
+        public void UpdateVariable(string variablename, int value)
         {
             if (variabledictionary.ContainsKey(variablename))
             {
-                ((IntVariable)variabledictionary[variablename]).Value = dummyvariable;
+                ((IntVariable)variabledictionary[variablename]).Value = value;
             }
         }
-        public void UpdateVariable(string variablename, float dummyvariable)
+        public void UpdateVariable(string variablename, float value)
         {
             if (variabledictionary.ContainsKey(variablename))
             {
-                ((FloatVariable)variabledictionary[variablename]).Value = dummyvariable;
-            }
-        }
-
-        public void UpdateVariable(string variablename, Vector2 dummyvariable)
-        {
-            if (variabledictionary.ContainsKey(variablename))
-            {
-                ((Vector2Variable)variabledictionary[variablename]).Value = dummyvariable;
+                ((FloatVariable)variabledictionary[variablename]).Value = value;
             }
         }
 
-        public void UpdateVariable(string variablename, double dummyvariable)
+        public void UpdateVariable(string variablename, Vector2 value)
         {
             if (variabledictionary.ContainsKey(variablename))
             {
-                ((DoubleVariable)variabledictionary[variablename]).Value = dummyvariable;
+                ((Vector2Variable)variabledictionary[variablename]).Value = value;
             }
         }
-        public void UpdateVariable(string variablename, decimal dummyvariable)
+
+        public void UpdateVariable(string variablename, double value)
         {
             if (variabledictionary.ContainsKey(variablename))
             {
-                ((DecimalVariable)variabledictionary[variablename]).Value = dummyvariable;
+                ((DoubleVariable)variabledictionary[variablename]).Value = value;
+            }
+        }
+        public void UpdateVariable(string variablename, decimal value)
+        {
+            if (variabledictionary.ContainsKey(variablename))
+            {
+                ((DecimalVariable)variabledictionary[variablename]).Value = value;
             }
         }
 

@@ -119,7 +119,7 @@ namespace MonoProtoFramework.GUI
             {
                 if (controlRect.Intersects(BaseGame.mouseInput.MousePosition))
                 {
-                    string clipboardContents = GameStateEnterName.clipboardThing.GetClipboardContents();
+                    string clipboardContents = GameStateEnterName.clipboard.GetClipboardContents();
                     // Only a six character clipboard string is parsed; any other length is
                     // ignored. The paste works only while the mouse is over the control.
                     if (clipboardContents.Length == 6)
