@@ -738,18 +738,18 @@ namespace MonoProtoFramework
                     int dropItem = SelectedComboSprite.currentComponent;
                     // The list top is 200 px, moved by the scrollbar offset only when the rows (25
                     // px each) are taller than the visible area, window height minus 220.
-                    int sizeOfListOnScreen = 200;
+                    int listTop = 200;
                     if (BaseGame.GameWindowHeight - 200 - 20 < SelectedComboSprite.components.Count * 25)
                     {
-                        sizeOfListOnScreen += scrollbar.OffsetPixels;
+                        listTop += scrollbar.OffsetPixels;
                     }
 
                     // This repeats the drop row formula from Draw. When the mouse is above the
                     // list top, dropItem stays at the component's current position.
-                    if (BaseGame.mouseInput.MousePosition.Y > sizeOfListOnScreen)
+                    if (BaseGame.mouseInput.MousePosition.Y > listTop)
                     {
                         //where do we drop it?
-                        dropItem = Math.Min(SelectedComboSprite.components.Count-1, (BaseGame.mouseInput.MousePosition.Y - sizeOfListOnScreen) / 25); 
+                        dropItem = Math.Min(SelectedComboSprite.components.Count-1, (BaseGame.mouseInput.MousePosition.Y - listTop) / 25); 
                     }
                     // A press and release on the same row only selects, so there is nothing to undo.
                     if (dropItem != draggingComponent)
@@ -939,13 +939,13 @@ namespace MonoProtoFramework
                 scrollbar.Draw(game);
             }
 
-            int topleftX = 10;
-            game.DrawString("COMBO SPRITE EDITOR", new Vector2(50, topleftX), Color.White);
+            int topY = 10;
+            game.DrawString("COMBO SPRITE EDITOR", new Vector2(50, topY), Color.White);
 
             inSaveBar = false;
             if (undoManager.UnsavedChanges)
             {
-                Rectangle saveRect = new Rectangle(350, topleftX, 400, 35);
+                Rectangle saveRect = new Rectangle(350, topY, 400, 35);
                 game.DrawColoredRectangle(saveRect, Color.White);
                 game.DrawString("Unsaved Data...  Click here to save now! ", new Vector2(360, 15f), Color.Red);
 
@@ -956,14 +956,14 @@ namespace MonoProtoFramework
                 }
             }
 
-            game.DrawString("Undo count: " + undoManager.UndoCount, new Vector2(450, topleftX + 50), Color.White);
+            game.DrawString("Undo count: " + undoManager.UndoCount, new Vector2(450, topY + 50), Color.White);
 
-            game.DrawString("Season : " + SeasonSpriteManager.SeasonAsEnum.ToString(), new Vector2(800, topleftX), Color.White);
+            game.DrawString("Season : " + SeasonSpriteManager.SeasonAsEnum.ToString(), new Vector2(800, topY), Color.White);
 
-            game.DrawString(dataToUse.comboSprites.Count + " Combo Sprites", new Vector2(50, topleftX + 20), Color.White);
+            game.DrawString(dataToUse.comboSprites.Count + " Combo Sprites", new Vector2(50, topY + 20), Color.White);
 
             if (dataToUse.comboSprites.Count > currentComboSpriteIdx)
-                game.DrawString(SelectedComboSprite.ToString(), new Vector2(50, topleftX + 50), Color.White);
+                game.DrawString(SelectedComboSprite.ToString(), new Vector2(50, topY + 50), Color.White);
 
             // These flags and mouseHighlightedComponent are rebuilt on every Draw and read by the
             // next Update, so Update always acts on the hit boxes drawn in the previous frame.
@@ -974,23 +974,23 @@ namespace MonoProtoFramework
             if (dataToUse.comboSprites.Count > currentComboSpriteIdx)
             {
                 int leftx = 10;
-                int sizeOfListOnScreen = 200;
+                int listTop = 200;
                 if (BaseGame.GameWindowHeight - 200 - 20 < SelectedComboSprite.components.Count * 25)
                 {
-                    sizeOfListOnScreen += scrollbar.OffsetPixels;
+                    listTop += scrollbar.OffsetPixels;
                 }
 
                 for (int i = 0; i < SelectedComboSprite.components.Count; i++)
                 {
                     // Rows scrolled above the list top (y 199) or below the window are skipped, so
                     // only visible rows get hit boxes and can set the mouse flags.
-                    if (sizeOfListOnScreen - 1 + i * 25 < 199 || sizeOfListOnScreen - 1 + i * 25 > BaseGame.GameWindowHeight)
+                    if (listTop - 1 + i * 25 < 199 || listTop - 1 + i * 25 > BaseGame.GameWindowHeight)
                         continue;
 
-                    Rectangle componentInfo = new Rectangle(leftx -1 , sizeOfListOnScreen -1 + i * 25, 150, 22);
-                    Rectangle componentName = new Rectangle(leftx , sizeOfListOnScreen + i * 25, 100, 20);
+                    Rectangle componentInfo = new Rectangle(leftx -1 , listTop -1 + i * 25, 150, 22);
+                    Rectangle componentName = new Rectangle(leftx , listTop + i * 25, 100, 20);
 
-                    Rectangle componentFlipHighlightOn = new Rectangle(componentName.Right+5, sizeOfListOnScreen + i * 25, 15, 20);
+                    Rectangle componentFlipHighlightOn = new Rectangle(componentName.Right+5, listTop + i * 25, 15, 20);
 
                     Rectangle componentRemove = new Rectangle(componentFlipHighlightOn.Right + 8, componentName.Y + 2, 16, 16);
 
@@ -1036,12 +1036,12 @@ namespace MonoProtoFramework
                     // While dragging, the row under the mouse is worked out as (mouseY - listTop)
                     // / 25, capped at the last index. With listTop 200 and mouseY 290 this gives
                     // row 3.
-                    if (BaseGame.mouseInput.MousePosition.Y > sizeOfListOnScreen)
+                    if (BaseGame.mouseInput.MousePosition.Y > listTop)
                     {
                         //where do we drop it?
-                        dropItem = Math.Min(SelectedComboSprite.components.Count - 1, (BaseGame.mouseInput.MousePosition.Y - sizeOfListOnScreen) / 25);
+                        dropItem = Math.Min(SelectedComboSprite.components.Count - 1, (BaseGame.mouseInput.MousePosition.Y - listTop) / 25);
 
-                        game.DrawColoredRectangle(new Rectangle(leftx + 155, sizeOfListOnScreen + dropItem * 25, 20, 3), Color.Black);
+                        game.DrawColoredRectangle(new Rectangle(leftx + 155, listTop + dropItem * 25, 20, 3), Color.Black);
 
                         // The selected component is swapped into the drop row each frame while the
                         // drag lasts, so the list reorders live and Update only records the undo

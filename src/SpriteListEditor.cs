@@ -402,14 +402,14 @@ namespace MonoProtoFramework
         }
 
         /// <summary>
-        /// Keeps listForInfo and spriteInfoIdx in step with the active list. Enum value 0 uses the
+        /// Keeps listForInfo and spriteInfoIdx in step with the active list. GENERATED uses the
         /// generated list and index, any other value the hand-made ones. Call it after changing
         /// either index.
         /// </summary>
         void UpdateList()
         {
-            listForInfo = (int)selectMode == 0 ? CurrentSpriteList.expandedSprites : CurrentSpriteList.sprites;
-            spriteInfoIdx = (int)selectMode == 0 ? CurrentGeneratedSpriteIndex : CurrentSpriteIndex;
+            listForInfo = selectMode == SpriteSelectionMode.GENERATED ? CurrentSpriteList.expandedSprites : CurrentSpriteList.sprites;
+            spriteInfoIdx = selectMode == SpriteSelectionMode.GENERATED ? CurrentGeneratedSpriteIndex : CurrentSpriteIndex;
         }
 
         string GetEditorMode()
@@ -510,7 +510,7 @@ namespace MonoProtoFramework
                     int currentImage = editMode == SpriteListEditMode.GENERATE ? GenerateImageIndex : listForInfo[spriteInfoIdx].OverallImageIndex;
 
                     string fileName = BaseGame.GetTexture(currentImage).FileName;
-                    SpriteSelectionMode theMode = (SpriteSelectionMode)(IsExpandedSpriteMode() ? SpriteSelectionMode.GENERATED : SpriteSelectionMode.HAND_CREATED);
+                    SpriteSelectionMode theMode = IsExpandedSpriteMode() ? SpriteSelectionMode.GENERATED : SpriteSelectionMode.HAND_CREATED;
                     // The checker and the exporter share the static caches, so a running check
                     // is let finish before exporting.
                     if (checkspriteThread != null && checkspriteThread.IsAlive)
@@ -608,7 +608,7 @@ namespace MonoProtoFramework
                         if (BaseGame.IsCtrlDown())
                         {
                             // Ctrl+C copies the current sprite's index, not its image.
-                            GameStateEnterName.clipboardThing.PasteToClipboard(spriteInfoIdx.ToString());
+                            GameStateEnterName.clipboard.PasteToClipboard(spriteInfoIdx.ToString());
                             BaseGame.AddBanner("Copied "+spriteInfoIdx.ToString()+" to clipboard");
                         }
                         else
@@ -645,7 +645,7 @@ namespace MonoProtoFramework
                     if (BaseGame.WasKeyPressed(Keys.T))
                     {
                         // Tagging applies only to hand-made sprites.
-                        if ((int)selectMode != 0)
+                        if (selectMode != SpriteSelectionMode.GENERATED)
                         {
                             tagMode = !tagMode;
                             if (selectedSprites.Count > 0)
@@ -713,7 +713,7 @@ namespace MonoProtoFramework
 
                     // Nothing below runs when no list is loaded or the current index is past its
                     // list's end. That includes the remaining key handling and mode updates.
-                    if (currentSpriteListIdx == -1 || ((int)selectMode == 0 ? (CurrentGeneratedSpriteIndex < 0 || CurrentSpriteList.expandedSprites.Count <= CurrentGeneratedSpriteIndex) : (CurrentSpriteList.sprites.Count <= CurrentSpriteIndex)))
+                    if (currentSpriteListIdx == -1 || (selectMode == SpriteSelectionMode.GENERATED ? (CurrentGeneratedSpriteIndex < 0 || CurrentSpriteList.expandedSprites.Count <= CurrentGeneratedSpriteIndex) : (CurrentSpriteList.sprites.Count <= CurrentSpriteIndex)))
                         return;
 
                     if (BaseGame.WasKeyPressed(Keys.D7))
@@ -912,9 +912,9 @@ namespace MonoProtoFramework
                         }
                     }
 
-                    // This is the sprite for the current select mode. Enum value 0 uses the
+                    // This is the sprite for the current select mode. GENERATED uses the
                     // generated list.
-                    Sprite currentspriteinfo = (int)selectMode == 0 ? CurrentSpriteList.expandedSprites[CurrentGeneratedSpriteIndex] : CurrentSpriteList.sprites[CurrentSpriteIndex];
+                    Sprite currentspriteinfo = selectMode == SpriteSelectionMode.GENERATED ? CurrentSpriteList.expandedSprites[CurrentGeneratedSpriteIndex] : CurrentSpriteList.sprites[CurrentSpriteIndex];
 
                     if (BaseGame.WasKeyPressed(Keys.End))
                     {
@@ -995,13 +995,13 @@ namespace MonoProtoFramework
                     // the same and also marks the sprite as accepted.
                     if (BaseGame.WasKeyPressed(Keys.Escape) && !BaseGame.IsShiftDown())
                     {
-                        LastSelectedSprite = (int)selectMode == 0 ? CurrentGeneratedSpriteIndex : CurrentSpriteIndex;
+                        LastSelectedSprite = selectMode == SpriteSelectionMode.GENERATED ? CurrentGeneratedSpriteIndex : CurrentSpriteIndex;
                         BaseGame.ToggleSpriteListEditorMode();
                     }
 
                     if (BaseGame.WasKeyPressed(Keys.Enter) && !BaseGame.IsShiftDown())
                     {
-                        LastSelectedSprite = (int)selectMode == 0 ? CurrentGeneratedSpriteIndex : CurrentSpriteIndex;
+                        LastSelectedSprite = selectMode == SpriteSelectionMode.GENERATED ? CurrentGeneratedSpriteIndex : CurrentSpriteIndex;
                         AcceptedSprite = true;
                         BaseGame.ToggleSpriteListEditorMode();
                     }
@@ -1433,7 +1433,7 @@ namespace MonoProtoFramework
         #region Draw & Update
 
         /// <summary>
-        /// Must mirror DrawRightClickMenuOptions. Both use the same button sets under the same
+        /// Must mirror DrawMiddleClickMenuOptions. Both use the same button sets under the same
         /// conditions, so that clicks match what is drawn. Several buttons share positions across
         /// the two sets.
         /// </summary>
@@ -2744,7 +2744,7 @@ namespace MonoProtoFramework
                 if (editMode == SpriteListEditMode.GENERATE)
                     DrawCurrentImageSpritesBasedOnMode(game, currentimage, GenerateImageIndex, SpriteTypes.Auto);
                 else
-                    DrawCurrentImageSpritesBasedOnMode(game, currentimage, spriteInfoIdx, (int)selectMode == 0 ? SpriteTypes.Auto : SpriteTypes.Custom);
+                    DrawCurrentImageSpritesBasedOnMode(game, currentimage, spriteInfoIdx, selectMode == SpriteSelectionMode.GENERATED ? SpriteTypes.Auto : SpriteTypes.Custom);
 
                 if (selectMode == SpriteSelectionMode.HAND_CREATED && editMode == SpriteListEditMode.EDIT)
                 {
@@ -2834,7 +2834,7 @@ namespace MonoProtoFramework
         /// <summary>
         /// Drawing counterpart of MiddleClickMenuUpdate. Keep the conditions identical.
         /// </summary>
-        private void DrawRightClickMenuOptions(BaseGame game)
+        private void DrawMiddleClickMenuOptions(BaseGame game)
         {
             game.DrawColoredRectangle(new Rectangle(50, 50, 500, 100), Color.White);
 
@@ -2962,7 +2962,7 @@ namespace MonoProtoFramework
                 if (showingMiddleClickMenu)
                 {
                     game.DrawColoredRectangle(new Rectangle(0, 0, BaseGame.GameWindowWidth, BaseGame.GameWindowHeight), Color.Black * 0.4f);
-                    DrawRightClickMenuOptions(game);
+                    DrawMiddleClickMenuOptions(game);
                 }
 
             }
@@ -3115,8 +3115,8 @@ namespace MonoProtoFramework
                     {
                         // Tags the current sprite carries get gold boxes. Clicking a box selects
                         // every live sprite on the image with that tag.
-                        Color clicky = listForInfo[spriteInfoIdx].Tags.Contains(kvp.Key) ? Color.Gold : Backcolor;
-                        if (game.DrawStringInBoxRJ("Tag " + CurrentSpriteList.tagNames[kvp.Key] + " has count " + kvp.Value, new Vector2(xmax, yLine -= 35), textColor, clicky, 5, null))
+                        Color tagBoxColor = listForInfo[spriteInfoIdx].Tags.Contains(kvp.Key) ? Color.Gold : Backcolor;
+                        if (game.DrawStringInBoxRJ("Tag " + CurrentSpriteList.tagNames[kvp.Key] + " has count " + kvp.Value, new Vector2(xmax, yLine -= 35), textColor, tagBoxColor, 5, null))
                         {
                             if (BaseGame.mouseInput.mouseLeftClickedOnScreen)
                             {
@@ -3138,7 +3138,7 @@ namespace MonoProtoFramework
                 if (showingMiddleClickMenu)
                 {
                     game.DrawColoredRectangle(new Rectangle(0, 0, BaseGame.GameWindowWidth, BaseGame.GameWindowHeight), Color.Black * 0.4f);
-                    DrawRightClickMenuOptions(game);
+                    DrawMiddleClickMenuOptions(game);
                 }
             }
         }
@@ -3233,7 +3233,7 @@ namespace MonoProtoFramework
         private void CheckSprites(bool seasonalVariants, SpriteSelectionMode mode)
         {
             directoryCache.Clear();
-            List<Sprite> spritelist = (int)mode == 0 ? CurrentSpriteList.expandedSprites : CurrentSpriteList.sprites;
+            List<Sprite> spritelist = mode == SpriteSelectionMode.GENERATED ? CurrentSpriteList.expandedSprites : CurrentSpriteList.sprites;
             
             HashSet<string> needsProcessing = new HashSet<string>();
             // exemptDuplicates collects textures for which at least one sprite's export is already
@@ -3357,9 +3357,9 @@ namespace MonoProtoFramework
             // afterwards only sees folders resolved during this run.
             directoryCache.Clear();
 
-            // Enum value 0 selects expandedSprites, and any other value selects the hand-made
+            // GENERATED selects expandedSprites, and any other value selects the hand-made
             // sprites list.
-            List<Sprite> spritelist = (int)mode == 0 ? CurrentSpriteList.expandedSprites : CurrentSpriteList.sprites;
+            List<Sprite> spritelist = mode == SpriteSelectionMode.GENERATED ? CurrentSpriteList.expandedSprites : CurrentSpriteList.sprites;
             FullScreenTextOutput.AddLine(String.Format("Exporting {0} {1}", mode, (seasonalVariants ? "seasonal " : "")));
             FullScreenTextOutput.AddLine("");
             //Render textures to the ..\..\Sprites\ folders

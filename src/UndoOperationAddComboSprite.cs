@@ -2,10 +2,9 @@ namespace MonoProtoFramework
 {
     public class UndoOperationAddComboSprite : UndoOperationBase
     {
-        public UndoOperationAddComboSprite(int inObjects)
+        public UndoOperationAddComboSprite(int inComboSpriteID)
         {
-            // The constructor parameter holds the ID of the composed sprite that was added.
-            comboSpriteID = inObjects;
+            comboSpriteID = inComboSpriteID;
         }
 
         public int comboSpriteID = -1;

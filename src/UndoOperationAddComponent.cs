@@ -2,9 +2,9 @@ namespace MonoProtoFramework
 {
     public class UndoOperationAddComponent : UndoOperationBase
     {
-        public UndoOperationAddComponent(int inObjects, int idx)
+        public UndoOperationAddComponent(int inComboSpriteID, int idx)
         {
-            comboSpriteID = inObjects;
+            comboSpriteID = inComboSpriteID;
             // The index the new component took in the component list, so undo can remove it from
             // there.
             InsertPoint = idx;

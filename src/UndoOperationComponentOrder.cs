@@ -2,9 +2,9 @@ namespace MonoProtoFramework
 {
     public class UndoOperationComponentOrder : UndoOperationBase
     {
-        public UndoOperationComponentOrder(int inObjects, int oldidx, int newidx)
+        public UndoOperationComponentOrder(int inComboSpriteID, int oldidx, int newidx)
         {
-            comboSpriteID = inObjects;
+            comboSpriteID = inComboSpriteID;
             // Undo moves the component from currentIDX back to previousIDX, and redo moves it the
             // other way.
             previousIDX = oldidx;

@@ -2,9 +2,9 @@ namespace MonoProtoFramework
 {
     public class UndoOperationComponentSpriteChange : UndoOperationBase
     {
-        public UndoOperationComponentSpriteChange(int inObjects, int compidx, int oldidx, int newidx)
+        public UndoOperationComponentSpriteChange(int inComboSpriteID, int compidx, int oldidx, int newidx)
         {
-            comboSpriteID = inObjects;
+            comboSpriteID = inComboSpriteID;
             componentIDX = compidx;
             // Both sprite indices are kept, so undo and redo each reassign one of them to
             // componentIDX.

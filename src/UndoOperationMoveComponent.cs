@@ -4,9 +4,9 @@ namespace MonoProtoFramework
 {
     public class UndoOperationMoveComponent : UndoOperationBase
     {
-        public UndoOperationMoveComponent(int inObjects, int compidx, Point deltaMove)
+        public UndoOperationMoveComponent(int inComboSpriteID, int compidx, Point deltaMove)
         {
-            comboSpriteID = inObjects;
+            comboSpriteID = inComboSpriteID;
             ComponentIdx = compidx;
             // The offset that takes the component back, so undo adds it to the component's
             // position as it is.

@@ -2,9 +2,9 @@ namespace MonoProtoFramework
 {
     public class UndoOperationRemoveComponent : UndoOperationBase
     {
-        public UndoOperationRemoveComponent(int inObjects, int idx, ComboSpriteComponent inRemoved)
+        public UndoOperationRemoveComponent(int inComboSpriteID, int idx, ComboSpriteComponent inRemoved)
         {
-            comboSpriteID = inObjects;
+            comboSpriteID = inComboSpriteID;
             RemovePoint = idx;
             // The removed component object is kept so undo can put it back at RemovePoint.
             removed = inRemoved;
