@@ -44,7 +44,7 @@ namespace MonoProtoFramework
         private ColorGradingFilter _colorGradingFilter;
         private PaletteSwapInstance LivePaletteSwapInstance = null;
 
-        private Effect effect1;
+        private Effect lightEffect;
         private Effect effectTransition;
         private Effect effectBlurTransition;
 
@@ -110,7 +110,7 @@ namespace MonoProtoFramework
             else
                 effectsContent.Unload();
 
-            effect1 =
+            lightEffect =
                 effectsContent.Load<Effect>("lighteffect");
             effectTransition =
                 effectsContent.Load<Effect>("transitioneffect");
@@ -497,25 +497,25 @@ namespace MonoProtoFramework
                 else TransitionTotallyComplete = false;
 
                 // Folds the 0..2 lerp into a 0..1 value for each half. Example: 1.3 becomes 0.3.
-                float thingVal = transitionLerp > 1 ? transitionLerp - 1 : transitionLerp;
+                float halfLerp = transitionLerp > 1 ? transitionLerp - 1 : transitionLerp;
                 // The easing is forced to EaseStart here, so the value passed to Transition never
                 // reaches this switch.
                 transitionEasing = Easings.EaseStart;
                 switch (transitionEasing)
                 {
                     case Easings.None:
-                        transitionValue = MathHelper.SmoothStep(thingVal, 0, 1);
+                        transitionValue = MathHelper.SmoothStep(halfLerp, 0, 1);
                         break;
                     case Easings.EaseStart:
-                        // With thingVal from 0 to 1, this yields SmoothStep(0,2,t/2), which goes
+                        // With halfLerp from 0 to 1, this yields SmoothStep(0,2,t/2), which goes
                         // from 0 to 1 and ends steeper than it starts.
-                        transitionValue = MathHelper.SmoothStep(0, 2, thingVal / 2);
+                        transitionValue = MathHelper.SmoothStep(0, 2, halfLerp / 2);
                         break;
                     case Easings.EaseEnd:
-                        transitionValue = MathHelper.SmoothStep(-1, 1, 0.5f + thingVal / 2);
+                        transitionValue = MathHelper.SmoothStep(-1, 1, 0.5f + halfLerp / 2);
                         break;
                     case Easings.EaseBoth:
-                        transitionValue = MathHelper.SmoothStep(0, 1, thingVal);
+                        transitionValue = MathHelper.SmoothStep(0, 1, halfLerp);
                         break;
                 }
 
@@ -743,7 +743,7 @@ namespace MonoProtoFramework
             // The mask is blurred only if something was drawn that needs bloom, and before the
             // post-blur pass so that pass stays sharp.
             if (howManybloomed > 0)
-                Blurer.GaussianBlur(game, effect1, SpriteBatch, GraphicsDevice, lightsMaskTarget, lightsMaskTarget, 0.25f);
+                Blurer.GaussianBlur(game, lightEffect, SpriteBatch, GraphicsDevice, lightsMaskTarget, lightsMaskTarget, 0.25f);
             state.DrawLightingMask_PostBlur(game);
             state.DrawShadowLayer();
         
@@ -822,7 +822,7 @@ namespace MonoProtoFramework
                     EffectHaze.Parameters["HazeCoordOffset"].SetValue(HazeOffset());
                     EffectHaze.Parameters["HazeTexture"].SetValue(hazeTexture);
                     SpriteBatch.Begin(transformMatrix: null, sortMode: SpriteSortMode.Deferred, blendState: BlendState.AlphaBlend, samplerState: SamplerState.PointClamp, effect: EffectHaze);
-                    SpriteBatch.Draw(mainTarget, new Rectangle(0, 0, ((Texture2D)tempRenderTarget).Width, ((Texture2D)tempRenderTarget).Height), Color.White);
+                    SpriteBatch.Draw(mainTarget, new Rectangle(0, 0, tempRenderTarget.Width, tempRenderTarget.Height), Color.White);
                     SpriteBatch.End();
 
                     MaskTextureAgainstLightsMask(tempRenderTarget, mainTarget, BlendState.AlphaBlend, false, Renderer.MaskAgainst.R, true, false);
@@ -1121,7 +1121,7 @@ namespace MonoProtoFramework
 
                 // The blurred bloom is written into mainTarget, which is no longer needed as the
                 // world source at this point.
-                Blurer.GaussianBlur(game, effect1, SpriteBatch, GraphicsDevice, bloomTarget, mainTarget, 0.2f);
+                Blurer.GaussianBlur(game, lightEffect, SpriteBatch, GraphicsDevice, bloomTarget, mainTarget, 0.2f);
 
                 GraphicsDevice.SetRenderTarget(blurringWorld ? blurTarget1 : transitioning ? transitionTarget : null);
                 SpriteBatch.Begin(transformMatrix: null, sortMode: SpriteSortMode.Deferred, blendState: BlendState.Additive, samplerState: SamplerState.PointClamp);
@@ -1178,7 +1178,7 @@ namespace MonoProtoFramework
             {
                 // The blur routine presents blurTarget1; the sharp UI is drawn after it so it
                 // stays unblurred.
-                Blurer.PauseBlur(game, effect1, SpriteBatch, GraphicsDevice, blurTarget1);
+                Blurer.PauseBlur(game, lightEffect, SpriteBatch, GraphicsDevice, blurTarget1);
             }
             SpriteBatch.Begin(transformMatrix: null, sortMode: SpriteSortMode.Deferred, blendState: BlendState.AlphaBlend, samplerState: samplerState);
 
@@ -1193,8 +1193,7 @@ namespace MonoProtoFramework
             // BlurTransition already covered the frame.
             if (transitionValue > 0 && !forFullMapRender && !transitioning)
             {
-                float value = transitionValue;
-                effectTransition.Parameters["value"].SetValue(value);
+                effectTransition.Parameters["value"].SetValue(transitionValue);
                 effectTransition.Parameters["direction"].SetValue(transitionDirection);
 
                 effectTransition.CurrentTechnique.Passes[0].Apply();

@@ -23,7 +23,7 @@ namespace MonoProtoFramework
         {
             get
             {
-                return CURRENT_SEASON >= 1 && CURRENT_SEASON <= 4 ? (SeasonEnum)(CURRENT_SEASON - 1) : SeasonEnum.NONE;
+                return CURRENT_SEASON >= (int)Seasons.Spring && CURRENT_SEASON <= (int)Seasons.Winter ? (SeasonEnum)(CURRENT_SEASON - 1) : SeasonEnum.NONE;
             }
         }
 

@@ -177,7 +177,7 @@ namespace MonoProtoFramework.NewUI {
         }
 
         private void ScrollToMouse() {
-            Vector2 amount = new Vector2((float)(MousePositionInside.ToVector2().X - buttonSize) / dragRatio, (float)(MousePositionInside.ToVector2().Y - buttonSize) / dragRatio);
+            Vector2 amount = new Vector2((MousePositionInside.ToVector2().X - buttonSize) / dragRatio, (MousePositionInside.ToVector2().Y - buttonSize) / dragRatio);
             if (!lockBarSize)
                 amount -= new Vector2(BarSize / 2) / dragRatio;
             if (direction == Directions.Vertical)

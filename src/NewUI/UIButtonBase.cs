@@ -93,8 +93,7 @@ namespace MonoProtoFramework.NewUI
 
 		void TestDownClick()
 		{
-			var state = Pressable.State;
-			if (state == UIFeature_Pressable.States.Press)
+			if (Pressable.State == UIFeature_Pressable.States.Press)
 			{
 				PlayDownClickSound();
 			}

@@ -179,8 +179,7 @@ namespace MonoProtoFramework.NewUI
         /// </summary>
         void TestDownSound()
         {
-            var state = pressable.State;
-            if (state != UIFeature_Pressable.States.Press)
+            if (pressable.State != UIFeature_Pressable.States.Press)
                 return;
             PlayDownClickSound();
         }

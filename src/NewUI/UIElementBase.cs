@@ -893,9 +893,7 @@ namespace MonoProtoFramework.NewUI
                 parent = parent.Parent;
             }
 
-            bool mouseOver = new Rectangle(Position.X, Position.Y, Position.Width - 1, Position.Height - 1).Contains(MousePosition);
-
-            return mouseOver;
+            return new Rectangle(Position.X, Position.Y, Position.Width - 1, Position.Height - 1).Contains(MousePosition);
         }
 
         public bool MouseOverThisOrChildren(bool onlyIfCurrentRoot = true)

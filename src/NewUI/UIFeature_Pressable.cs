@@ -107,8 +107,7 @@ namespace MonoProtoFramework.NewUI {
             overridePressA = true;
         }
         void PlaySound() {
-            SoundSets set = this.SoundSet;
-            if (set == UIFeature_Pressable.SoundSets.DefaultButton) {
+            if (this.SoundSet == UIFeature_Pressable.SoundSets.DefaultButton) {
                 // Down sound plays on any frame PlaySound runs in Press; it runs only on announced
                 // state changes.
                 if (this.State == UIFeature_Pressable.States.Press)

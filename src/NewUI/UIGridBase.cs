@@ -309,8 +309,8 @@ namespace MonoProtoFramework.NewUI
                 if (slotColor != Colors.Highlight && !ColoredSlots.TryGetValue(new Point(x, y), out slotColor))
                     slotColor = Colors.Default;
 
-                bool firstMousePressed = Pressable?.State == UIFeature_Pressable.States.Press || RightPressable?.State == UIFeature_Pressable.States.Press;
-                bool secondMousePressed = Pressable?.State == UIFeature_Pressable.States.Hover || RightPressable?.State == UIFeature_Pressable.States.Hover;
+                bool anyPressed = Pressable?.State == UIFeature_Pressable.States.Press || RightPressable?.State == UIFeature_Pressable.States.Press;
+                bool anyHovered = Pressable?.State == UIFeature_Pressable.States.Hover || RightPressable?.State == UIFeature_Pressable.States.Hover;
 
                 // Culls rows outside the view, leaving 32 pixels of slack above so a partly
                 // scrolled-off top row still draws.
@@ -318,9 +318,9 @@ namespace MonoProtoFramework.NewUI
                 {
                     if (ItemCount > 0)
                     {
-                        if (coordinate.X == x && coordinate.Y == y && firstMousePressed)
+                        if (coordinate.X == x && coordinate.Y == y && anyPressed)
                             slot.SetSprite(SpriteGroup, SlotPressSprite(slotColor), false);
-                        else if (coordinate.X == x && coordinate.Y == y && secondMousePressed)
+                        else if (coordinate.X == x && coordinate.Y == y && anyHovered)
                             slot.SetSprite(SpriteGroup, SlotHoverSprite(slotColor), false);
                         else
                             slot.SetSprite(SpriteGroup, SlotNeutralSprite(slotColor), false);

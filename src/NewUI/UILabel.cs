@@ -57,7 +57,7 @@ namespace MonoProtoFramework.NewUI
         /// SpeedSetting values: 0 gives normal speed, 1 gives fast, and any other value gives
         /// instant.
         /// </summary>
-        public static float SpeedSettingValue => SpeedSetting == 0 ? SPEED_NORMAL : (SpeedSetting == 1 ? SPEED_FAST : SPEED_INSTANT);
+        public static float SpeedSettingValue => SpeedSetting == (int)SpeedSettings.Normal ? SPEED_NORMAL : (SpeedSetting == (int)SpeedSettings.Fast ? SPEED_FAST : SPEED_INSTANT);
         public static float TextBackgroundStrengthNormalized => TextBackgroundStrength / 100f;
         public Action<string> LinkClicked;
         public int ParagraphSpace => (int)(font.LineSpacing / 2f);
@@ -308,7 +308,7 @@ namespace MonoProtoFramework.NewUI
                 this.writeStyle = WriteStyles.InstantTypeWriter;
 
             // With SpeedSetting 2 (instant), the typewriter is replaced by an instant reveal.
-            if (this.writeStyle == WriteStyles.TypeWriter && SpeedSetting == 2)
+            if (this.writeStyle == WriteStyles.TypeWriter && SpeedSetting == (int)SpeedSettings.Instant)
                 this.writeStyle = WriteStyles.InstantTypeWriter;
 
             if (!(originalOffset.Width > 1))
@@ -501,9 +501,8 @@ namespace MonoProtoFramework.NewUI
                     }
                 }
             }
-            string result = str;
             stringBuilder_temp.Clear();
-            return result;
+            return str;
         }
 
         public void OverrideScissor(Rectangle rect)
@@ -616,8 +615,8 @@ namespace MonoProtoFramework.NewUI
         private int MeasureString(List<string> line)
         {
             Vector2 zeroDraw = Vector2.Zero;
-            int prevWidth = 0;
-            int onChar = 0;
+            int zeroCharacters = 0;
+            int zeroItemIcons = 0;
             bool characterLimit = false;
             int zeroHeight = 0;
             int zeroOffsetP = 0;
@@ -628,8 +627,8 @@ namespace MonoProtoFramework.NewUI
             Color? instructionColor = null;
 
             TextStyle drawTextStyle = textStyle;
-            DrawLine(line, true, 0, Vector2.Zero, ref zeroDraw, ref prevWidth, 
-                ref onChar, ref characterLimit, 
+            DrawLine(line, true, 0, Vector2.Zero, ref zeroDraw, ref zeroCharacters, 
+                ref zeroItemIcons, ref characterLimit, 
                 ref zeroHeight, ref drawTextStyle, ref zeroOffsetP, 
                 ref zeroInst, ref zeroAnim, ref zeroBold, 
                 zeroColor, null, default(Matrix), ref instructionColor);
@@ -646,8 +645,8 @@ namespace MonoProtoFramework.NewUI
             MeasureStringTemp.Add(line);
 
             Vector2 zeroDraw = Vector2.Zero;
-            int prevWidth = 0;
-            int onChar = 0;
+            int zeroCharacters = 0;
+            int zeroItemIcons = 0;
             bool characterLimit = false;
             int zeroHeight = 0;
             int zeroOffsetP = 0;
@@ -657,8 +656,8 @@ namespace MonoProtoFramework.NewUI
             Color? instructionColor = null;
             Instruction.Types zeroAnim = Instruction.Types.AnimNone;
             // textStyle is passed by ref here, so DrawLine can change the field itself.
-            DrawLine(MeasureStringTemp, true, 0, Vector2.Zero, ref zeroDraw, ref prevWidth, 
-                ref onChar, ref characterLimit,
+            DrawLine(MeasureStringTemp, true, 0, Vector2.Zero, ref zeroDraw, ref zeroCharacters, 
+                ref zeroItemIcons, ref characterLimit,
                 ref zeroHeight, ref textStyle, ref zeroOffsetP,
                 ref zeroInst, ref zeroAnim, ref zeroBold,
                 zeroColor, null, default(Matrix), ref instructionColor);
@@ -1368,16 +1367,16 @@ namespace MonoProtoFramework.NewUI
                         }
                         if (animation == Instruction.Types.AnimWave) currentDrawPos.Y += (float)Math.Sin((((-effectCounter * 0.2f) + (countCharacters * 0.7f)))) * 2;
 
-                        // Despite its name, this is true for characters at or past the typewriter
-                        // limit. Those characters are counted and advanced but not drawn.
-                        bool firstCharacterDraw = countCharacters >= (overrideCharacterLimit.HasValue ? overrideCharacterLimit.Value : charactersToWrite);
+                        // True for characters at or past the typewriter limit. Those characters
+                        // are counted and advanced but not drawn.
+                        bool pastCharacterLimit = countCharacters >= (overrideCharacterLimit.HasValue ? overrideCharacterLimit.Value : charactersToWrite);
                         if (BIONIC_BOLD_ENABLED && bioReadCharacterCount < boldAllowance)
                             bold = true;
                         else if (BIONIC_BOLD_ENABLED)
                             bold = allBold;
 
                         bool add = true;
-                        if (sb != null && !firstCharacterDraw)
+                        if (sb != null && !pastCharacterLimit)
                         {
                             // The bold flag is an effect parameter, so changing it needs the batch
                             // flushed with End and Begin. The sprites already queued keep the old
@@ -1397,13 +1396,13 @@ namespace MonoProtoFramework.NewUI
                                 sb.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, SamplerState.PointClamp, null, BaseGame.scissorTestState, effect, matrix);
                             }
 
-                            if (!firstCharacterDraw || charactersToWriteDelay == 0)
+                            if (!pastCharacterLimit || charactersToWriteDelay == 0)
                             {
                                 Vector2 draw = currentDrawPos.ToPoint().ToVector2() + new Vector2(0, paragraphOffset);
                                 Color setColor;
 
-                                bool doesError = TextDraw.AlwaysWhite(character);
-                                if (!doesError)
+                                bool alwaysWhite = TextDraw.AlwaysWhite(character);
+                                if (!alwaysWhite)
                                 {
                                     float boldMultiply = 1;
                                     if (BIONIC_BOLD_ENABLED && !bold)
@@ -1470,8 +1469,7 @@ namespace MonoProtoFramework.NewUI
                         }
                         if (character != INSTRUCTION && add)
                         {
-                            float width_ = TextDraw.CharacterWidth(character);
-                            finalDraw.X += width_;
+                            finalDraw.X += TextDraw.CharacterWidth(character);
                             if (bold && !TextDraw.HasBoldCharacter(character))
                                 finalDraw.X += 1;
                         }

@@ -52,12 +52,12 @@ namespace MonoProtoFramework.NewUI
         /// A UIMode of 1 forces gamepad display, so mouse display is off even while the mouse is in
         /// use.
         /// </summary>
-        public static bool UsingMouseDisplayMode { get { return Instance.UsingMouse && UserSettings.UIMode != 1; } }
+        public static bool UsingMouseDisplayMode { get { return Instance.UsingMouse && UserSettings.UIMode != (int)UserSettings.UIModes.Gamepad; } }
         /// <summary>
         /// A UIMode of 1 always shows gamepad prompts, and a UIMode of 2 never follows the last
         /// used controller.
         /// </summary>
-        public static bool GamepadDisplayMode { get { return ((BaseGame.LastUsedController && UserSettings.UIMode != 2) || UserSettings.UIMode == 1); } }
+        public static bool GamepadDisplayMode { get { return ((BaseGame.LastUsedController && UserSettings.UIMode != (int)UserSettings.UIModes.KBM) || UserSettings.UIMode == (int)UserSettings.UIModes.Gamepad); } }
         /// <summary>
         /// Counts update frames since the last move sound, so MoveSound plays at most once every
         /// three frames.

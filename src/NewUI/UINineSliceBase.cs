@@ -248,11 +248,11 @@ namespace MonoProtoFramework.NewUI
 		{
 			if (MouseOver(true))
 			{
-				var scrollMinusOne = BaseGame.mouseInput.GetScrollWheelDifference();
+				var scrollStep = BaseGame.mouseInput.GetScrollWheelDifference();
 
-				if (scrollMinusOne != 0)
+				if (scrollStep != 0)
 				{
-					scrollableIdealOffsetChildren.Y += scrollMinusOne * ScrollNotchSize;
+					scrollableIdealOffsetChildren.Y += scrollStep * ScrollNotchSize;
 				}
 			}
 

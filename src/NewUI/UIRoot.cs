@@ -463,7 +463,7 @@ namespace MonoProtoFramework.NewUI {
         bool TestForClicksOutside() {
             // In UIMode 1, clicks outside are never reported. The check is also off during
             // animations, so a click that opens or closes a root does not count.
-            if (UserSettings.UIMode == 1) return false;
+            if (UserSettings.UIMode == (int)UserSettings.UIModes.Gamepad) return false;
             if (Root.Animation != Animations.None) return false;
             if (MouseLeftButtonJustPressed) return !MouseOverThisOrChildren(true);
             return false;

@@ -20,13 +20,13 @@ namespace MonoProtoFramework.NewUI {
         /// </summary>
         public static void Load() {
             // The map and its tilesets are static, so every world map instance shares them.
-            string mapFolderFile = Path.Combine(BaseGame.DataPath, "Map");
-            tiledMap = new TiledMap(Path.Combine(mapFolderFile, "Map.tmx"));
+            string mapFolder = Path.Combine(BaseGame.DataPath, "Map");
+            tiledMap = new TiledMap(Path.Combine(mapFolder, "Map.tmx"));
             tilesets = new Dictionary<string, TiledTileset>();
             foreach (TiledMapTileset tileset in tiledMap.Tilesets) {
                 // Tileset paths are resolved relative to the Map folder, and the tileset source is
                 // used as the dictionary key.
-                TiledTileset set = new TiledTileset(Path.Combine(mapFolderFile, tileset.source));
+                TiledTileset set = new TiledTileset(Path.Combine(mapFolder, tileset.source));
                 // Dictionary.Add throws if two tilesets have the same source, and calling Load
                 // again replaces the shared state.
                 tilesets.Add(tileset.source, set);

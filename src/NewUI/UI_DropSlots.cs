@@ -80,22 +80,22 @@ namespace MonoProtoFramework.NewUI {
             // The nearest free slot is chosen by comparing absolute positions.
             Vector2 v = elementToPlace.Position.Location.ToVector2();
             float dist = float.MaxValue;
-            UIElementBase toPlace = null;
+            UIElementBase nearestSlot = null;
             foreach (UIElementBase pos in slots.Keys) {
                 if (slots[pos] != null && slots[pos] != elementToPlace) continue;
                 if (Vector2.Distance(pos.Position.Location.ToVector2(), v) < dist) {
                     dist = Vector2.Distance(pos.Position.Location.ToVector2(), v);
-                    toPlace = pos;
+                    nearestSlot = pos;
                 }
             }
             // Returns null when every slot is full, and the element keeps its current slot.
-            if (toPlace == null) return null;
+            if (nearestSlot == null) return null;
             // Releasing first means an element never occupies two slots when it moves.
             Release(elementToPlace);
-            slots[toPlace] = elementToPlace;
+            slots[nearestSlot] = elementToPlace;
             // The slot position is converted into the element's parent's coordinates, so it can be
             // assigned directly as the element's offset.
-            return Position.Location - elementToPlace.Parent.Position.Location + toPlace.Offset.Location;
+            return Position.Location - elementToPlace.Parent.Position.Location + nearestSlot.Offset.Location;
         }
 
         /// <summary>
@@ -121,15 +121,15 @@ namespace MonoProtoFramework.NewUI {
         /// </summary>
         /// <param name="elementToRelease"></param>
         public void Release(UIElementBase elementToRelease) {
-            UIElementBase toRelease = null;
+            UIElementBase occupiedSlot = null;
             foreach (UIElementBase pos in slots.Keys) {
                 if (slots[pos] == elementToRelease) {
-                    toRelease = pos;
+                    occupiedSlot = pos;
                     break;
                 }
             }
-            if (toRelease != null)
-                slots[toRelease] = null;
+            if (occupiedSlot != null)
+                slots[occupiedSlot] = null;
         }
 
     }

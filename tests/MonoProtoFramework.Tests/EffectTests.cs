@@ -54,8 +54,8 @@ namespace MonoProtoFramework.Tests
                 // Code paths that set parameters themselves.
                 using (RenderTarget2D blurSource = new RenderTarget2D(device, Renderer.RenderSize.X, Renderer.RenderSize.Y))
                 using (RenderTarget2D blurOutput = new RenderTarget2D(device, Renderer.RenderSize.X, Renderer.RenderSize.Y))
-                    Blurer.GaussianBlur(game, PrivateEffect(renderer, "effect1"), renderer.SpriteBatch, device, blurSource, blurOutput, 0.2f);
-                Assert.Equal("Technique1", PrivateEffect(renderer, "effect1").CurrentTechnique.Name);
+                    Blurer.GaussianBlur(game, PrivateEffect(renderer, "lightEffect"), renderer.SpriteBatch, device, blurSource, blurOutput, 0.2f);
+                Assert.Equal("Technique1", PrivateEffect(renderer, "lightEffect").CurrentTechnique.Name);
 
                 Renderer.MaskTexture(texture, target, texture, BlendState.Opaque, Color.Black, Renderer.MaskAgainst.G, true, false, true);
                 Assert.Equal(1, Renderer.EffectMask.Parameters["MaskAgainst"].GetValueInt32());
@@ -118,7 +118,7 @@ namespace MonoProtoFramework.Tests
 
                 List<Effect> effects = new List<Effect>
                 {
-                    PrivateEffect(game.renderer, "effect1"), PrivateEffect(game.renderer, "effectTransition"), PrivateEffect(game.renderer, "effectBlurTransition"),
+                    PrivateEffect(game.renderer, "lightEffect"), PrivateEffect(game.renderer, "effectTransition"), PrivateEffect(game.renderer, "effectBlurTransition"),
                     Renderer.EffectSmokeWave, Renderer.EffectGrayscale, Renderer.EffectSolidColor, Renderer.EffectBanshee, Renderer.EffectTreeSway,
                     Renderer.EffectWaterBob, Renderer.EffectPortal, Renderer.EffectOutline, Renderer.EffectPaletteSwap, Renderer.EffectMask,
                     Renderer.EffectLighting, Renderer.EffectHaze, Renderer.EffectWater, Renderer.EffectRainbow, Renderer.EffectCookingSquish,
