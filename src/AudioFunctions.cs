@@ -183,7 +183,7 @@ namespace MonoProtoFramework
             {
                 // Reported length is huge so players treat the looping stream as endless; the real
                 // end is handled in Read.
-                return 288230376151711743L;
+                return long.MaxValue / 32;
             }
         }
 

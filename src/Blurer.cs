@@ -52,14 +52,14 @@ namespace MonoProtoFramework
 			Active = lerp > 0.1f;
 		}
 
-		public static void PauseBlur(BaseGame game, Effect effect1, SpriteBatch spriteBatch, GraphicsDevice graphicsDevice, RenderTarget2D inTarget, Rectangle? overrideFinalRect = null)
+		public static void PauseBlur(BaseGame game, Effect blurEffect, SpriteBatch spriteBatch, GraphicsDevice graphicsDevice, RenderTarget2D inTarget, Rectangle? overrideFinalRect = null)
 		{
-			GaussianBlur(game, effect1, spriteBatch, graphicsDevice, inTarget, null, TargetStrength * lerp, overrideFinalRect);
+			GaussianBlur(game, blurEffect, spriteBatch, graphicsDevice, inTarget, null, TargetStrength * lerp, overrideFinalRect);
 		}
 
-		public static void GaussianBlur(BaseGame game, Effect effect1, SpriteBatch spriteBatch, GraphicsDevice graphicsDevice, RenderTarget2D inTarget, RenderTarget2D outputTarget, float strength, Rectangle? overrideFinalRect = null)
+		public static void GaussianBlur(BaseGame game, Effect blurEffect, SpriteBatch spriteBatch, GraphicsDevice graphicsDevice, RenderTarget2D inTarget, RenderTarget2D outputTarget, float strength, Rectangle? overrideFinalRect = null)
 		{
-			effect1.CurrentTechnique = effect1.Techniques["GaussianBlur"];
+			blurEffect.CurrentTechnique = blurEffect.Techniques["GaussianBlur"];
 
 			RenderTarget2D finalTargetToBlit;
 
@@ -111,11 +111,11 @@ namespace MonoProtoFramework
 
 			// Horizontal pass first, then vertical. Offsets use the input's texel size, so the
 			// steps are in source texels.
-			SetBlurEffectParameters(1.0f / inTarget.Width, 0, effect1, strength);
-			DrawBlur(game, spriteBatch, effect1, inTarget, halfResTarget1);
+			SetBlurEffectParameters(1.0f / inTarget.Width, 0, blurEffect, strength);
+			DrawBlur(game, spriteBatch, blurEffect, inTarget, halfResTarget1);
 
-			SetBlurEffectParameters(0, 1.0f / inTarget.Height, effect1, strength);
-			DrawBlur(game, spriteBatch, effect1, halfResTarget1, halfResTarget2);
+			SetBlurEffectParameters(0, 1.0f / inTarget.Height, blurEffect, strength);
+			DrawBlur(game, spriteBatch, blurEffect, halfResTarget1, halfResTarget2);
 
 			finalTargetToBlit = halfResTarget2;
 
@@ -131,26 +131,26 @@ namespace MonoProtoFramework
 			spriteBatch.End();
 
 			// set back to default technique
-			effect1.CurrentTechnique = effect1.Techniques["Technique1"];
+			blurEffect.CurrentTechnique = blurEffect.Techniques["Technique1"];
 		}
 
-		private static void DrawBlur(BaseGame game, SpriteBatch spriteBatch, Effect effect1, RenderTarget2D texture, RenderTarget2D renderTarget)
+		private static void DrawBlur(BaseGame game, SpriteBatch spriteBatch, Effect blurEffect, RenderTarget2D texture, RenderTarget2D renderTarget)
 		{
 			game.GraphicsDevice.SetRenderTarget(renderTarget);
 
-			spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.Opaque, null, null, null, effect1);
+			spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.Opaque, null, null, null, blurEffect);
 
 			spriteBatch.Draw(texture, new Rectangle(0, 0, renderTarget.Width, renderTarget.Height), Color.White);
 
 			spriteBatch.End();
 		}
 
-		private static void SetBlurEffectParameters(float dx, float dy, Effect effect1, float strength)
+		private static void SetBlurEffectParameters(float dx, float dy, Effect blurEffect, float strength)
 		{
 			EffectParameter weightsParameter, offsetsParameter;
 
-			weightsParameter = effect1.Parameters["SampleWeights"];
-			offsetsParameter = effect1.Parameters["SampleOffsets"];
+			weightsParameter = blurEffect.Parameters["SampleWeights"];
+			offsetsParameter = blurEffect.Parameters["SampleOffsets"];
 
 			// Look up how many samples our gaussian blur effect supports.
 			int sampleCount;

@@ -51,8 +51,7 @@ namespace MonoProtoFramework
         {
             get
             {
-                Matrix view = Matrix.CreateLookAt(CameraOffset, CameraTarget, Vector3.Up);
-                return view;
+                return Matrix.CreateLookAt(CameraOffset, CameraTarget, Vector3.Up);
             }
         }
 
@@ -62,11 +61,10 @@ namespace MonoProtoFramework
             {
                 // A minimised window with zero height would make this ratio infinite.
                 float aspectRatio = (float)Game.Window.ClientBounds.Width / (float)Game.Window.ClientBounds.Height;
-                Matrix proj = Matrix.CreatePerspectiveFieldOfView(
+                return Matrix.CreatePerspectiveFieldOfView(
                                                            MathHelper.PiOver4,
                                                            aspectRatio,
                                                            1.0f, 10000.0f);
-                return proj;
             }
         }
 
@@ -87,9 +85,9 @@ namespace MonoProtoFramework
             // Writes the shared pad state, so other code reading it this frame sees the camera's
             // poll.
             BaseGame.currentGamePadState = GamePad.GetState(PlayerIndex.One);
-            // Elapsed milliseconds, so turning speed is per time and not per frame: 16 ms at ratio
-            // 0.1 adds 1.6 degrees.
-            float currentTime = (float)gameTime.ElapsedGameTime.TotalMilliseconds;
+            // Turning speed scales with elapsedMs, so it is per time and not per frame: 16 ms at
+            // ratio 0.1 adds 1.6 degrees.
+            float elapsedMs = (float)gameTime.ElapsedGameTime.TotalMilliseconds;
             // Check for input to rotate the camera up and down around the target.
             float ratio = 0.1f;
             if (currentKeyboardState.IsKeyDown(Keys.LeftShift) || currentKeyboardState.IsKeyDown(Keys.RightShift))
@@ -98,13 +96,13 @@ namespace MonoProtoFramework
             }
             if (currentKeyboardState.IsKeyDown(Keys.O))
             {
-                cameraArc += currentTime * ratio;
+                cameraArc += elapsedMs * ratio;
             }
             if (currentKeyboardState.IsKeyDown(Keys.L))
             {
-                cameraArc -= currentTime * ratio;
+                cameraArc -= elapsedMs * ratio;
             }
-            cameraArc += BaseGame.currentGamePadState.ThumbSticks.Right.Y * currentTime * 0.05f;
+            cameraArc += BaseGame.currentGamePadState.ThumbSticks.Right.Y * elapsedMs * 0.05f;
             // The arc is clamped to -44..90 degrees; the reference already rises 45 degrees, so
             // this keeps the camera short of straight overhead and it never flips over the top.
             if (cameraArc > 90.0f)
@@ -116,23 +114,23 @@ namespace MonoProtoFramework
             // Check for input to rotate the camera around the target
             if (currentKeyboardState.IsKeyDown(Keys.Right))
             {
-                cameraRotation += currentTime * 0.1f;
+                cameraRotation += elapsedMs * 0.1f;
             }
             if (currentKeyboardState.IsKeyDown(Keys.Left))
             {
-                cameraRotation -= currentTime * 0.1f;
+                cameraRotation -= elapsedMs * 0.1f;
             }
-            cameraRotation += BaseGame.currentGamePadState.ThumbSticks.Right.X * currentTime * 0.1f;
+            cameraRotation += BaseGame.currentGamePadState.ThumbSticks.Right.X * elapsedMs * 0.1f;
 
             // Check for input to zoom camera in and out.
             if (currentKeyboardState.IsKeyDown(Keys.Down))
-                cameraDistance += currentTime * ratio;
+                cameraDistance += elapsedMs * ratio;
 
             if (currentKeyboardState.IsKeyDown(Keys.Up))
-                cameraDistance -= currentTime * ratio;
+                cameraDistance -= elapsedMs * ratio;
 
-            cameraDistance += BaseGame.currentGamePadState.Triggers.Left * currentTime * 0.25f;
-            cameraDistance -= BaseGame.currentGamePadState.Triggers.Right * currentTime * 0.25f;
+            cameraDistance += BaseGame.currentGamePadState.Triggers.Left * elapsedMs * 0.25f;
+            cameraDistance -= BaseGame.currentGamePadState.Triggers.Right * elapsedMs * 0.25f;
 
             // Distance is kept within 10..1900 after all input is applied.
             if (cameraDistance > 1900.0f)

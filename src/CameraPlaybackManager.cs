@@ -137,7 +137,7 @@ namespace MonoProtoFramework
             }
             else
             {
-                // A present but malformed file makes the deserializer throw here, during
+                // A present but malformed file makes the serializer throw here, during
                 // construction.
                 LoadData();
             }
@@ -147,7 +147,7 @@ namespace MonoProtoFramework
         /// CameraPlaybackBase let path and record subclasses round-trip through a List of the base
         /// type.
         /// </summary>
-        static XmlSerializer deserializer = new XmlSerializer(typeof(List<CameraPlaybackBase>));
+        static XmlSerializer serializer = new XmlSerializer(typeof(List<CameraPlaybackBase>));
         public void LoadData()
         {
             XmlReaderSettings settings;
@@ -155,7 +155,7 @@ namespace MonoProtoFramework
             using (XmlReader reader = XmlReader.Create(UtilityFunctions.PlatformPath(Filename), settings))
             {
                 // Replaces the whole list, so cameras added before loading are dropped.
-                CamerasToPlayback = (List<CameraPlaybackBase>)deserializer.Deserialize(reader);
+                CamerasToPlayback = (List<CameraPlaybackBase>)serializer.Deserialize(reader);
             }
         }
         public void SaveData()
@@ -165,7 +165,7 @@ namespace MonoProtoFramework
             using (XmlWriter writer = XmlWriter.Create(UtilityFunctions.PlatformPath(Filename), settings))
             {
                 // XmlWriter.Create overwrites the file with the full current list each time.
-                deserializer.Serialize(writer, CamerasToPlayback);
+                serializer.Serialize(writer, CamerasToPlayback);
             }
             BaseGame.AddBanner("Saving Cameras!");
         }

@@ -9,13 +9,13 @@ namespace MonoProtoFramework
     /// </summary>
     public static class Debug3DLines
     {
-        static VertexPositionColor[] pointList = new VertexPositionColor[100000];
+        static VertexPositionColor[] pointList = new VertexPositionColor[MAXLINECOUNT];
         /// <summary>
         /// Identity indices shared by both lists, so vertex pairs draw as independent lines.
         /// </summary>
-        static int[] lineListIndices = new int[100000];
+        static int[] lineListIndices = new int[MAXLINECOUNT];
         static int currentframepoints;
-        static VertexPositionColor[] permanentpointList = new VertexPositionColor[100000];
+        static VertexPositionColor[] permanentpointList = new VertexPositionColor[MAXLINECOUNT];
         static int permanentlinepoints;
         public static Color LineColor = Color.White;
         const int MAXLINECOUNT = 100000;

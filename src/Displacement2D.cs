@@ -15,22 +15,17 @@ namespace MonoProtoFramework
         }
         public Vector2 GetChangeInPosition(double current_time)
         {
-            Vector2 update;
-            update = new Vector2();
             double timeTillNow = current_time - start_time;
             // s = v0*t + a*t²/2; v0 (10,0), a (0,-10), t 2 gives (20,-20).
-            update = initial_velocity * (float)timeTillNow +
+            return initial_velocity * (float)timeTillNow +
                         .5f * constant_acceleration *
                          (float)timeTillNow * (float)timeTillNow;
-            return update;
         }
         public Vector2 GetFinalVelocity(double current_time)
         {
-            Vector2 update;
             float timeTillNow = (float)(current_time - start_time);
             // v = v0 + a*t; the same inputs give (10,-20).
-            update = initial_velocity + constant_acceleration * timeTillNow;
-            return update;
+            return initial_velocity + constant_acceleration * timeTillNow;
         }
 
         private Vector2 initial_velocity;

@@ -72,8 +72,7 @@ namespace MonoProtoFramework
 				// any held key.
 				if (waitForKeyFrames > 30)
 				{
-					var kbs = Keyboard.GetState();
-					if (kbs.GetPressedKeys().Length != 0)
+					if (Keyboard.GetState().GetPressedKeys().Length != 0)
 						AwaitingKey = false;
 				}
 			}

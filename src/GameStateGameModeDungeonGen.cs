@@ -454,7 +454,7 @@ namespace MonoProtoFramework
 
 		public override void Draw(GameTime gameTime, BaseGame game)
 		{
-			Rectangle source = new Rectangle(0, 0, 4, 4);
+			Rectangle destination = new Rectangle(0, 0, 4, 4);
 
 			Rectangle sourcerectangle = new Rectangle(0, 0, 1, 1);
 
@@ -467,12 +467,12 @@ namespace MonoProtoFramework
 				{
 					if (basicmap[xcount, ycount] == 1)
 					{
-						source.X = xcount * 4;
-						source.Y = ycount * 4;
+						destination.X = xcount * 4;
+						destination.Y = ycount * 4;
 
 						// Each floor tile draws as a 4 by 4 purple quad at 4 times its map
 						// position.
-						NewSprites.SpriteSheets.Draw(NewSprites.SpriteSheets.GetSpriteFrame(0, SpriteTypes.QUAD).Texture, source, sourcerectangle, Color.Purple);
+						NewSprites.SpriteSheets.Draw(NewSprites.SpriteSheets.GetSpriteFrame(0, SpriteTypes.QUAD).Texture, destination, sourcerectangle, Color.Purple);
 					}
 
 				}

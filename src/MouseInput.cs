@@ -32,7 +32,7 @@ namespace MonoProtoFramework {
         Vector2 mousevector = new Vector2();
         Vector2 oldmousevector = new Vector2();
         Rectangle mousedrawpos = new Rectangle();
-        Rectangle texturesourcerectangle = new Rectangle(0, 0, 32, 32);
+        Rectangle texturesourcerectangle = new Rectangle(0, 0, MOUSE_TEXTURE_WIDTH, MOUSE_TEXTURE_HEIGHT);
 
         public bool mouseLeftClicked = false;
         public bool mouseLeftPressed = false;
@@ -337,8 +337,8 @@ namespace MonoProtoFramework {
                     idealCursor = state;
                     // The cursor state's index picks a cell row by row. With a row width of 20,
                     // index 23 gives cell (3,1), or pixels (96,32).
-                    texturesourcerectangle.X = ((int)state % MOUSE_STATE_TEXTURE_WIDTH) * 32;
-                    texturesourcerectangle.Y = ((int)state / MOUSE_STATE_TEXTURE_WIDTH) * 32;
+                    texturesourcerectangle.X = ((int)state % MOUSE_STATE_TEXTURE_WIDTH) * MOUSE_TEXTURE_WIDTH;
+                    texturesourcerectangle.Y = ((int)state / MOUSE_STATE_TEXTURE_WIDTH) * MOUSE_TEXTURE_HEIGHT;
                     RenderCursor(false);
                 }
             }
@@ -371,8 +371,8 @@ namespace MonoProtoFramework {
                 // change.
                 if (!force && actualCursor == idealCursor) return;
                 int scale = 1;
-                int size = 32 * scale;
-                if (cursorRenderTarget == null || cursorRenderTarget.Width != 32 * scale) {
+                int size = MOUSE_TEXTURE_WIDTH * scale;
+                if (cursorRenderTarget == null || cursorRenderTarget.Width != MOUSE_TEXTURE_WIDTH * scale) {
                     cursorRenderTarget?.Dispose();
                     cursorRenderTarget = new RenderTarget2D(game.GraphicsDevice, size, size, false, SurfaceFormat.Color, DepthFormat.None, 0, RenderTargetUsage.PreserveContents);
                 }

@@ -24,7 +24,7 @@ namespace MonoProtoFramework
         float frames;
         public int alphaInFrames;
         int frameCount;
-        Rectangle drawLocation = new Rectangle(0, 0, 4, 4);
+        Rectangle drawRect = new Rectangle(0, 0, 4, 4);
         float framesinc = 0.5f;
         int start = 300;
 
@@ -159,8 +159,8 @@ namespace MonoProtoFramework
             drawlocation.Y = (int)location.Y;
 
             // The drawn rectangle keeps its size and only takes the truncated integer position.
-            drawLocation.X = (int)drawlocation.X;
-            drawLocation.Y = (int)drawlocation.Y;
+            drawRect.X = (int)drawlocation.X;
+            drawRect.Y = (int)drawlocation.Y;
             return false;
         }
 
@@ -182,8 +182,8 @@ namespace MonoProtoFramework
             drawlocation.X = (int)location.X;
             drawlocation.Y = (int)location.Y;
 
-            drawLocation.X = (int)drawlocation.X;
-            drawLocation.Y = (int)drawlocation.Y;
+            drawRect.X = (int)drawlocation.X;
+            drawRect.Y = (int)drawlocation.Y;
             return false;
         }
 
@@ -195,17 +195,17 @@ namespace MonoProtoFramework
             if (sprite.Id >= 0 || sprite.Name != null)
             {
                 sprite.Color = color * alpha;
-                sprite.Draw(drawLocation);
+                sprite.Draw(drawRect);
             }
             else
             {
-                game.DrawColoredRectangle(drawLocation, color * alpha);
+                game.DrawColoredRectangle(drawRect, color * alpha);
             }
         }
 
         internal void SetSize(Point particleSize)
         {
-            drawLocation.Size = particleSize;
+            drawRect.Size = particleSize;
         }
 
         /// <summary>
@@ -217,8 +217,8 @@ namespace MonoProtoFramework
                 return;
 
             var size = SpriteSheets.GetSpriteFrame(sprite.Id, sprite.Type).Frame.Size;
-            drawLocation.Width = size.X * 2;
-            drawLocation.Height = size.Y * 2;
+            drawRect.Width = size.X * 2;
+            drawRect.Height = size.Y * 2;
         }
     }
 
@@ -425,9 +425,8 @@ namespace MonoProtoFramework
                 textReader.XmlResolver = null;
                 while (textReader.Read())
                 {
-                    XmlNodeType nType = textReader.NodeType;
                     // if node type is an element 
-                    if (nType == XmlNodeType.Element)
+                    if (textReader.NodeType == XmlNodeType.Element)
                     {
                         if (textReader.Name.Equals("Emitter"))
                         {

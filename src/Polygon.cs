@@ -310,8 +310,8 @@ namespace MonoProtoFramework
                     Node node = Nodes[i];
                     // This is the next node, wrapping to node 0. The midpoint between them is the
                     // handle for inserting a node after i.
-                    Node prevNode = i < Nodes.Count - 1 ? Nodes[i + 1] : Nodes[0];
-                    Vector2 check = (node.Position + prevNode.Position) / 2;
+                    Node nextNode = i < Nodes.Count - 1 ? Nodes[i + 1] : Nodes[0];
+                    Vector2 check = (node.Position + nextNode.Position) / 2;
                     if (convertToScreenSpace)
                         check = BaseGame.gameInstance.ConvertToScreenSpace(check);
                     if (Vector2.Distance(check, BaseGame.mouseInput.MousePosition.Location.ToVector2()) < 8)

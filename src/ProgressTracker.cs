@@ -27,7 +27,7 @@ namespace MonoProtoFramework
 		/// <summary>
 		/// One serializer serves both loading and saving the same ProgressData type.
 		/// </summary>
-		static XmlSerializer deserializer = new XmlSerializer(typeof(ProgressData));
+		static XmlSerializer serializer = new XmlSerializer(typeof(ProgressData));
 
 		ProgressTask selectedTask = null;
 		
@@ -68,7 +68,7 @@ namespace MonoProtoFramework
 				{
 					// Parent links are not serialized, so they must be rebuilt by Init before any
 					// navigation.
-					currentData = (ProgressData)deserializer.Deserialize(reader);
+					currentData = (ProgressData)serializer.Deserialize(reader);
 				}
 			}
 			else
@@ -85,7 +85,7 @@ namespace MonoProtoFramework
 			// Overwrites the file in place; a failed write can leave it partly written.
 			using (XmlWriter writer = XmlWriter.Create(Filename))
 			{
-				deserializer.Serialize(writer, currentData);
+				serializer.Serialize(writer, currentData);
 			}
 
 			BaseGame.AddBanner("Saving Progress Tracker!");

@@ -118,11 +118,10 @@ namespace MonoProtoFramework
             // Rotation is always about this rectangle's own Origin plus X,Y; the theOrigin
             // argument is not used here.
             var position = Origin + new Vector2(X, Y);
-            var angleFromPlayer = VectorMath.GetAngleForVectorInDegrees(thePoint - position);
+            var angleFromCentre = VectorMath.GetAngleForVectorInDegrees(thePoint - position);
             // Rotation is given in radians and converted before it is added to the angle in
             // degrees.
-            var point = VectorMath.GetPositionOnCircle(position, VectorMath.ConvertRadiansToAngle(theRotation) + angleFromPlayer, Vector2.Distance(thePoint, position));
-            return point;
+            return VectorMath.GetPositionOnCircle(position, VectorMath.ConvertRadiansToAngle(theRotation) + angleFromCentre, Vector2.Distance(thePoint, position));
         }
 
         private Vector2 RotatePointOld(Vector2 thePoint, Vector2 theOrigin, float theRotation)

@@ -18,8 +18,7 @@ namespace MonoProtoFramework
             using (JsonTextReader reader = new JsonTextReader(sr))
             {
                 var serializer = new JsonSerializer();
-                var output = serializer.Deserialize<T>(reader);
-                return output;
+                return serializer.Deserialize<T>(reader);
             }
         }
 

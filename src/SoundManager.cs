@@ -392,8 +392,8 @@ namespace MonoProtoFramework
 
 			// Pan and volume are refreshed before the stopped check, so positioned sounds follow
 			// the camera every frame.
-			foreach (var kvp in PlayingSoundsToDispose)
-				kvp.Update();
+			foreach (var trackedSound in PlayingSoundsToDispose)
+				trackedSound.Update();
 
 			for (int i = PlayingSoundsToDispose.Count - 1; i >= 0; i--)
 			{
@@ -480,10 +480,10 @@ namespace MonoProtoFramework
 			}
 
 			// Also stops and disposes every tracked one-shot, not only looping sounds.
-			foreach (var kvp in PlayingSoundsToDispose)
+			foreach (var trackedSound in PlayingSoundsToDispose)
 			{
-				kvp.Instance.Stop();
-				kvp.Instance.Dispose();
+				trackedSound.Instance.Stop();
+				trackedSound.Instance.Dispose();
 			}
 
 			LoopingSounds.Clear();
@@ -603,16 +603,16 @@ namespace MonoProtoFramework
 					Instance.Pan = MathHelper.Clamp(((Position.Value.X - BaseGame.CameraWindowRect.Center.X) / (700 + 300)), -1, 1);
 					Volume = MathHelper.Clamp(Volume, 0, 1);
 
-					var distanceFromCenter = MathHelper.Clamp(1.5f - (Vector2.Distance(BaseGame.CameraWindowRect.Center.ToVector2(), Position.Value) / 700f), 0, 1);
+					var distanceVolume = MathHelper.Clamp(1.5f - (Vector2.Distance(BaseGame.CameraWindowRect.Center.ToVector2(), Position.Value) / 700f), 0, 1);
 
-					if (!float.IsNaN(distanceFromCenter))
+					if (!float.IsNaN(distanceVolume))
 					{
 						// Interior sounds scale with interiorLerp and exterior ones with its
 						// inverse. Both are clamped to 0.1..0.9, so neither is ever fully muted or
 						// at full level.
-						if (interior) Instance.Volume = Volume * distanceFromCenter * MathHelper.Clamp(interiorLerp, 0.1f, 0.9f);
-						else if (exterior) Instance.Volume = Volume * distanceFromCenter * MathHelper.Clamp(1 - interiorLerp, 0.1f, 0.9f);
-						else Instance.Volume = Volume * distanceFromCenter;
+						if (interior) Instance.Volume = Volume * distanceVolume * MathHelper.Clamp(interiorLerp, 0.1f, 0.9f);
+						else if (exterior) Instance.Volume = Volume * distanceVolume * MathHelper.Clamp(1 - interiorLerp, 0.1f, 0.9f);
+						else Instance.Volume = Volume * distanceVolume;
 					}
 				}
 				else

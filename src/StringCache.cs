@@ -196,7 +196,7 @@ namespace MonoProtoFramework
             {
                 var valS = value.ToString();
 
-                var eleventh = string.Empty;
+                var ordinal = string.Empty;
                 if (valS.Length > 1)
                 {
                     switch (valS.Substring(valS.Length - 2, 2))
@@ -204,31 +204,31 @@ namespace MonoProtoFramework
                         case "11":
                         case "12":
                         case "13":
-                            eleventh = string.Format("{0}th", value);
+                            ordinal = string.Format("{0}th", value);
                             break;
                     }
                 }
 
-                if (eleventh.Length == 0)
+                if (ordinal.Length == 0)
                 {
                     switch (value.ToString().Last())
                     {
                         case '1':
-                            eleventh = string.Format("{0}st", value);
+                            ordinal = string.Format("{0}st", value);
                             break;
                         case '2':
-                            eleventh = string.Format("{0}nd", value);
+                            ordinal = string.Format("{0}nd", value);
                             break;
                         case '3':
-                            eleventh = string.Format("{0}rd", value);
+                            ordinal = string.Format("{0}rd", value);
                             break;
                         default:
-                            eleventh = string.Format("{0}th", value);
+                            ordinal = string.Format("{0}th", value);
                             break;
                     }
                 }
 
-                Ordinals.Add(value, eleventh);
+                Ordinals.Add(value, ordinal);
                 return Ordinals[value];
             }
         }

@@ -42,22 +42,22 @@ namespace MonoProtoFramework
 			// Mouse X in pixels is used directly as degrees, so moving across the screen spins the
 			// rectangle; testrotation is only displayed.
 			rotateTest.Rotation = VectorMath.ConvertAngleToRadians(BaseGame.mouseInput.MousePosition.X);
-			Color colorThing = Color.White;
+			Color outlineColor = Color.White;
 			game.DrawColoredRectangle(rotateTest, Color.White);
 			var pos1 = rotateTest.UpperLeftCorner();
 			var pos2 = rotateTest.UpperRightCorner();
 			var pos3 = rotateTest.LowerLeftCorner();
 			var pos4 = rotateTest.LowerRightCorner();
-			game.DrawLine(colorThing, pos1, pos2, 2f);
-			game.DrawLine(colorThing, pos4, pos2, 2f);
-			game.DrawLine(colorThing, pos4, pos3, 2f);
-			game.DrawLine(colorThing, pos1, pos3, 2f);
+			game.DrawLine(outlineColor, pos1, pos2, 2f);
+			game.DrawLine(outlineColor, pos4, pos2, 2f);
+			game.DrawLine(outlineColor, pos4, pos3, 2f);
+			game.DrawLine(outlineColor, pos1, pos3, 2f);
 
 			// The static square turns red while overlapping, and its outline turns blue; the
 			// rotated outline drawn above stays white.
 			if (rect2.Intersects(rotateTest))
 			{
-				colorThing = Color.Blue;
+				outlineColor = Color.Blue;
 				game.DrawColoredRectangle(rect2, Color.Red);
 			}
 			else
@@ -69,10 +69,10 @@ namespace MonoProtoFramework
 			pos2 = rect2.UpperRightCorner();
 			pos3 = rect2.LowerLeftCorner();
 			pos4 = rect2.LowerRightCorner();
-			game.DrawLine(colorThing, pos1, pos2, 2f);
-			game.DrawLine(colorThing, pos4, pos2, 2f);
-			game.DrawLine(colorThing, pos4, pos3, 2f);
-			game.DrawLine(colorThing, pos1, pos3, 2f);
+			game.DrawLine(outlineColor, pos1, pos2, 2f);
+			game.DrawLine(outlineColor, pos4, pos2, 2f);
+			game.DrawLine(outlineColor, pos4, pos3, 2f);
+			game.DrawLine(outlineColor, pos1, pos3, 2f);
 			game.DrawString(testrotation.ToString(), new Vector2(50, 50), Color.White);
 		}
 

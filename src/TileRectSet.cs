@@ -14,7 +14,7 @@ namespace MonoProtoFramework
     {
         const int LIST_SIZE = 13;
 
-        private const int Y_POS_IN_LIST_EDITOR = 100;
+        private const int LIST_EDITOR_ORIGIN = 100;
 
         [XmlElement("Sprites")]
         public List<int> sprites = new List<int>(); // 13 elements, all -1 are empty
@@ -218,7 +218,7 @@ namespace MonoProtoFramework
                 }
             }
 
-            int startX = 400, size = 100;
+            int startX = 400, startY = 100;
             // preview list order for 3x3 combination
             var listToUse = previewSprites.Count > 0 ? previewSprites : sprites;
 
@@ -232,31 +232,31 @@ namespace MonoProtoFramework
             {
                 // The sample is a 5x5 cross: centre slot 4 fills the middle, slots 9, 10, 11 and
                 // 12 sit at the inner bends, and the edge slots ring them.
-                DrawSpriteHighlightingPlaceholder(game, listToUse[0], 0, startX + 32, size);
-                DrawSpriteHighlightingPlaceholder(game, listToUse[1], 1, startX + 64, size);
-                DrawSpriteHighlightingPlaceholder(game, listToUse[2], 2, startX + 96, size);
+                DrawSpriteHighlightingPlaceholder(game, listToUse[0], 0, startX + 32, startY);
+                DrawSpriteHighlightingPlaceholder(game, listToUse[1], 1, startX + 64, startY);
+                DrawSpriteHighlightingPlaceholder(game, listToUse[2], 2, startX + 96, startY);
 
-                DrawSpriteHighlightingPlaceholder(game, listToUse[0], 0, startX + 0, size + 32);
-                DrawSpriteHighlightingPlaceholder(game, listToUse[9], 9, startX + 32, size + 32);
-                DrawSpriteHighlightingPlaceholder(game, listToUse[4], 4, startX + 64, size + 32);
-                DrawSpriteHighlightingPlaceholder(game, listToUse[10], 10, startX + 96, size + 32);
-                DrawSpriteHighlightingPlaceholder(game, listToUse[2], 2, startX + 128, size + 32);
+                DrawSpriteHighlightingPlaceholder(game, listToUse[0], 0, startX + 0, startY + 32);
+                DrawSpriteHighlightingPlaceholder(game, listToUse[9], 9, startX + 32, startY + 32);
+                DrawSpriteHighlightingPlaceholder(game, listToUse[4], 4, startX + 64, startY + 32);
+                DrawSpriteHighlightingPlaceholder(game, listToUse[10], 10, startX + 96, startY + 32);
+                DrawSpriteHighlightingPlaceholder(game, listToUse[2], 2, startX + 128, startY + 32);
 
-                DrawSpriteHighlightingPlaceholder(game, listToUse[3], 3, startX + 0, size + 64);
-                DrawSpriteHighlightingPlaceholder(game, listToUse[4], 4, startX + 32, size + 64);
-                DrawSpriteHighlightingPlaceholder(game, listToUse[4], 4, startX + 64, size + 64);
-                DrawSpriteHighlightingPlaceholder(game, listToUse[4], 4, startX + 96, size + 64);
-                DrawSpriteHighlightingPlaceholder(game, listToUse[5], 5, startX + 128, size + 64);
+                DrawSpriteHighlightingPlaceholder(game, listToUse[3], 3, startX + 0, startY + 64);
+                DrawSpriteHighlightingPlaceholder(game, listToUse[4], 4, startX + 32, startY + 64);
+                DrawSpriteHighlightingPlaceholder(game, listToUse[4], 4, startX + 64, startY + 64);
+                DrawSpriteHighlightingPlaceholder(game, listToUse[4], 4, startX + 96, startY + 64);
+                DrawSpriteHighlightingPlaceholder(game, listToUse[5], 5, startX + 128, startY + 64);
 
-                DrawSpriteHighlightingPlaceholder(game, listToUse[6], 6, startX + 0, size + 96);
-                DrawSpriteHighlightingPlaceholder(game, listToUse[11], 11, startX + 32, size + 96);
-                DrawSpriteHighlightingPlaceholder(game, listToUse[4], 4, startX + 64, size + 96);
-                DrawSpriteHighlightingPlaceholder(game, listToUse[12], 12, startX + 96, size + 96);
-                DrawSpriteHighlightingPlaceholder(game, listToUse[8], 8, startX + 128, size + 96);
+                DrawSpriteHighlightingPlaceholder(game, listToUse[6], 6, startX + 0, startY + 96);
+                DrawSpriteHighlightingPlaceholder(game, listToUse[11], 11, startX + 32, startY + 96);
+                DrawSpriteHighlightingPlaceholder(game, listToUse[4], 4, startX + 64, startY + 96);
+                DrawSpriteHighlightingPlaceholder(game, listToUse[12], 12, startX + 96, startY + 96);
+                DrawSpriteHighlightingPlaceholder(game, listToUse[8], 8, startX + 128, startY + 96);
 
-                DrawSpriteHighlightingPlaceholder(game, listToUse[6], 6, startX + 32, size + 128);
-                DrawSpriteHighlightingPlaceholder(game, listToUse[7], 7, startX + 64, size + 128);
-                DrawSpriteHighlightingPlaceholder(game, listToUse[8], 8, startX + 96, size + 128);
+                DrawSpriteHighlightingPlaceholder(game, listToUse[6], 6, startX + 32, startY + 128);
+                DrawSpriteHighlightingPlaceholder(game, listToUse[7], 7, startX + 64, startY + 128);
+                DrawSpriteHighlightingPlaceholder(game, listToUse[8], 8, startX + 96, startY + 128);
             }
         }
 
@@ -266,14 +266,14 @@ namespace MonoProtoFramework
             {
                 // Slots 0 to 8 form a 3x3 grid with a 35 pixel pitch from (100, 100); slot 5 lands
                 // at x 170, y 135.
-                return new Rectangle(Y_POS_IN_LIST_EDITOR + i % 3 * SPRITE_TEST_DISTANCE, Y_POS_IN_LIST_EDITOR + i / 3 * SPRITE_TEST_DISTANCE, 32, 32);
+                return new Rectangle(LIST_EDITOR_ORIGIN + i % 3 * SPRITE_TEST_DISTANCE, LIST_EDITOR_ORIGIN + i / 3 * SPRITE_TEST_DISTANCE, 32, 32);
             }
             else
             {
                 i -= 9;
                 // Slots 9 to 12 sit below the 3x3 grid in two columns starting at y 240; slot 11
                 // maps to i 2, giving x 100 and y 275.
-                return new Rectangle(Y_POS_IN_LIST_EDITOR + i % 2 * SPRITE_TEST_DISTANCE, 240 + i / 2 * SPRITE_TEST_DISTANCE, 32, 32);
+                return new Rectangle(LIST_EDITOR_ORIGIN + i % 2 * SPRITE_TEST_DISTANCE, 240 + i / 2 * SPRITE_TEST_DISTANCE, 32, 32);
             }
         }
 

@@ -229,8 +229,8 @@ namespace MonoProtoFramework
                 // A width of 0 means this is the first sprite, which seeds the bounding region.
                 if(stampsourcerect.Width ==0)
                 {
-                    stampsourcerect.Width = 32;
-                    stampsourcerect.Height = 32;
+                    stampsourcerect.Width = TILE_SIZE;
+                    stampsourcerect.Height = TILE_SIZE;
                     stampsourcerect.X = BaseGame.allSprites.GetExpandedSprite(id).sourcerect.X;
                     stampsourcerect.Y = BaseGame.allSprites.GetExpandedSprite(id).sourcerect.Y;
                 }

@@ -135,7 +135,7 @@ namespace MonoProtoFramework
                 {
                     // Passing -1 means no palette sprite is chosen, so the stamp is edited without
                     // one.
-                    this.CurrentSpriteList.TileStamps[currentStampIdx].Update((int)drawLocation.X, (int)drawLocation.Y, usePalette ? imagePaletteSelector.paletteSprite : -1, false);
+                    this.CurrentSpriteList.TileStamps[currentStampIdx].Update(drawLocation.X, drawLocation.Y, usePalette ? imagePaletteSelector.paletteSprite : -1, false);
 
                     if (BaseGame.WasKeyPressed_Old(Keys.OemComma) || BaseGame.WasButtonPressed_Old(Buttons.LeftShoulder))
                     {

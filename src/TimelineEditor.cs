@@ -72,13 +72,13 @@ namespace MonoProtoFramework
         public void RandomTimeline()
         {
             timeline.Events.Clear();
-            timeline.Events.Add(new TimelineEvent(BaseGame.randgenerator.Next((int)maxtimeline), (int)maxtimeline));
-            timeline.Events.Add(new TimelineEvent(BaseGame.randgenerator.Next((int)maxtimeline), (int)maxtimeline));
-            timeline.Events.Add(new TimelineEvent(BaseGame.randgenerator.Next((int)maxtimeline), (int)maxtimeline));
-            timeline.Events.Add(new TimelineEvent(BaseGame.randgenerator.Next((int)maxtimeline), (int)maxtimeline));
-            timeline.Events.Add(new TimelineEvent(BaseGame.randgenerator.Next((int)maxtimeline), (int)maxtimeline));
-            timeline.Events.Add(new TimelineEvent(BaseGame.randgenerator.Next((int)maxtimeline), (int)maxtimeline));
-            timeline.Events.Add(new TimelineEvent(BaseGame.randgenerator.Next((int)maxtimeline), (int)maxtimeline));
+            timeline.Events.Add(new TimelineEvent(BaseGame.randgenerator.Next(maxtimeline), maxtimeline));
+            timeline.Events.Add(new TimelineEvent(BaseGame.randgenerator.Next(maxtimeline), maxtimeline));
+            timeline.Events.Add(new TimelineEvent(BaseGame.randgenerator.Next(maxtimeline), maxtimeline));
+            timeline.Events.Add(new TimelineEvent(BaseGame.randgenerator.Next(maxtimeline), maxtimeline));
+            timeline.Events.Add(new TimelineEvent(BaseGame.randgenerator.Next(maxtimeline), maxtimeline));
+            timeline.Events.Add(new TimelineEvent(BaseGame.randgenerator.Next(maxtimeline), maxtimeline));
+            timeline.Events.Add(new TimelineEvent(BaseGame.randgenerator.Next(maxtimeline), maxtimeline));
         }
 
         public void Update(GameTime gameTime)

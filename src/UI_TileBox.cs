@@ -84,8 +84,8 @@ namespace MonoProtoFramework
 
             int Xoffset =0;
             int Yoffset = 0;
-            int leftovers = Location.Width % TILE_SIZE;
-            int toplovers = Location.Height % TILE_SIZE; 
+            int widthRemainder = Location.Width % TILE_SIZE;
+            int heightRemainder = Location.Height % TILE_SIZE; 
 
             //if its big enough and we have our corner
             if (TotalYItems > 2 && TotalXItems > 2 && currentSource.HasTopLeftCornerSetup)
@@ -112,14 +112,14 @@ namespace MonoProtoFramework
 
                     // The last column and row are pushed out by the remainder, so the far edge
                     // lines up with the right and bottom of Location.
-                    if(leftovers > 0 && x == TotalXItems-1)
+                    if(widthRemainder > 0 && x == TotalXItems-1)
                     {
-                        newTile.Location.X += leftovers;
+                        newTile.Location.X += widthRemainder;
                     }
 
-                    if(toplovers > 0 && y == TotalYItems-1)
+                    if(heightRemainder > 0 && y == TotalYItems-1)
                     {
-                        newTile.Location.Y += toplovers;
+                        newTile.Location.Y += heightRemainder;
                     }
                     
 
@@ -202,12 +202,12 @@ namespace MonoProtoFramework
                 }
 
                 //update rightedge
-                if(TotalXItems > 1 && leftovers > 0)
+                if(TotalXItems > 1 && widthRemainder > 0)
                 {
 
                     for (int y = 0; y < TotalYItems; y ++)
                     {
-                        UI_TileData newTile = new UI_TileData(){ Sprite = 43499, Location = new Rectangle(Location.X + Xoffset +((TotalXItems-1) * TILE_SIZE), Location.Y + Yoffset+ (y * TILE_SIZE), leftovers,TILE_SIZE)};
+                        UI_TileData newTile = new UI_TileData(){ Sprite = 43499, Location = new Rectangle(Location.X + Xoffset +((TotalXItems-1) * TILE_SIZE), Location.Y + Yoffset+ (y * TILE_SIZE), widthRemainder,TILE_SIZE)};
                         TilesToDraw.Add(newTile);
 
                         if(y ==0)
@@ -223,23 +223,23 @@ namespace MonoProtoFramework
                             newTile.Sprite = currentSource.BottomMiddle;
                         }
 
-                        if(newTile.Sprite == currentSource.BottomMiddle && toplovers > 0)
+                        if(newTile.Sprite == currentSource.BottomMiddle && heightRemainder > 0)
                         {
-                            newTile.Location.Y += toplovers;
+                            newTile.Location.Y += heightRemainder;
                         }
                         newTile.Source = BaseGame.allSprites.GetExpandedSprite(newTile.Sprite).sourcerect;
-                        newTile.Source.Width = leftovers/2;
+                        newTile.Source.Width = widthRemainder/2;
                     }
 
                 }
 
         // Same as the right-edge pass, but for the bottom gap, using half the height remainder as
         // the source.
-        if(TotalYItems > 1 && toplovers > 0)
+        if(TotalYItems > 1 && heightRemainder > 0)
                 {
                     for(int x = 0; x < TotalXItems; x++)
                     {
-                        UI_TileData newTile = new UI_TileData(){ Sprite = 43499, Location = new Rectangle(Location.X + Xoffset +(x * TILE_SIZE), Location.Y + Yoffset+ ((TotalYItems-1) * TILE_SIZE), TILE_SIZE, toplovers)};
+                        UI_TileData newTile = new UI_TileData(){ Sprite = 43499, Location = new Rectangle(Location.X + Xoffset +(x * TILE_SIZE), Location.Y + Yoffset+ ((TotalYItems-1) * TILE_SIZE), TILE_SIZE, heightRemainder)};
                         TilesToDraw.Add(newTile);
 
                         if(x ==0)
@@ -272,22 +272,22 @@ namespace MonoProtoFramework
                         }
 
 
-                        if(newTile.Sprite == currentSource.MiddleRight && leftovers > 0)
+                        if(newTile.Sprite == currentSource.MiddleRight && widthRemainder > 0)
                         {
-                            newTile.Location.X += leftovers;
+                            newTile.Location.X += widthRemainder;
                         }
                         newTile.Source = BaseGame.allSprites.GetExpandedSprite(newTile.Sprite).sourcerect;
-                        newTile.Source.Height = toplovers/2;
+                        newTile.Source.Height = heightRemainder/2;
                     }
 
-                    // When both remainders exist, one patch of size leftovers by toplovers fills
+                    // When both remainders exist, one patch of size widthRemainder by heightRemainder fills
                     // the bottom-right gap that neither edge pass covers.
-                    if (leftovers > 0)
+                    if (widthRemainder > 0)
                     {
                         UI_TileData corner = new UI_TileData()
                         {
                             Sprite = currentSource.MiddleMiddle,
-                            Location = new Rectangle(Location.X + Xoffset + ((TotalXItems - 1) * TILE_SIZE), Location.Y + Yoffset + ((TotalYItems - 1) * TILE_SIZE), leftovers, toplovers),
+                            Location = new Rectangle(Location.X + Xoffset + ((TotalXItems - 1) * TILE_SIZE), Location.Y + Yoffset + ((TotalYItems - 1) * TILE_SIZE), widthRemainder, heightRemainder),
                         };
                         TilesToDraw.Add(corner);
 

@@ -20,7 +20,7 @@ namespace MonoProtoFramework
             //we add 1 to the rand number as 
             //for probability power of 2 each diff from the max 100 divide changes by 1 point, so to ensure maximium value of 100, we add 1
             double randomNumber = BaseGame.randgenerator.NextDouble();
-            var result = Math.Floor(min + (max + (1 - min))* (Math.Pow((double)randomNumber, probabilityPower)));
+            var result = Math.Floor(min + (max + (1 - min))* (Math.Pow(randomNumber, probabilityPower)));
 
             return (int)result;
         }
@@ -220,8 +220,7 @@ namespace MonoProtoFramework
         {
             var values = input.Split(',');
 
-            var rect = new Rectangle(UtilityFunctions.ParseInt(values[0]), UtilityFunctions.ParseInt(values[1]), UtilityFunctions.ParseInt(values[2]), UtilityFunctions.ParseInt(values[3]));
-            return rect;
+            return new Rectangle(UtilityFunctions.ParseInt(values[0]), UtilityFunctions.ParseInt(values[1]), UtilityFunctions.ParseInt(values[2]), UtilityFunctions.ParseInt(values[3]));
         }
 
         public static double ParseDouble(string input)
@@ -235,10 +234,9 @@ namespace MonoProtoFramework
             // read as RGB; alpha stays opaque, and anything invalid gives white.
             if(int.TryParse(clipboard, NumberStyles.HexNumber, CultureInfo.InvariantCulture, out int a) && clipboard.Length >= 6)
             {
-                Color colorToPaste = new Color(Int32.Parse(clipboard.Substring(0,2), System.Globalization.NumberStyles.HexNumber), // Hex string to int conversion
+                return new Color(Int32.Parse(clipboard.Substring(0,2), System.Globalization.NumberStyles.HexNumber), // Hex string to int conversion
                                         Int32.Parse(clipboard.Substring(2,2), System.Globalization.NumberStyles.HexNumber),
         		                       Int32.Parse(clipboard.Substring(4,2), System.Globalization.NumberStyles.HexNumber));
-                return colorToPaste;
             }
             else
             {

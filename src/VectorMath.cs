@@ -56,16 +56,14 @@ namespace MonoProtoFramework
         /// <returns></returns>
         public static Vector2 GetVectorForAngleInRadiansAndLength(float length, float angle)
         {
-            Vector2 newVector = new Vector2(GetXComponent(length, angle),
-                                            GetYComponent(length, angle));
-            return newVector;
+            return new Vector2(GetXComponent(length, angle),
+                               GetYComponent(length, angle));
         }
         public static Vector2 GetVectorForAngleInDegreesAndLength(float length, float angle)
         {
             // Angle is in degrees here and is converted once per component before use.
-            Vector2 newVector = new Vector2(GetXComponent(length, VectorMath.ConvertAngleToRadians(angle)),
-                                            GetYComponent(length, VectorMath.ConvertAngleToRadians(angle)));
-            return newVector;
+            return new Vector2(GetXComponent(length, VectorMath.ConvertAngleToRadians(angle)),
+                               GetYComponent(length, VectorMath.ConvertAngleToRadians(angle)));
         }
 
 
@@ -134,7 +132,7 @@ namespace MonoProtoFramework
         public static float ConvertAngleToRadians(float angle)
         {
             // Approximates pi / 180. Example: 180 degrees gives about 3.14159.
-            return (float)(.0174532925f * angle);
+            return .0174532925f * angle;
         }
 
         /// <summary>
@@ -572,10 +570,9 @@ namespace MonoProtoFramework
         public static Vector3 GetVector3ForAngleInDegreesAndLength(int length, int angle)
         {
             // Maps the 2D angle onto the XZ plane with Y set to 0; integer degrees only.
-            Vector3 newVector = new Vector3(GetXComponent(length, VectorMath.ConvertAngleToRadians(angle)),
-                                             0,
-                                             GetYComponent(length, VectorMath.ConvertAngleToRadians(angle)));
-            return newVector;
+            return new Vector3(GetXComponent(length, VectorMath.ConvertAngleToRadians(angle)),
+                                0,
+                                GetYComponent(length, VectorMath.ConvertAngleToRadians(angle)));
         }
 
 

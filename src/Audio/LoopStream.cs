@@ -53,13 +53,13 @@ namespace MonoProtoFramework.Audio
                 //Loop until we reach end of count/buffer or we've finished the stream
                 while ( !BaseGame.ShuttingDown && totalBytesRead < count && sourceStream != null )
                 {
-                    int endOfBuffer = count - totalBytesRead;
+                    int bytesRequired = count - totalBytesRead;
 
                     //Actually read from the stream
-                    int bytesRead = sourceStream.Read( buffer, offset + totalBytesRead, endOfBuffer );
+                    int bytesRead = sourceStream.Read( buffer, offset + totalBytesRead, bytesRequired );
 
                     //Check if we've reached the end of the stream (according to the fill count)
-                    if ( bytesRead < endOfBuffer && sourceStream != null )
+                    if ( bytesRead < bytesRequired && sourceStream != null )
                     {
                         //Reset to start of the stream
                         sourceStream.Position = 0;

@@ -64,8 +64,7 @@ namespace MonoProtoFramework.Audio
                 //Write bytes
                 for ( int i = 0; i < toPackage.Count; i++ )
                 {
-                    byte[] thisMusicBytes = File.ReadAllBytes(toPackage[i].Filepath);
-                    binaryWriter.Write( thisMusicBytes );
+                    binaryWriter.Write( File.ReadAllBytes(toPackage[i].Filepath) );
                 }
             }
             catch ( IOException ex )

@@ -69,9 +69,7 @@ namespace MonoProtoFramework.Debug
         {
             // Gives a fraction from 0 to 1; if min equals max the result is NaN or infinity, with
             // no exception.
-            double touse = (countervalue - this.minvalue) / (this.maxvalue - this.minvalue);
-
-            return touse;
+            return (countervalue - this.minvalue) / (this.maxvalue - this.minvalue);
         }
 
         public override void SetPercent(double newpercent)

@@ -68,9 +68,7 @@ namespace MonoProtoFramework.Debug
 
         public override double GetPercent()
         {
-            double touse = (countervalue - this.minvalue) / (this.maxvalue - this.minvalue);
-
-            return touse;
+            return (countervalue - this.minvalue) / (this.maxvalue - this.minvalue);
         }
 
         public override void SetPercent(double newpercent)

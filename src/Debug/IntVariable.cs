@@ -76,15 +76,13 @@ namespace MonoProtoFramework.Debug
         {
             // Gives a fraction from 0 to 1. If min equals max the division is 0/0 (NaN) or
             // ±infinity.
-            double touse = (double)(this.countervalue - this.minvalue) / (double)(this.maxvalue - this.minvalue);
-            return touse;
+            return (double)(this.countervalue - this.minvalue) / (double)(this.maxvalue - this.minvalue);
         }
 
         public override void SetPercent(double newpercent)
         {
             // The cast truncates toward zero. For example, range 0 to 10 at 0.57 gives 5.
-            int newval = (int)((this.maxvalue - this.minvalue) * newpercent) + this.minvalue;
-            this.Value = newval;
+            this.Value = (int)((this.maxvalue - this.minvalue) * newpercent) + this.minvalue;
         }
 
         public override void DecSmall(int valueindex = 0)

@@ -77,17 +77,14 @@ namespace MonoProtoFramework.Debug
         public override double GetPercent()
         {
             // Always reports 1 whatever the value is.
-            double touse = 1;
-
-            return touse;
+            return 1;
         }
 
         public override void SetPercent(double newpercent)
         {
             // Scales by newpercent. For example, 0.5 gives min + 0.5 * (max -
             // min), and 0 gives min.
-            Vector2 newval = (this.maxvalue - this.minvalue) * new Vector2((float)newpercent, (float)newpercent) + this.minvalue;
-            this.Value = newval;
+            this.Value = (this.maxvalue - this.minvalue) * new Vector2((float)newpercent, (float)newpercent) + this.minvalue;
         }
 
         public override void DecSmall(int valueindex = 0)

@@ -74,9 +74,7 @@ namespace MonoProtoFramework.Debug
         /// </summary>
         public override void SetPercent ( double newpercent )
         {
-            Vector3 newValue = ( maxvalue - minvalue ) * new Vector3( (float)newpercent, (float)newpercent, (float)newpercent ) + minvalue;
-
-            Value = newValue;
+            Value = ( maxvalue - minvalue ) * new Vector3( (float)newpercent, (float)newpercent, (float)newpercent ) + minvalue;
         }
         /// <summary>
         /// Small, normal and large steps are interval/10, interval and interval*10, so an interval

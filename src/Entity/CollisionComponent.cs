@@ -10,8 +10,7 @@ namespace MonoProtoFramework.Entity
            Vector3 hitpoint = Vector3.Zero;
            // Tests against an axis-aligned box from the min corner to min corner + Size. Facing is
            // ignored and the hit point is discarded.
-           bool hits = VectorMath.CheckLineBox(this.parent.leftcorner , this.parent.leftcorner + this.parent.Size , linestart, lineend,ref hitpoint);
-            return hits;
+           return VectorMath.CheckLineBox(this.parent.leftcorner , this.parent.leftcorner + this.parent.Size , linestart, lineend,ref hitpoint);
         }
         public override void Draw(BaseGame game)
         {

@@ -20,11 +20,11 @@ namespace MonoProtoFramework.Entity
         public double lastusetime = -999999;
 
         public bool IsEnabled = true;
-        public PlayerAction(int Dmg, double mincharge, ActionType typeo)
+        public PlayerAction(int Dmg, double mincharge, ActionType actionType)
         {
             this.RawDamage = Dmg;
             this.minimumcharge = mincharge;
-            this.TypeOfAction = typeo;
+            this.TypeOfAction = actionType;
         }
 
         /// <summary>

@@ -11,7 +11,7 @@ namespace MonoProtoFramework.GUI
     {
         private bool UseBorder;
 
-        private bool enabled;
+        private bool isChecked;
 
         public static Rectangle checkboxenabledrect = new Rectangle(96, 0, 32, 32);
         public static Rectangle checkboxdisabledrect = new Rectangle(96, 32, 32, 32);
@@ -30,14 +30,14 @@ namespace MonoProtoFramework.GUI
         /// The setter fires EnabledChanged but not the SetValue callback, unlike a click or
         /// ResetToDefault.
         /// </summary>
-        public bool Checked { get => enabled; set { enabled = value; if (EnabledChanged != null) { EnabledChanged(); } } }
+        public bool Checked { get => isChecked; set { isChecked = value; if (EnabledChanged != null) { EnabledChanged(); } } }
 
         public GUIControlCheckbox(Rectangle loc, string text, bool initialstate, bool UseBorder, Color inBackColor, System.Action<bool> setValue)
         {
             initialValue = initialstate;
             controlRect = new Rectangle(loc.X, loc.Y, loc.Width, loc.Height);
             name = text;
-            enabled = initialstate;
+            isChecked = initialstate;
             this.UseBorder = UseBorder;
             backColor = inBackColor;
             SetValue = setValue;
@@ -47,14 +47,14 @@ namespace MonoProtoFramework.GUI
         public override void ResetToDefault()
         {
             // Always notifies, even if the value did not change.
-            enabled = initialValue;
+            isChecked = initialValue;
             EnabledChanged?.Invoke();
-            SetValue?.Invoke(enabled);
+            SetValue?.Invoke(isChecked);
         }
 
         public override void SetNewDefault()
         {
-            initialValue = enabled;
+            initialValue = isChecked;
         }
 
         public override void UpdateLocation(int x, int y)
@@ -90,9 +90,9 @@ namespace MonoProtoFramework.GUI
                 mouseover = true;
                 if (BaseGame.mouseInput.mouseLeftClicked && active)
                 {
-                    enabled = !enabled;
+                    isChecked = !isChecked;
                     EnabledChanged?.Invoke();
-                    SetValue?.Invoke(enabled);
+                    SetValue?.Invoke(isChecked);
                 }
             }
             else
@@ -106,11 +106,11 @@ namespace MonoProtoFramework.GUI
         /// </summary>
         public void SilentSet(bool newState, bool andTriggerAction = false)
         {
-            enabled = newState;
+            isChecked = newState;
             if (andTriggerAction)
             {
                 EnabledChanged?.Invoke();
-                SetValue?.Invoke(enabled);
+                SetValue?.Invoke(isChecked);
             }
         }
 
@@ -130,14 +130,14 @@ namespace MonoProtoFramework.GUI
                 // When the sprite list holds them the box is drawn from fixed sprite indexes;
                 // otherwise it is drawn from the GUI texture sheet.
                 game.DrawSprite(BaseGame.allSprites.sprites[5092], checkbox, mouseover ? Color.White : new Color(230, 230, 230));
-                if (enabled)
+                if (isChecked)
                 {
                     game.DrawSprite(BaseGame.allSprites.sprites[5090], checkbox, Color.White);
                 }
             }
             else
             {
-                if (enabled)
+                if (isChecked)
                 {
                     game.DrawGUITexture(checkboxenabledrect, checkbox, mouseover ? Color.Gold : Color.White);
                 }

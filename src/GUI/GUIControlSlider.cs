@@ -189,8 +189,8 @@ namespace MonoProtoFramework.GUI
                         sliderpos.X = GetSliderArea().X-this.xoffset + GetSliderArea().Width;
 
                     // Example: bar at X 100, width 200, knob centre at 150 gives 0.25.
-                    double diff = (double)(sliderpos.X - (GetSliderArea().X - this.xoffset)) / (double)GetSliderArea().Width;
-                    variable.SetPercent(diff);
+                    double percent = (double)(sliderpos.X - (GetSliderArea().X - this.xoffset)) / (double)GetSliderArea().Width;
+                    variable.SetPercent(percent);
                     HandleValueChange();
                 }
                 else

@@ -50,8 +50,7 @@ namespace MonoProtoFramework.NewSprites
 			return swapDatas[swapDataName].GetCollectionId(collectionName);
 		}
 		public static int GetCollectionCount(string swapDataName) {
-			SwapData swapData = swapDatas[swapDataName];
-			return swapData.CollectionCount;
+			return swapDatas[swapDataName].CollectionCount;
 		}
 		public static int GetCollectionRowsLength(string swapDataName, int collectionId) {
 			return swapDatas[swapDataName].GetCollectionRowsLength(collectionId);
@@ -216,10 +215,10 @@ namespace MonoProtoFramework.NewSprites
 								// 32x32 tiles (8 across), red and green divided by 8 pick the
 								// texel inside it. For origin (16, 40, 9): tile (2*32, 0) plus (2,
 								// 5) gives (66, 5).
-								Vector2 myPos = new Vector2(origin.R / 8f, origin.G / 8f);
-								Vector2 senderPos = new Vector2(((origin.B / 4) % 8) * 32, ((int)Math.Floor(origin.B / 32f)) * 32);
+								Vector2 texelOffset = new Vector2(origin.R / 8f, origin.G / 8f);
+								Vector2 tileOrigin = new Vector2(((origin.B / 4) % 8) * 32, ((int)Math.Floor(origin.B / 32f)) * 32);
 								if (pass == 0) { }
-								else frame.Draw(myPos + senderPos, destination, 0, null, SpriteEffects.None, true);
+								else frame.Draw(texelOffset + tileOrigin, destination, 0, null, SpriteEffects.None, true);
 							}
 						}
 					}

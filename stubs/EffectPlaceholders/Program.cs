@@ -173,13 +173,13 @@ namespace EffectPlaceholders
                     throw Error($"unknown type '{words[0]}'");
                 }
 
-                Match name2 = ParamName.Match(words[1]);
-                if (!name2.Success)
+                Match nameMatch = ParamName.Match(words[1]);
+                if (!nameMatch.Success)
                     throw Error($"bad parameter name '{words[1]}'");
-                param.Name = name2.Groups[1].Value;
-                if (name2.Groups[2].Success)
+                param.Name = nameMatch.Groups[1].Value;
+                if (nameMatch.Groups[2].Success)
                 {
-                    param.Elements = int.Parse(name2.Groups[2].Value);
+                    param.Elements = int.Parse(nameMatch.Groups[2].Value);
                     if (param.Elements < 1 || param.Elements > 255 || param.Class == ParamClass.Object)
                         throw Error("an array needs 1 to 255 elements of a bool, int or float type");
                 }
