@@ -11,7 +11,7 @@ namespace MonoProtoFramework
     /// Serialized as XML; only the source image position, origin, size, location and tags are
     /// saved.
     /// </summary>
-    [DebuggerDisplayAttribute("Pos:{sourcerect} ImageIDX:{SourceImageIndex} Origin:{Origin}")]
+    [DebuggerDisplayAttribute("Pos:{sourcerect} ImageIDX:{SourceImageID} Origin:{Origin}")]
     public class Sprite
     {
         [XmlAttribute]

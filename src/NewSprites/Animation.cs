@@ -345,7 +345,7 @@ namespace MonoProtoFramework.NewSprites
         }
 
         /// <summary>
-        /// Use with @see Math.Lerp(value1, value2, amount)
+        /// Use with @see MathHelper.Lerp(value1, value2, amount)
         /// </summary>
         public void SetFrameLerp(float value, NewSprite sprite, bool floorRounding = false)
         {
