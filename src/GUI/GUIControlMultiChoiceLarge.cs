@@ -193,15 +193,9 @@ namespace MonoProtoFramework.GUI
             int x2;
             int optiongap;
             CommonInit(controlRect, name, options, index, OptionWidth, OptionHeight, EnableLeftRight, fill, out optiongap, out x2);
-            int optionidx = 0;
             // This lays out all buttons, including the ones outside the visible range, which are
             // not drawn.
-            foreach (GUIControlButton b in buttons)
-            {
-                b.UpdateLocation(x2 + (OptionWidth + optiongap) * (optionidx - displayindex), controlRect.Center.Y - OptionHeight / 2);
-
-                optionidx++;
-            }
+            LayoutButtons();
 
             namelocation = new Vector2(controlRect.X + controlRect.Width / 3, controlRect.Y + controlRect.Height + 6);
         }

@@ -754,18 +754,7 @@ namespace MonoProtoFramework.NewUI
 
         public UIElementBase OffsetBelowPreviousChild(int adjustment = 0)
         {
-            int lowest = 0;
-            if (Parent != null)
-                foreach (UIElementBase sibling in Parent.children)
-                {
-                    if (sibling == this)
-                        break;
-                    if (sibling.IgnoreSizeAndPosition)
-                        continue;
-                    if (sibling.VAlign != VAligns.Bottom)
-                        lowest = MathHelper.Max(lowest, sibling.Offset.Bottom);
-                    lowest = sibling.LowestChildBottom(lowest);
-                }
+            int lowest = Parent?.LowestChildBottom(0, this) ?? 0;
             Offset.Location = new Point(0, lowest + adjustment);
 
             return this;
@@ -795,13 +784,15 @@ namespace MonoProtoFramework.NewUI
 
         /// <summary>
         /// Uses Offset bottoms, not screen positions, and recurses into descendants, so nested
-        /// offsets are compared as if in one space.
+        /// offsets are compared as if in one space. With stopAt, only the children before it count.
         /// </summary>
-        public int LowestChildBottom(int initial = 0)
+        public int LowestChildBottom(int initial = 0, UIElementBase stopAt = null)
         {
             int lowest = initial;
             foreach (UIElementBase child in children)
             {
+                if (child == stopAt)
+                    break;
                 if (child.IgnoreSizeAndPosition)
                     continue;
 
