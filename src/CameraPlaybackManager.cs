@@ -737,8 +737,8 @@ namespace MonoProtoFramework
             }
             else if (playback == CameraPlaybackMode.REVERSE || playback == CameraPlaybackMode.REVERSE_LOOP)
             {
-                // Reverse walks the index down one per Update and stops once it reaches 0.
-                if (currentPoint > 0)
+                // Reverse walks the index down one per Update and stops once point 0 is shown.
+                if (currentPoint >= 0)
                 {
                     BaseGame.camera.SetNewMidPoint(recordedPoints[currentPoint].X, recordedPoints[currentPoint].Y);
                     currentPoint--;

@@ -58,8 +58,8 @@ namespace MonoProtoFramework.Tests
         }
 
         /// <summary>
-        /// Played in reverse, a recording starts at its last point and walks back, also when it
-        /// does not loop.
+        /// Played in reverse, a recording starts at its last point and walks back to its first,
+        /// also when it does not loop.
         /// </summary>
         [Fact]
         public void ReversePlaybackStartsAtTheLastPoint()
@@ -75,6 +75,14 @@ namespace MonoProtoFramework.Tests
                 Assert.Equal(new Vector2(30, 30), BaseGame.camera.MidPoint);
                 record.Update(CameraPlaybackMode.REVERSE);
                 Assert.Equal(new Vector2(20, 20), BaseGame.camera.MidPoint);
+                // The first recorded point is the last one shown.
+                record.Update(CameraPlaybackMode.REVERSE);
+                Assert.Equal(new Vector2(10, 10), BaseGame.camera.MidPoint);
+
+                // A path camera left with no points plays in reverse without reading a point.
+                CameraPlaybackPath empty = new CameraPlaybackPath() { path = new List<PathPoint>() };
+                empty.PrepForPlayback(true);
+                empty.Update(CameraPlaybackMode.REVERSE);
             }
             finally
             {
