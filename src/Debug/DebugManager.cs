@@ -616,6 +616,10 @@ namespace MonoProtoFramework.Debug
         internal void ClearVariables()
         {
             variabledictionary.Clear();
+            variableslist.Clear();
+            variable_sliders.Clear();
+            variableindex = 0;
+            firstonscreenvariable = 0;
         }
 
         internal void SendUpdateElapsed(double totalMilliseconds)

@@ -6,6 +6,7 @@ using System.Linq;
 using System.Reflection;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
+using MonoProtoFramework.Debug;
 using Xunit;
 
 namespace MonoProtoFramework.Tests
@@ -131,6 +132,21 @@ namespace MonoProtoFramework.Tests
                 Directory.Delete(Path.GetDirectoryName(ScreenShotter.ScreenshotPath), true);
                 ScreenShotter.ScreenshotPath = screenshotPath;
             }
+        }
+
+        /// <summary>
+        /// A config change clears the debug variables before its subscribers add theirs again, so
+        /// each variable has one slider, the one for the variable added last.
+        /// </summary>
+        [Fact]
+        public void VariablesAddedAgainAfterAClearHaveOneSliderEach()
+        {
+            DebugManager manager = new DebugManager();
+            manager.AddVariable("Speed", new IntVariable(50, 1, 10000, 10, "Speed:{0}"));
+            manager.ClearVariables();
+            manager.AddVariable("Speed", new IntVariable(5, 1, 10000, 10, "Speed:{0}"));
+            Assert.Single((IList)typeof(DebugManager).GetField("variable_sliders", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(manager));
+            Assert.Single((IList)typeof(DebugManager).GetField("variableslist", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(manager));
         }
 
         [Fact]
