@@ -132,11 +132,11 @@ namespace MonoProtoFramework
             }
             else if (fontOverride == null)
             {
-                game.DrawStyledString(text, currentposition, textstyle, GUI.TextAlignment.Centre, null, BaseGame.GameWindowWidth - 40);
+                game.DrawStyledString(text, currentposition, textstyle, GUI.TextAlignment.Centre, null, BaseGame.GameWindowWidth - 40, alpha);
             }
             else
             {
-                game.DrawStyledString(text, currentposition, textstyle, GUI.TextAlignment.Centre, fontOverride, BaseGame.GameWindowWidth - 40);
+                game.DrawStyledString(text, currentposition, textstyle, GUI.TextAlignment.Centre, fontOverride, BaseGame.GameWindowWidth - 40, alpha);
             }
 
             // The red copy jumps to a new random offset every frame, up to 20 pixels either way,
