@@ -84,7 +84,7 @@ namespace MonoProtoFramework.NewUI
 			{
 				Pressable = AddFeature(new UIFeature_Pressable(this, overrideAction ?? UIManagerBase.Actions.Accept, overrideButton.Value, UIFeature_Pressable.MouseClicks.Left, activeMode, pressAndHold)) as UIFeature_Pressable;
 			}
-			else Pressable = AddFeature(new UIFeature_Pressable(this, overrideAction ?? UIManagerBase.Actions.Cancel, null, UIFeature_Pressable.MouseClicks.Left, activeMode, pressAndHold)) as UIFeature_Pressable;
+			else Pressable = AddFeature(new UIFeature_Pressable(this, overrideAction ?? UIManagerBase.Actions.Accept, null, UIFeature_Pressable.MouseClicks.Left, activeMode, pressAndHold)) as UIFeature_Pressable;
 
 			Pressable.Clicked += Activate;
 			Pressable.Clicked += PlayUpClickSound;
