@@ -405,7 +405,7 @@ namespace MonoProtoFramework
 				// Reset before drawing so a row only becomes the preview if the mouse is over it
 				// this frame.
 				mousePreviewTask = null;
-				currentData.maintask.Draw(game, 20, yoffset, selectedTask);
+				currentData.maintask.Draw(game, 20, yoffset + scrollBar.OffsetPixels, selectedTask);
 
 				if(totalDrawnHeight > BaseGame.GameWindowHeight - yoffset)
 				{
