@@ -100,8 +100,8 @@ namespace MonoProtoFramework
         }
 
         /// <summary>
-        /// Renaming removes the old name and appends the new one, so the tag's index in AllTags
-        /// moves to the end. An empty name, or one that already exists, leaves the list unchanged
+        /// Renaming replaces the name in place, so the tag keeps its index in AllTags and every
+        /// assignment of it. An empty name, or one that already exists, leaves the list unchanged
         /// and still returns to browsing.
         /// </summary>
         private void HandleEditingTag()
@@ -113,10 +113,7 @@ namespace MonoProtoFramework
             {
                 if (!String.IsNullOrWhiteSpace(NewTagName) && !AllTags.Contains(NewTagName))
                 {
-                    // Any index in AssignedTags pointing at or past editingTagIdx now names a
-                    // different tag, because RemoveAt shifts the later entries down by one.
-                    AllTags.RemoveAt(editingTagIdx);
-                    AllTags.Add(NewTagName);
+                    AllTags[editingTagIdx] = NewTagName;
                     NewTagName = "";
                     // Clearing the filter ensures the new or renamed tag is shown in the list.
                     TagFilterName = "";
@@ -250,8 +247,9 @@ namespace MonoProtoFramework
             for (int i = 0; i < AssignedTags.Count; i++)
             {
                 int length = (int)GlobalFonts.EditorFont.MeasureString(AllTags[AssignedTags[i]]).X;
-                // Assigned tags drop 30 pixels for every eight entries, as in Draw, but x is never
-                // reset, so later rows keep moving right.
+                // Assigned tags drop 30 pixels for every eight entries and start again at the
+                // left, as in Draw.
+                if (i % 8 == 0) x = 50;
                 int yy = y + i / 8 * 30;
 
                 Rectangle rect = new Rectangle(x + length, yy, 15, 20);
@@ -339,6 +337,7 @@ namespace MonoProtoFramework
             for (int i = 0; i < AssignedTags.Count; i++)
             {
                 int length = (int) GlobalFonts.EditorFont.MeasureString(AllTags[AssignedTags[i]]).X;
+                if (i % 8 == 0) x = 50;
                 int yy = y + i / 8 * 30;
                 game.DrawColoredRectangle(new Rectangle(x, yy, length, 20), Color.Navy);
 
