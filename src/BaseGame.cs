@@ -795,10 +795,6 @@ namespace MonoProtoFramework
             sw.Reset();
             sw.Start();
 
-            // Passing false for hasToBeValid lets the lookup go ahead even when that texture is
-            // absent.
-            LUTID = GetBackgroundTextureIndex("lut_ver6", false);
-
             minimap = new RenderTarget2D(GraphicsDevice, 200, 200, false, GraphicsDevice.PresentationParameters.BackBufferFormat, GraphicsDevice.PresentationParameters.DepthStencilFormat, GraphicsDevice.PresentationParameters.MultiSampleCount, RenderTargetUsage.PreserveContents);
 
             Console.WriteLine("Adjust render targets: " + sw.ElapsedMilliseconds + "ms");
@@ -840,6 +836,8 @@ namespace MonoProtoFramework
             // The derived game must override this hook. The base version throws so a game cannot
             // run without choosing its textures.
             AddPrototypeSpecificBackgroundTextures();
+            // Passing false for hasToBeValid gives -1, no LUT, when that texture is absent.
+            LUTID = GetBackgroundTextureIndex("lut_ver6", false);
             // The sprite list finds its images among the background textures, so it is set up once
             // they are all added.
             allSprites.Setup();
@@ -3490,7 +3488,8 @@ namespace MonoProtoFramework
 
         /// <summary>
         /// Uses the same backslash-and-dot matching as HasBackgroundTextureCalled, and returns the
-        /// index of the first match in list order.
+        /// index of the first match in list order. With no match it returns 0, the first texture,
+        /// or -1 when the result need not be a valid index.
         /// </summary>
         public static int GetBackgroundTextureIndex(string filename, bool hasToBeValid = true, bool excludeDoublePngs = false)
         {
@@ -3499,7 +3498,7 @@ namespace MonoProtoFramework
                 filename = filename.Replace(".png", "");
             }
             string matching = @"\" + filename + ".";
-            int returnvalue = 0;
+            int returnvalue = hasToBeValid ? 0 : -1;
             for (int a = 0; a < backgroundtextures.Count; a++)
             {
                 // This optionally skips paths ending in ".png.png", so a correctly named file can
