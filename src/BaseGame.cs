@@ -2266,6 +2266,11 @@ namespace MonoProtoFramework
         /// </summary>
         public static StickDirection GetDirectionFromVectorInverseY(Vector2 vector)
         {
+            if (vector == Vector2.Zero)
+            {
+                return StickDirection.NONE;
+            }
+
             float degrees = VectorMath.GetAngleForVectorInDegrees(vector, false);
             if (degrees >= 135 && degrees < 225)
             {
