@@ -1962,7 +1962,8 @@ namespace MonoProtoFramework
                 string updatedoutput = CheckCharactersInFont(output, font == null ? GlobalFonts.GUIFont : font, invalidcharacters);
                 if (!String.IsNullOrEmpty(updatedoutput))
                 {
-                    DrawString(updatedoutput, position, color, font, centertext, scale);
+                    font = font == null ? GlobalFonts.GUIFont : font;
+                    spriteBatch.DrawString(font, updatedoutput, position, color, 0, centertext ? GetMidPoint(updatedoutput, font) : Vector2.Zero, scale, SpriteEffects.None, 0.5f);
                 }
 
             }
