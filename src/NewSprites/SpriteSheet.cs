@@ -136,7 +136,8 @@ namespace MonoProtoFramework.NewSprites
             if (parts.Length >= 3)
                 folder = filename.Remove(0, parts[0].Length + 1);
 
-            folder = folder.Remove(folder.Length - (Name.Length + 1));
+            // A name with no folder has no slash before it and goes under the empty key.
+            folder = folder.Remove(Math.Max(0, folder.Length - (Name.Length + 1)));
             SpriteSheets.AddToDictionary(this, folder, Name);
 
             // The pivot is a fraction of the frame size. A pivot of (0.5, 1) on a 16x32 frame

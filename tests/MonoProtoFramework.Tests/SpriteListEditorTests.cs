@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using MonoProtoFramework.NewSprites;
+using Newtonsoft.Json;
 using Xunit;
 
 namespace MonoProtoFramework.Tests
@@ -87,6 +89,25 @@ namespace MonoProtoFramework.Tests
             finally
             {
                 toggle.Invoke(editor, null);
+            }
+        }
+
+        /// <summary>
+        /// A sheet's frame whose file name has no folder is found by its name under the empty
+        /// group.
+        /// </summary>
+        [Fact]
+        public void AFrameNamedWithoutAFolderIsFoundUnderTheEmptyGroup()
+        {
+            SpriteFrame frame = JsonConvert.DeserializeObject<SpriteFrame>("{\"filename\": \"Loose\", \"frame\": {\"x\":0,\"y\":0,\"w\":1,\"h\":1}, \"pivot\": {\"x\":0,\"y\":0}}");
+            try
+            {
+                frame.Configure(new SpriteSheet() { type = SpriteTypes.Custom });
+                Assert.Same(frame, SpriteSheets.GetSpriteFrame("", "Loose"));
+            }
+            finally
+            {
+                SpriteSheets.SpritesByName.Remove("");
             }
         }
 
