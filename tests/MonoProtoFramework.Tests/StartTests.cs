@@ -39,6 +39,8 @@ namespace MonoProtoFramework.Tests
             // textures.
             Assert.NotEmpty(BaseGame.comboSpriteData.comboSprites);
             Assert.Equal("UpriseTextures.png", BaseGame.allSprites.sprites[0].GetTextureName());
+            // The test game has no lut_ver6 texture, so no LUT is chosen.
+            Assert.Equal(-1, BaseGame.LUTID);
         }
     }
 }
