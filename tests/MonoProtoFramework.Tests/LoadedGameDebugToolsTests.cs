@@ -144,6 +144,83 @@ namespace MonoProtoFramework.Tests
         }
 
         /// <summary>
+        /// The sprite list editor's tag mode (T), on a sprite's tags and the list's tag names: a
+        /// middle-click renames a tag and the sprite keeps the tags it had, and a click on the red
+        /// box of the ninth assigned tag, the first of the second row, removes it.
+        /// </summary>
+        [Fact]
+        public void TagModeRenamesATagInPlaceAndRemovesATagFromTheSecondRow()
+        {
+            SetWindowActive(true);
+            List<string> names = Enumerable.Range(0, 9).Select(n => "Tag" + n).ToList();
+            List<int> assigned = new List<int>() { 1, 5 };
+            TagEditor editor = new TagEditor(assigned, names);
+            try
+            {
+                // The first tag's box is drawn at (10, 150).
+                BaseGame.mouseInput.SetMousePosition(new Point(20, 155));
+                Frame();
+                BaseGame.mouseInput.mouseMiddleClicked = true;
+                editor.Update();
+                BaseGame.mouseInput.mouseMiddleClicked = false;
+                editor.NewTagName = "Renamed";
+                Frame(Keys.Enter);
+                Frame();
+                editor.Update();
+                Assert.Equal("Renamed", names[0]);
+                Assert.Equal(new[] { "Tag1", "Tag5" }, assigned.Select(i => names[i]));
+
+                assigned.Clear();
+                assigned.AddRange(Enumerable.Range(0, 9));
+                // Below the two rows of tag names and the heading, the second row of assigned tags
+                // starts at x 50; each tag's red box follows its name.
+                int rowY = 210 + names.Count / ((BaseGame.GameWindowWidth - 10) / 180) * 30 + 30;
+                int length = (int)GlobalFonts.EditorFont.MeasureString(names[8]).X;
+                BaseGame.mouseInput.SetMousePosition(new Point(50 + length + 7, rowY + 10));
+                Frame();
+                BaseGame.mouseInput.mouseLeftClicked = true;
+                editor.Update();
+                Assert.Equal(Enumerable.Range(0, 8), assigned);
+            }
+            finally
+            {
+                BaseGame.mouseInput.mouseLeftClicked = false;
+            }
+        }
+
+        /// <summary>
+        /// Temp text made to fade out is drawn at half its alpha halfway through its time.
+        /// </summary>
+        [Fact]
+        public void FadingTextIsDrawnFainterAsItsTimeRunsOut()
+        {
+            GameTime gameTime = BaseGame.gametime;
+            GraphicsDevice device = BaseGame.gameInstance.GraphicsDevice;
+            SpriteBatch spriteBatch = BaseGame.gameInstance.renderer.SpriteBatch;
+            using RenderTarget2D target = new RenderTarget2D(device, 400, 200);
+            try
+            {
+                BaseGame.gametime = new GameTime(TimeSpan.FromSeconds(10), TimeSpan.Zero);
+                MovingText text = new MovingText("Sprite List file not found", new Vector2(200, 50), TextDirection.DOWN, 2, FadeSetting.FADE_OUT, TextStyleEnum.ERROR);
+                Assert.True(text.Update(new GameTime(TimeSpan.FromSeconds(11), TimeSpan.Zero)));
+
+                device.SetRenderTarget(target);
+                device.Clear(Color.Transparent);
+                spriteBatch.Begin();
+                text.Draw(BaseGame.gameInstance);
+                spriteBatch.End();
+                device.SetRenderTarget(null);
+                Color[] drawn = new Color[400 * 200];
+                target.GetData(drawn);
+                Assert.InRange(drawn.Max(pixel => pixel.A), 1, 128);
+            }
+            finally
+            {
+                BaseGame.gametime = gameTime;
+            }
+        }
+
+        /// <summary>
         /// The console's profiling commands, run before the game has stored a frame, and their
         /// views drawn as the game draws them.
         /// </summary>
