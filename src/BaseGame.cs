@@ -1959,10 +1959,10 @@ namespace MonoProtoFramework
             catch (Exception)
             {
                 List<char> invalidcharacters = new List<char>();
-                string updatedoutput = CheckCharactersInFont(output, font == null ? GlobalFonts.GUIFont : font, invalidcharacters);
+                font = font == null ? GlobalFonts.GUIFont : font;
+                string updatedoutput = CheckCharactersInFont(output, font, invalidcharacters);
                 if (!String.IsNullOrEmpty(updatedoutput))
                 {
-                    font = font == null ? GlobalFonts.GUIFont : font;
                     spriteBatch.DrawString(font, updatedoutput, position, color, 0, centertext ? GetMidPoint(updatedoutput, font) : Vector2.Zero, scale, SpriteEffects.None, 0.5f);
                 }
 
